@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CellInfo
+{
+    public int x;
+    public int player;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using quateMex;
+
+public class PlayGameButton : MonoBehaviour
+{
+    void OnMouseDown()
+    {
+        Session.LoadCurrentGameLevelOrComix();
+    }
+}

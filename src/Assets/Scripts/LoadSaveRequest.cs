@@ -1,0 +1,7 @@
+class LoadSaveRequest : Request
+{
+    public override string url
+    {
+        get { return "save/load"; }
+    }
+}

@@ -1,0 +1,3 @@
+using System.Collections.Generic;
+
+public class Cell : HashSet<Attackable> { }

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class TreeAnimation01 : MonoBehaviour {
+}

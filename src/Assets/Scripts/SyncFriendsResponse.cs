@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class SyncFriendsResponse
+{
+    public string uid;
+    public string name;
+    public string photo;
+}

@@ -1,0 +1,6 @@
+public class W
+{
+    public string type;
+    public int balance;
+    public long secondsTillNext;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AutoDestroy : MonoBehaviour
+{
+	public float delay;
+	
+	private void Start()
+	{
+		Destroy(gameObject, delay);
+	}
+}

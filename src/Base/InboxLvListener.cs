@@ -1,0 +1,5 @@
+using UnityEngine;
+
+internal class InboxLvListener : MonoBehaviour
+{
+}

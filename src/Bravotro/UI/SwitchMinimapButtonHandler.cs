@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SwitchMinimapButtonHandler : UnityEngine.MonoBehaviour
+{
+    internal Switch ParentSwitch;
+
+    public void OnMouseDownManual()
+    {
+        ParentSwitch.OnMouseDown();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SimpleDialogButton : MonoBehaviour
+{
+    public DialogButton CurrentDialogButton;
+}

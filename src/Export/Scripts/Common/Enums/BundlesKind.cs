@@ -1,0 +1,5 @@
+public enum BundlesKind
+{
+	BundlesEnabled,
+	BundlesDisabled
+}

@@ -1,0 +1,8 @@
+public enum Campaign
+{
+	None,
+	HumanCampaign,
+	NatureCampaign,
+	AliensCampaign,
+	DemoCampaign
+}

@@ -1,0 +1,6 @@
+public enum CampaignGroup
+{
+	None,
+	SteamDefense,
+	Demo
+}

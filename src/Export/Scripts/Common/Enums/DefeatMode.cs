@@ -1,0 +1,7 @@
+public enum DefeatMode
+{
+	None,
+	Resurrect,
+	HeroDeath,
+	Restart
+}

@@ -1,0 +1,8 @@
+public enum DifficultyLevel
+{
+	None,
+	Easy,
+	Normal,
+	Hard,
+	Insane
+}

@@ -1,0 +1,7 @@
+public enum DifficultySetting
+{
+	FirstWaveDelay,
+	DelayBetweenWaves,
+	InitialResources,
+	HeroDefaultSpellDelay
+}

@@ -1,0 +1,11 @@
+public enum DuelStatus
+{
+	None,
+	UnseenInvite,
+	Waiting,
+	ReadyGame,
+	Started,
+	Denied,
+	Finished,
+	Canceled
+}

@@ -1,0 +1,8 @@
+public enum ErrorKind
+{
+	None,
+	Debug,
+	Warning,
+	Error,
+	Fatal
+}

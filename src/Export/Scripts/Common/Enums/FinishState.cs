@@ -1,0 +1,7 @@
+public enum FinishState
+{
+	None,
+	Win,
+	Disconnected,
+	Lose
+}

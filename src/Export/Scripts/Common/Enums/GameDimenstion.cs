@@ -1,0 +1,5 @@
+public enum GameDimenstion
+{
+	_2D,
+	_3D
+}

@@ -1,0 +1,7 @@
+public enum GameState
+{
+	None,
+	Waiting,
+	Connected,
+	Stopping
+}

@@ -1,0 +1,9 @@
+public enum GameType
+{
+	None,
+	Dev,
+	Skirmish,
+	Campaign,
+	Network,
+    AfterNetwork
+}

@@ -1,0 +1,5 @@
+public enum GraphDirection
+{
+	Left,
+	Right
+}

@@ -1,0 +1,9 @@
+public enum Language
+{
+	None,
+	All,
+	English,
+	Russian,
+	Chinese,
+	Latvian
+}

@@ -1,0 +1,6 @@
+public enum LevelKind
+{
+	None,
+	Campaign,
+	Endless
+}

@@ -1,0 +1,11 @@
+public enum MMode
+{
+	AddAll,
+	AddMax,
+	AddMin,
+	SelectMax,
+	SelectMin,
+	MultiplyAll,
+	MultiplyMax,
+	MultiplyMin
+}

@@ -1,0 +1,6 @@
+public enum MessageKind
+{
+	Centred,
+	SubCentred,
+	Tool
+}

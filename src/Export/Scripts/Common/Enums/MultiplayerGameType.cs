@@ -1,0 +1,8 @@
+public enum MultiplayerGameType
+{
+	None,
+	Ranked,
+	Unranked,
+	Coop,
+	Duel
+}

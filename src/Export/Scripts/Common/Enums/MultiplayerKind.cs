@@ -1,0 +1,7 @@
+public enum MultiplayerKind
+{
+	None,
+    Skirmish,
+    Deathmatch,
+	Cooperative
+}

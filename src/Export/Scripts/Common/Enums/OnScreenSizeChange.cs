@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate void OnScreenSizeChange(Vector2 newScreenSize, bool isFullscreen);

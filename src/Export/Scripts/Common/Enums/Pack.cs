@@ -1,0 +1,20 @@
+public enum Pack
+{
+	None,
+	Instant,
+	FilesTxt,
+	ResourceLoadStub,
+	MainMenu,
+	MainMenuAdditive,
+	level01comix,
+	level01,
+	level02,
+	UpgradeScreen,
+	level03,
+	level04comix,
+	level04,
+	HumanCampaign,
+	Network,
+	NatureCampaign,
+	DemoCampaign
+}

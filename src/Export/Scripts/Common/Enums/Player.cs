@@ -1,0 +1,13 @@
+public enum Player
+{
+	None,
+	Human = 1,
+	Computer,
+	Network1,
+	Network2,
+	ComputerAlly,
+	Neutral = 6,
+	AgainstAll,
+	HumanAlly,
+	Max
+}

@@ -1,0 +1,7 @@
+public enum PlayerControl
+{
+	None,
+	Human,
+	Computer,
+	Network
+}

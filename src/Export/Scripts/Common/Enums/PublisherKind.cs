@@ -1,0 +1,9 @@
+public enum PublisherKind
+{
+	Default,
+	Eva,
+    Fog,
+    NotDoppler,
+	EvaVk,
+    Kongregate
+}

@@ -1,0 +1,10 @@
+public enum Quality
+{
+	LegacyMobile,
+	CommonMobile,
+	TopMobile,
+	Simple,
+	Good,
+	Beautiful,
+	Fantastic
+}

@@ -1,0 +1,9 @@
+public enum Race
+{
+	None,
+	Human,
+	Nature,
+	Aliens,
+	Neutral,
+	Effects
+}

@@ -1,0 +1,7 @@
+public enum RandomType
+{
+	None,
+	Integer,
+	Float,
+	Weight
+}

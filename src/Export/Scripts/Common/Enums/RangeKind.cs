@@ -1,0 +1,5 @@
+public enum RangeKind
+{
+	Border,
+	Center
+}

@@ -1,0 +1,7 @@
+public enum RequirementType
+{
+	Building,
+	Spell,
+	Monster,
+	Any
+}

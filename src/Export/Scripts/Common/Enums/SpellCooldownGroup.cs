@@ -1,0 +1,12 @@
+public enum SpellCooldownGroup
+{
+	None,
+	Global,
+	RifleShot,
+	Hand,
+	Hand2,
+	MagicSpell,
+	Barrel,
+	Steam,
+	AntAttack
+}

@@ -1,0 +1,6 @@
+public enum SpellRange
+{
+	None,
+	Ranged,
+	Melee
+}

@@ -1,0 +1,10 @@
+public enum SpellState
+{
+	Idle,
+	Casting,
+	Cooldown,
+	Researching,
+	Researched,
+	Unlocked,
+	Locked
+}

@@ -1,0 +1,5 @@
+public enum SpellTarget
+{
+	OnEnemy,
+	OnFriend
+}

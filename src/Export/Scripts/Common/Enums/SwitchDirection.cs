@@ -1,0 +1,5 @@
+public enum SwitchDirection
+{
+	Up,
+	Down
+}

@@ -1,0 +1,8 @@
+public enum TacticKind
+{
+	AntiAir,
+
+	Tank,
+
+	Support
+}

@@ -1,0 +1,11 @@
+public enum UnlockButtonState
+{
+	None,
+	LockedReqsAll,
+	LockedReqs,
+	Unlock,
+	Upgrade,
+	MaxLevel,
+	UpgradeNoMoney,
+	UnlockNoMoney
+}

@@ -1,0 +1,6 @@
+public enum VolumeKind
+{
+	_3D,
+	_2DTwoSided,
+	_2DOneSided
+}

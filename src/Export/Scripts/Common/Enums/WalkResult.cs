@@ -1,0 +1,6 @@
+public enum WalkResult
+{
+	None,
+	Blocked,
+	Destroyed
+}

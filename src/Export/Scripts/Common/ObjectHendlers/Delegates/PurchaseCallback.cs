@@ -1,0 +1,1 @@
+public delegate void PurchaseCallback(ItemType type, int balance, int amountAdded);

@@ -1,0 +1,8 @@
+public interface IBuildingSpawnListener
+{
+	void OnUpgradeFinish();
+
+    void OnUpgradeStart();
+
+	void OnBuildingReady();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+internal interface IScreenParamsListener
+{
+	void OnFullscreenChanged(bool fullscreen);
+
+	void OnScreenSizeChanged();
+}

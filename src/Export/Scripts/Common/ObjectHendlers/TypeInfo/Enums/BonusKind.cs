@@ -1,0 +1,8 @@
+public enum BonusKind
+{
+	VipBonusGold,
+	VipBonusStars,
+	VipBonusRubies,
+	ChainedBonus,
+	RegistrationBonus
+}

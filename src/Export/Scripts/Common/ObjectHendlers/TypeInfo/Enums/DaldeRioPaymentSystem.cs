@@ -1,0 +1,5 @@
+public enum DaldeRioPaymentSystem
+{
+	Paypal,
+	Xsolla
+}

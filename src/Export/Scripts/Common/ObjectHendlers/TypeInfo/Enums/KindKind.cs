@@ -1,0 +1,8 @@
+public enum KindKind
+{
+	None,
+	Monster,
+	Spell,
+	Building,
+	Artifact
+}

@@ -1,0 +1,6 @@
+public enum OfferEvent
+{
+    None,
+    GameStart,
+    LevelLose
+}

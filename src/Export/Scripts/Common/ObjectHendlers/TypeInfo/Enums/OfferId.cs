@@ -1,0 +1,11 @@
+public enum OfferId
+{
+    None,
+    PremiumAccount,
+    SomeSpell,
+    SecondUnit,
+    Boiler,
+    Artifact,
+    Gold,
+    MaxOfferCount
+}

@@ -1,0 +1,8 @@
+public enum RewardType
+{
+	RUBIES,
+	GOLD,
+	ITEM,
+	LIFE,
+	STARS
+}

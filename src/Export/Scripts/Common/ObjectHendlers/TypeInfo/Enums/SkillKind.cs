@@ -1,0 +1,17 @@
+public enum SkillKind
+{
+	None,
+	MaxHp,
+	AutoHealSpeed,
+	EnergyRegenSpeed,
+	MaxEnergy,
+	Armor,
+	Speed,
+	Vision,
+	Luck,
+	Wisdom,
+	ReloadSpeed,
+	ShotPerMinute,
+	MaxBullets,
+	UpgradeChance
+}

@@ -1,0 +1,20 @@
+public enum TransactionType
+{
+	ConvertRubies,
+	PurchaseStars,
+	Resurrect,
+	UpgradeUnit,
+	UpgradeSpell,
+	UpgradeBuilding,
+	UpgradeArtifact,
+	RepairArtifact,
+	TestConsume,
+	PurchaseLives,
+	PurchasePremium,
+	PurchaseRubies,
+	SpendLife,
+	ReturnLife,
+	LifeIncomeByTimer,
+	ConvertRubiesWithBonus,
+    RollbackRubies
+}

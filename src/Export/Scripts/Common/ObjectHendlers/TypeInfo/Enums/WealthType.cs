@@ -1,0 +1,6 @@
+public enum WealthType
+{
+	RUBIES,
+	PREMIUM_ACCOUNT,
+	LIVES
+}

@@ -1,0 +1,7 @@
+public enum WhoCanBuildEnum
+{
+	All,
+	Human,
+	Computer,
+	None
+}

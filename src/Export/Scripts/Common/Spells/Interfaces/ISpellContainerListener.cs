@@ -1,0 +1,6 @@
+public interface ISpellContainerListener
+{
+	void SpellAdded(Spell spell);
+
+	void SpellRemoved(Spell spell);
+}

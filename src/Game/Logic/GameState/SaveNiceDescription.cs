@@ -1,0 +1,6 @@
+public class SaveNiceDescription
+{
+	public string DateTime;
+
+	public string Device;
+}

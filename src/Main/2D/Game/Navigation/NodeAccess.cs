@@ -1,0 +1,6 @@
+public enum NodeAccess
+{
+	All,
+	OnlyMobs,
+	None
+}

@@ -1,0 +1,6 @@
+public enum NodeKind
+{
+	Waypoint,
+	Camera,
+	Other
+}

@@ -1,0 +1,6 @@
+public enum AttackResult
+{
+	SeeEnemy,
+	Attacking,
+    None
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GetWealthRequest : Request
+{
+    public override string url
+    {
+        get { return "wealth/info"; }
+    }
+}

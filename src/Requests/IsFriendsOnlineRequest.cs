@@ -1,0 +1,7 @@
+public class IsFriendsOnlineRequest : Request
+{
+    public override string url
+    {
+        get { return "integration/isFriendsOnline"; }
+    }
+}

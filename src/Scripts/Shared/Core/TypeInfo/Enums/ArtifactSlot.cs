@@ -1,0 +1,11 @@
+public enum ArtifactSlot
+{
+	None,
+	Head,
+	Body,
+	Legs,
+	Weapon,
+	Hand,
+	Other,
+	_LastDoNotUse
+}

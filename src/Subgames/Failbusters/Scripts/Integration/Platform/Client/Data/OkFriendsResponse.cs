@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class OkFriendsResponse
+{
+	public List<string> uids;
+}

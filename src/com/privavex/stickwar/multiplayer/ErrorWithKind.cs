@@ -1,0 +1,10 @@
+public class ErrorWithKind
+{
+    public string Message;
+    public ErrorKind ErrorKind;
+
+    public ErrorWithKind()
+    {
+
+    }
+}
