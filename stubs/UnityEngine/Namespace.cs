@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: the namespace that the scripts' `using UnityEngine;` names.
-namespace UnityEngine
+// Stand-in for the Unity engine: the namespaces that the scripts' using lines name and that hold nothing they call.
+namespace UnityEngineInternal
 {
+    internal static class NamespaceMarker { }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using Facebook.MiniJSON;
 using UnityEngine;
 using JsonFx.Json;
 

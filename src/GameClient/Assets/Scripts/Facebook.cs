@@ -1,5 +1,4 @@
 using System;
-using Facebook.MiniJSON;
 using HTTP;
 using JsonFx.Json;
 using UnityEngine;
