@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The Unity stand-in keeps one world per process, as the engine does: tests run one at a time,
+// each from an empty world with its own PlayerPrefs file.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    readonly string prefs = Path.Combine(Path.GetTempPath(), "steamdefense-test-" + Guid.NewGuid().ToString("N") + ".txt");
+
+    protected GameTest()
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.FilePath = prefs;
+        PlayerPrefs.Reload();
+    }
+
+    public void Dispose()
+    {
+        PlayerLoop.Reset();
+        if (File.Exists(prefs)) File.Delete(prefs);
+    }
+}
