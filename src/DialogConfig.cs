@@ -17,7 +17,7 @@ public class DialogConfig
         Pause = pause;
     }
 
-    public DialogConfig(Monster speaker, string text, float timeout = 10f, Texture2D icon = null, string session = null, bool pause = false)
+    public DialogConfig(Monster speaker, string text, float timeout = 10f, Texture2D icon = null, string session = null, bool pause = false, bool shutIfTap = true)
     {
         Speaker = speaker;
         Text = text;
@@ -25,6 +25,7 @@ public class DialogConfig
         Icon = icon ? icon : (speaker != null ? speaker.InternalPrefabConfig.Face : null);
         Session = session;
         Pause = pause;
+        ShutIfTap = shutIfTap;
     }
     public DialogConfig(Texture2D icon, string text, float timeout = 10, string session = null, bool pause = false)
     {
@@ -63,4 +64,6 @@ public class DialogConfig
     public Texture2D Icon;
 
     public bool WasSkipped;
+
+    public bool ShutIfTap = true;
 }

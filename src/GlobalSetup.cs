@@ -91,16 +91,20 @@ public static class GlobalSetup
 
     internal static bool allowFullScreen = true;
 
-    internal static string StatisticsPath = "http://game-host.example/stats/stats.php";
+    // start argument server=http://127.0.0.1:8090/ points all the server addresses below at that one server (the game-server stand-in)
+    internal static readonly string Server = Utils.GetArgument("server");
+    internal static string StatisticsPath = OnServer("http://game-host.example/stats/stats.php");
 
-    public static string BenchmartPath = "http://game-host.example/benchmark/benchmark.php";
+    public static string BenchmartPath = OnServer("http://game-host.example/benchmark/benchmark.php");
     internal static bool ShowLog = false;
     internal static bool Developer = false;
-    public readonly static string LobbyServersUrl = "http://dir.game-host.example/lobby" + LobbyVersion + ".json";
+    public readonly static string LobbyServersUrl = OnServer("http://dir.game-host.example/lobby" + LobbyVersion + ".json");
 
-    internal static string LobbyServerAddress = "http://l.game-host.example/adlobby" + LobbyVersion + "/rest/";
+    internal static string LobbyServerAddress = OnServer("http://l.game-host.example/adlobby" + LobbyVersion + "/rest/");
     public static bool StatisticEnabled = true;
-    internal static string MasterServerAddress = "master.game-host.example";
+    internal static string MasterServerAddress = string.IsNullOrEmpty(Server) ? "master.game-host.example" : new Uri(Server).Host;
+    internal static string StatisticsLoggerHost = string.IsNullOrEmpty(Server) ? "logger.stats.example" : new Uri(Server).Host;
+    private static string OnServer(string url) { return string.IsNullOrEmpty(Server) ? url : new Uri(new Uri(Server), new Uri(url).PathAndQuery.TrimStart('/')).ToString(); }
     internal static string LobbyServerAddressPayments = LobbyServerAddress;
 
 

@@ -268,7 +268,7 @@ abstract class Tutorial: NativeScenario
 			}
 		}
 
-		protected IEnumerator Tutorial7_Reinforcements(bool showHints)
+		protected IEnumerator Tutorial7_Reinforcements(bool showHints = true)
 		{
 			while (true)
 			{

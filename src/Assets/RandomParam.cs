@@ -7,6 +7,7 @@ using RandomLowLevel = UnityEngine.Random;
 [Serializable]
 public class RandomParam
 {
+    public const RandomType TYPE_NONE = RandomType.None;
     public RandomType type;
     public string paramName;
 	public float from;

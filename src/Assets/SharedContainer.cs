@@ -82,6 +82,12 @@ public static class The
 
   public static Camera camera { get; private set; }
 
+  public static bool IsMultiPlayer { get { return Session.GameType == GameType.Network || Session.GameType == GameType.AfterNetwork; } }
+
+  public static bool IsSingleplayer { get { return Session.GameType == GameType.Campaign || Session.GameType == GameType.Skirmish; } }
+
+  public static IntegrationService UserInfoService { get { return Session.IntegrationServiceExists() ? Session.IntegrationService : null; } }
+
   public static void Set(GameLogic gl, NetworkLogic nl, List<PrefabConfig> pc, Graph g, PlayerGraph ag, UI ui1)
   {
     The.gameLogic = gl;

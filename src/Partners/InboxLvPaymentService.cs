@@ -40,6 +40,42 @@ internal class InboxLvPaymentService : AbstractWebPlatform
         return false;
     }
 
+    public override void ShareCollectArtifact(Artifact artifact)
+    {
+    }
+
+    public override void ShareWin(int starsCount, DifficultyLevel difficultyLevel)
+    {
+    }
+
+    public override void ShareUpgrade(BuildingKind kind, int level)
+    {
+    }
+
+    public override void ShareUnlock(BuildingKind kind)
+    {
+    }
+
+    public override void ShareUpgrade(MonsterKind kind, int level)
+    {
+    }
+
+    public override void ShareUnlock(MonsterKind kind)
+    {
+    }
+
+    public override void ShareUpgrade(SpellKind kind, int level)
+    {
+    }
+
+    public override void ShareUnlock(SpellKind kind)
+    {
+    }
+
+    public override void ShareLevelUp(int level)
+    {
+    }
+
     public override string GetPartnerName()
     {
         return "INBOX_LV";

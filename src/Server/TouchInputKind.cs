@@ -17,5 +17,6 @@ public enum TouchInputKind
 	Attackable,
 
 	/** Нажали на ячейку */
-	Slot
+	Slot,
+	Graph = GraphPosition
 }

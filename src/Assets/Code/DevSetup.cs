@@ -92,7 +92,7 @@ public static class DevSetup
 			},
 
 			{
-				Race.Alien,
+				Race.Aliens,
 				new Dictionary<SpellKind, int>
 				{
 					{ SpellKind.AlienShot, 1 }

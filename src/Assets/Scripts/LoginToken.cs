@@ -9,7 +9,7 @@ public class LoginData
     public float giftAfter;
     public List<BonusResponse> bonuses;
 
-    public LoginData(LoginToken loginToken)
+    public LoginData(LoginToken loginToken = null)
     {
         if(loginToken != null)
         {

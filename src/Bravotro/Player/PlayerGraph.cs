@@ -323,6 +323,27 @@ public partial class PlayerGraph
         return result;
     }
 
+    private bool WalkToNextEdge(GraphDirection direction, ref float distance, GraphPosition? targetPosition, bool allowTeleport, out bool stoppedBeforeWalkedFullPath, float edgeLength, ref GraphPosition result)
+    {
+        stoppedBeforeWalkedFullPath = false;
+        distance -= (1 - result.travel) * edgeLength;
+        Node currentNode = result.b;
+        if(allowTeleport && IsTeleport(currentNode))
+        {
+            result = DoTeleport(currentNode);
+            return true;
+        }
+        Edge next = GetNextNode(direction, targetPosition, currentNode);
+        if(next == null)
+        {
+            result.travel = 1f;
+            distance = 0;
+            return false;
+        }
+        result = new GraphPosition(next, currentNode, 0);
+        return false;
+    }
+
     public bool IsTeleport(Node node)
     {
         return player != null

@@ -767,7 +767,7 @@ public class Monster : Script
         attackable.ChangeUnitCategory(UnitCategory.Flying, UnitCategory.Ground);
     }
 
-    public void Drop(Vector3 whereToDrop, float damage, DamageEffect damageEffect, bool forcedNetwork = false)
+    public void Drop(Vector3 whereToDrop, float damage = 0, DamageEffect damageEffect = DamageEffect.None, bool forcedNetwork = false)
     {
         StartCoroutine(DropCoroutine(whereToDrop, damage, damageEffect));
         if ((forcedNetwork && NetworkLogic.IsNetworkGame()) || attackable.IsNetworkOwner)

@@ -26,8 +26,8 @@ internal class MobAnimatorCheapChainLightning : MobAnimatorAbstractEffect
 			previousTarget = target;
 		}
 
-		Transform t = Instantiate(lightningPrefab) as Transform;
-		t.GetComponent<LightningEffect>().ManualStart(from.transform, target.hitTarget.transform, target.damageZoneOffset, duration);
+		Transform t = Instantiate(lightningPrefab, from.position, Quaternion.identity) as Transform;
+		t.GetComponent<LightningBolt>().ManualStart(target.hitTarget.transform, target.damageZoneOffset);
 		Destroy(t.gameObject, 0.5f);
 	}
 

@@ -240,7 +240,7 @@ public class AbilityButton : AbilityButtonSimple
 					DisableShortcut();
 					break;
 				case SpellState.Unlocked:
-					if (monsterKind != MonsterKind.DEFAULT)
+					if (monsterKind != MonsterKind.None)
 					{
 						Texture.spriteName = monsterKind.ToString().ToLower() + "-disabled-monster-icon90";
 						if (PrefabLibrary.GetMonsterPrefabConfig(monsterKind) == null)
@@ -259,7 +259,7 @@ public class AbilityButton : AbilityButtonSimple
 				case SpellState.Researched:
 					NGUITools.SetActive(Lock.gameObject, false);
 					EnableShortcut();
-					if (monsterKind != MonsterKind.DEFAULT)
+					if (monsterKind != MonsterKind.None)
 					{
 						Texture.spriteName = monsterKind.ToString().ToLower() + "-disabled-monster-icon90";
 						if (PrefabLibrary.GetMonsterPrefabConfig(monsterKind) == null)
@@ -276,7 +276,7 @@ public class AbilityButton : AbilityButtonSimple
 				case SpellState.Researching:
 					NGUITools.SetActive(Lock.gameObject, false);
 					EnableShortcut();
-					if (monsterKind != MonsterKind.DEFAULT)
+					if (monsterKind != MonsterKind.None)
 					{
 						Texture.spriteName = Utils.GetSpriteName(monsterKind, "icon90");
 					}
@@ -289,7 +289,7 @@ public class AbilityButton : AbilityButtonSimple
 					NGUITools.SetActive(Lock.gameObject, false);
 					EnableShortcut();
 
-					if (monsterKind != MonsterKind.DEFAULT)
+					if (monsterKind != MonsterKind.None)
 					{
 						Texture.spriteName = Utils.GetSpriteName(monsterKind, "icon90");
 					}

@@ -72,7 +72,7 @@ public class Building : Script
         attackable.HP = 0.0001f;
         state = State.None;
         upgradeProcess = new Timer();
-        if (attackable.player.DefaultDirection == MapDirection.Right && config.AllowInverseForRightPlayer)
+        if (attackable.player.DefaultDirection == GraphDirection.Right && config.AllowInverseForRightPlayer)
         {
             ReverseForRightPlayer();
         }

@@ -9,7 +9,7 @@ public static class TiersSetup
         <Race, Dictionary<int, List<MonsterKind>>>
         {
             {
-                Race.Humans, new Dictionary<int, List<MonsterKind>>
+                Race.Human, new Dictionary<int, List<MonsterKind>>
                 {
                     {1, new List<MonsterKind> {MonsterKind.RevoGirl, MonsterKind.Hammer}},
                     {2, new List<MonsterKind> {MonsterKind.SawMachine, MonsterKind.SteamoCopter}},
@@ -41,7 +41,7 @@ public static class TiersSetup
         Dictionary<Race, Dictionary<int, List<SpellKind>>>
         {
             {
-                Race.Humans, new Dictionary<int, List<SpellKind>>
+                Race.Human, new Dictionary<int, List<SpellKind>>
                 {
                     {1, new List<SpellKind> {SpellKind.SteamShot, SpellKind.JetPack}},
                     {2, new List<SpellKind> {SpellKind.Grenade, SpellKind.SmokeGrenade}},
@@ -73,7 +73,7 @@ public static class TiersSetup
         Dictionary<Race, Dictionary<int, List<SpellKind>>>
         {
             {
-                Race.Humans, new Dictionary<int, List<SpellKind>>
+                Race.Human, new Dictionary<int, List<SpellKind>>
                 {
                     {4, new List<SpellKind> {SpellKind.SteamReload}},
                 }
@@ -92,7 +92,7 @@ public static class TiersSetup
         Dictionary<Race, Dictionary<int, List<SpellKind>>>
         {
             {
-                Race.Humans, new Dictionary<int, List<SpellKind>>
+                Race.Human, new Dictionary<int, List<SpellKind>>
                 {
                     {4, new List<SpellKind> {SpellKind.Healing}},
                 }

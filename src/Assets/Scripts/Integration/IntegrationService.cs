@@ -3140,6 +3140,8 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         return  HasEnchant(WealthType.PREMIUM_ACCOUNT); 
     }
 
+    public int lives { get { return Get(WealthType.LIVES); } }
+
     public FriendInfo GetOpponentInfo()
     {
         if (multiplayerState != null)

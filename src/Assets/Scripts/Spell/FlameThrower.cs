@@ -92,7 +92,7 @@ class FlameThrower : AttackSpell
     {
         if (otherMob.config == null)
             throw new Exception("U moba " + otherMob.name + " netu configa!");
-        if (config.Kind == SpellKind.BadAttack && !this.config.FriendlyFire && player.IsFriend(otherMob.player))
+        if (config.Kind == SpellTarget.OnEnemy && !this.config.FriendlyFire && player.IsFriend(otherMob.player))
             return false;
         if (this.config.ExcludeCategory != null)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using OfferKind = OfferSetup.OfferKind;
 
 public class GuiBase {
   public static List<IResourcesListener> ResourceListeners = new List<IResourcesListener> ();

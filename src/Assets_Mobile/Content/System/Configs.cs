@@ -97,6 +97,8 @@ public class SkillConfig
     public SkillKind BaseSkillKind = SkillKind.None;
     public SpellKind SpellKind = SpellKind.None;
     public bool AllowZero = false;
+    public bool LocalizeByRace = false;
+    public int MaxLevel = 20;
 
     [Info(Description = "No info")]
     public lfloat InitialVal;
@@ -221,6 +223,7 @@ public class SpellParamConfig
     public List<SpellWithLfloatParam> AddSpellParams = null;
 }
 
+#if DUPLICATE_OF_Dorrilor_SpellConfig_cs
 /// <summary>
 /// Конфиг заклинаний
 /// </summary>
@@ -246,6 +249,7 @@ public class SpellConfig
 
     public bool UiHideAtFullSkill;
 }
+#endif
 
 public class ArtifactGiftConfig
 {
@@ -273,6 +277,7 @@ public class СastleWallConfig
     public Dictionary<CastleWallKind, lfloat> AddSkillValue = null;
 }
 
+#if DUPLICATE_OF_GameData_Ref_ArtifactsConfig_cs
 public class ArtifactsConfig
 {
     public Dictionary<SkillKind, lfloat> AddSkills = null;
@@ -292,6 +297,7 @@ public class ArtifactsConfig
 
     public int MaxArtifactLevel;
 }
+#endif
 
 public static class ArtifactsSetup
 {

@@ -24,5 +24,6 @@ public enum UnitCategory
 	 */
 	Building = 0x400,
 	MainBuilding = 0x800,
-	HumanBuilding = 0x401
+	HumanBuilding = 0x401,
+	All = 0xFFF
 }

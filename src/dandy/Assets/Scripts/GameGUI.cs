@@ -603,7 +603,7 @@ public class GameGUI : Script
         TutorialAnimateObject(show, arrowRotation, listener.GetGameObject(), offset, blocker);
     }
 
-    public void AnimateSpawnButton(BuildingSpawn buildingSpawn, BuildingRole role, bool show, bool blocker)
+    public void AnimateSpawnButton(BuildingSpawn buildingSpawn, BuildingRole role, bool show = true, bool blocker = false)
     {
         foreach (SmallBuildPanel panel in smallBuildPanels)
         {

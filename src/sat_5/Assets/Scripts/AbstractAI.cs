@@ -93,7 +93,7 @@ public abstract class AbstractAI : Script
         return casted;
     }
 
-    public Attackable SearchTarget(Spell spell, bool assureAngle)
+    public Attackable SearchTarget(Spell spell, bool assureAngle = false)
     {
         Attackable target = null;
 

@@ -30,7 +30,7 @@ public class StatisticCollector
             }
 
             Debug.Log("Statistic enabled");
-            var hostEntry = Dns.GetHostEntry("logger.stats.example");
+            var hostEntry = Dns.GetHostEntry(GlobalSetup.StatisticsLoggerHost);
             var ipaddr = hostEntry.AddressList[0];
             remoteEndPoint = new IPEndPoint(ipaddr, 8044);
             client = new System.Net.Sockets.UdpClient();
@@ -355,7 +355,7 @@ public class StatisticCollector
         }
     }
 
-    public static void Error(LogType type, string logString, string stackTrace, bool flush)
+    public static void Error(LogType type, string logString, string stackTrace, bool flush = true)
     {
         if (GlobalSetup.LevelOfStatistic < 2)
         {

@@ -36,7 +36,7 @@ class Level03scenario : Tutorial {
 
     IEnumerator MainScenario() {
         The.ui.SetCinematicMode(true);
-        Masta1 = Spawn(MonsterKind.Mastadont, Player.Computer, MonsterSpawn, true, startNode: true);
+        Masta1 = Spawn(MonsterKind.Mastadont, Player.Computer, MonsterSpawn, true);
         Masta1.attackable.SetMaxHpCinematic(mastaCurrentHp);
         Masta1.attackable.SetMaxHP(mastaMaxHp);
         Masta1.attackable.AutoHealSpeed = 0;
@@ -305,7 +305,7 @@ class Level03scenario : Tutorial {
         The.Players.Local.ResearchSpell(SpellKind.Grenade, false);
         Spell spell = hero.SpellContainer.Get(SpellKind.Grenade);
         The.Players.Local[ResourceType.Wood] += 200;
-        The.Players.Local[ResourceType.Minerals] += 200;
+        The.Players.Local[ResourceType.Crystal] += 200;
         spell.Cast(Disen.attackable);
         spell.ProcessGraphTouchInput(Disen.graphTraveler.graphPosition);
         spell.AllowAction();

@@ -178,7 +178,7 @@ public abstract class NativeScenario : MonoBehaviour {
         }
     }
 
-    protected IEnumerator WaitForHeroAppearsAt(Node ambushPoint, float distance) {
+    protected IEnumerator WaitForHeroAppearsAt(Node ambushPoint, float distance = 1f) {
         while (hero == null || Vector3.Distance(ambushPoint.transform.position, hero.graphTraveler.WorldPosition) > distance) {
             yield return null;
         }
@@ -207,7 +207,7 @@ public abstract class NativeScenario : MonoBehaviour {
         }
     }
 
-    protected IEnumerator WaitForUnitAppearsAt(Monster monster, Node ambushPoint, float distance) {
+    protected IEnumerator WaitForUnitAppearsAt(Monster monster, Node ambushPoint, float distance = 1f) {
         float dist = Vector3.Distance(ambushPoint.transform.position, monster.attackable.Position);
         while (monster != null && dist > distance) {
             dist = Vector3.Distance(ambushPoint.transform.position, monster.attackable.Position);
@@ -221,7 +221,7 @@ public abstract class NativeScenario : MonoBehaviour {
         }
     }
 
-    protected IEnumerator WaitForHeroAppearsWith(MonsterKind monster, float distance) {
+    protected IEnumerator WaitForHeroAppearsWith(MonsterKind monster, float distance = 5f) {
         while (true) {
             if (hero == null || !hero.IsAlive()) {
                 yield break;
@@ -419,8 +419,8 @@ public abstract class NativeScenario : MonoBehaviour {
         }
     }
 
-    protected YieldInstruction ShowDialog(DialogConfig config, bool closeOthers = false) {
-        return StartCoroutine(ShowDialogCoroutine(config, closeOthers));
+    protected YieldInstruction ShowDialog(DialogConfig config, bool forcibly = false) {
+        return StartCoroutine(ShowDialogCoroutine(config, forcibly));
     }
 
     private IEnumerator ShowDialogCoroutine(DialogConfig config, bool closeOthers = false) {
@@ -481,13 +481,13 @@ public abstract class NativeScenario : MonoBehaviour {
         return drop;
     }
 
-    protected void SpawnWave(WaveInfo wave, float startDelay, int monsterCount, float delayBetweenMonsters) {
-        StartCoroutine(SpawnWaveCoroutine(wave, startDelay, monsterCount, delayBetweenMonsters));
+    protected void SpawnWave(WaveInfo wave, float startDelay, int monsterCount, float delayBetweenMonsters, int? level = null) {
+        StartCoroutine(SpawnWaveCoroutine(wave, startDelay, monsterCount, delayBetweenMonsters, level));
     }
 
-    private IEnumerator SpawnWaveCoroutine(WaveInfo wave, float startDelay, int monsterCount, float delayBetweenMonsters) {
+    private IEnumerator SpawnWaveCoroutine(WaveInfo wave, float startDelay, int monsterCount, float delayBetweenMonsters, int? forceLevel) {
         yield return new WaitForSeconds(startDelay);
-        int? level = GetMonsterWaveLevel(wave.Player.player, wave.MonsterKind);
+        int? level = GetMonsterWaveLevel(wave.Player.player, wave.MonsterKind, forceLevel);
         for (int i = 0; i < monsterCount; i++) {
             Spawn(wave.MonsterKind, wave.Player, null, false, level);
             if (delayBetweenMonsters > 0) {

@@ -57,7 +57,7 @@ class Level09scenario : NativeScenario
     IEnumerator MainScenario()
     {
         The.ui.SetCinematicMode(true);
-        Monster Mother = Spawn(MonsterKind.Atara, Player.Computer, MeetTheBoss, init: true);
+        Monster Mother = Spawn(MonsterKind.Atara, Player.Computer, MeetTheBoss);
         Mother.healthBar.visible = false;
         Mother.attackable.SetInvul();
         Mother.ai.Disable();
@@ -139,8 +139,8 @@ class Level09scenario : NativeScenario
 
         yield return new WaitForSeconds(0.5f);
         yield return StartCoroutine(ShowDialogsList(0.5f,
-            new DialogConfig(mother2, "hum_mis_09_ig_03_atara", 2.5f, barPos: "mid"),
-            new DialogConfig(mother2, "hum_mis_09_ig_04_atara", 3f, barPos: "mid")
+            new DialogConfig(mother2, "hum_mis_09_ig_03_atara", 2.5f, session: "mid"),
+            new DialogConfig(mother2, "hum_mis_09_ig_04_atara", 3f, session: "mid")
         ));
 
         yield return new WaitForSeconds(0.5f);
@@ -163,9 +163,9 @@ class Level09scenario : NativeScenario
         The.ui.CameraFollow(TankSupport.transform, 30f);
         The.ui.LockCamera();
         yield return new WaitForSeconds(0.5f);
-        ShowDialog(new DialogConfig(TankSupport, "hum_mis_09_ig_01_tank", 3.5f, barPos: "mid"));
+        ShowDialog(new DialogConfig(TankSupport, "hum_mis_09_ig_01_tank", 3.5f, session: "mid"));
         yield return new WaitForSeconds(1f);
-        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_02_vince", 5f, barPos: "mid"));
+        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_02_vince", 5f, session: "mid"));
         The.ui.UnlockCamera();
         The.ui.CameraFollow(hero.transform, 10f);
     }
@@ -188,17 +188,17 @@ class Level09scenario : NativeScenario
 
         Drako.SetTargetNode(HeroSpawn);
 
-        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_05_vince", 2.5f, barPos: "mid"));
+        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_05_vince", 2.5f, session: "mid"));
         yield return new WaitForSeconds(1f);
         PlayAudio(DragonCall);
         yield return new WaitForSeconds(1f);
 
         StartCoroutine(HeroRun());
         Drako.SetPlayer(The.Players.GetPlayer(Player.ComputerAlly));
-        yield return ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_06_vince", 2.5f, barPos: "mid"));
+        yield return ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_06_vince", 2.5f, session: "mid"));
 
         MoveAllMonstersToLeft();
-        yield return ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_07_vince", 3.5f, barPos: "mid"));
+        yield return ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_07_vince", 3.5f, session: "mid"));
 
         The.ui.CameraFollow(Drako.transform, 5f);
         The.ui.LockCamera();
@@ -208,7 +208,7 @@ class Level09scenario : NativeScenario
         Drako.ClearTargetNode();
         Drako.SetPlayer(The.Players.GetPlayer(Player.Computer));
 
-        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_08_vince", 3.5f, barPos: "mid"));
+        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_08_vince", 3.5f, session: "mid"));
 
         Drako.ai.Disable();
         Drako.Follow(UFO1.graphTraveler, 8f);
@@ -216,7 +216,7 @@ class Level09scenario : NativeScenario
         MoveAllMonstersToRight();
         yield return new WaitForSeconds(0.5f);
 
-        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_09_vince", 2.5f, barPos: "mid"));
+        ShowDialog(new DialogConfig(hero, "hum_mis_09_ig_09_vince", 2.5f, session: "mid"));
 
         The.ui.UnlockCamera();
         The.ui.CameraFollow(hero.transform, 10f);
@@ -329,8 +329,8 @@ class Level09scenario : NativeScenario
         yield return new WaitForSeconds(1.5f);
 
         yield return StartCoroutine(ShowDialogsList(0.5f,
-            new DialogConfig(hero, "hum_mis_09_ou_01_vince", 4.5f, barPos: null),
-            new DialogConfig(hero, "hum_mis_09_ou_02_vince", 4.5f, barPos: null)
+            new DialogConfig(hero, "hum_mis_09_ou_01_vince", 4.5f, session: null),
+            new DialogConfig(hero, "hum_mis_09_ou_02_vince", 4.5f, session: null)
         ));
 
         yield return new WaitForSeconds(1.5f);
@@ -339,139 +339,139 @@ class Level09scenario : NativeScenario
 
     IEnumerator CreepScenario()
     {
-        var archer = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn, init: true);
+        var archer = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn);
         archer.SetScale(0.9f);
         archer.SetSimpleAi();
         archer.ai.AllowMove = false;
         archer.ai.Enable();
 
-        var archer02 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn02, init: true);
+        var archer02 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn02);
         archer02.SetScale(0.9f);
         archer02.attackable.SetFlying();
         archer02.SetSimpleAi();
         archer02.ai.AllowMove = false;
         archer02.ai.Enable();
 
-        var archer03 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn03, init: true);
+        var archer03 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn03);
         archer03.SetScale(0.9f);
         archer03.attackable.SetFlying();
         archer03.SetSimpleAi();
         archer03.ai.AllowMove = false;
         archer03.ai.Enable();
 
-        var archer1 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn1, init: true);
+        var archer1 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn1);
         archer1.SetScale(0.9f);
         archer1.SetSimpleAi();
         archer1.ai.AllowMove = false;
         archer1.ai.Enable();
 
-        var archer102 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn102, init: true);
+        var archer102 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn102);
         archer102.SetScale(0.9f);
         archer102.attackable.SetFlying();
         archer102.SetSimpleAi();
         archer102.ai.AllowMove = false;
         archer102.ai.Enable();
 
-        var archer103 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn103, init: true);
+        var archer103 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn103);
         archer103.SetScale(0.9f);
         archer103.attackable.SetFlying();
         archer103.SetSimpleAi();
         archer103.ai.AllowMove = false;
         archer103.ai.Enable();
 
-        var archer2 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn2, init: true);
+        var archer2 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn2);
         archer2.SetScale(0.9f);
         archer2.SetSimpleAi();
         archer2.ai.AllowMove = false;
         archer2.ai.Enable();
 
-        var archer3 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn3, init: true);
+        var archer3 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn3);
         archer3.SetScale(0.9f);
         archer3.SetSimpleAi();
         archer3.ai.AllowMove = false;
         archer3.ai.Enable();
 
-        var archer4 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn4, init: true);
+        var archer4 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn4);
         archer4.SetScale(1.1f);
         archer4.SetSimpleAi();
         archer4.ai.AllowMove = false;
         archer4.ai.Enable();
 
-        var archer5 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn5, init: true);
+        var archer5 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn5);
         archer5.SetScale(1.1f);
         archer5.SetSimpleAi();
         archer5.ai.AllowMove = false;
         archer5.ai.Enable();
 
-        var archer6 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn6, init: true);
+        var archer6 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn6);
         archer6.SetScale(0.9f);
         archer6.attackable.SetFlying();
         archer6.SetSimpleAi();
         archer6.ai.AllowMove = false;
         archer6.ai.Enable();
 
-        var archer7 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn7, init: true);
+        var archer7 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn7);
         archer7.SetScale(0.9f);
         archer7.attackable.SetFlying();
         archer7.SetSimpleAi();
         archer7.ai.AllowMove = false;
         archer7.ai.Enable();
 
-        var archer8 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn8, init: true);
+        var archer8 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn8);
         archer8.SetScale(1.1f);
         archer8.SetSimpleAi();
         archer8.ai.AllowMove = false;
         archer8.ai.Enable();
 
-        var archer9 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn9, init: true);
+        var archer9 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn9);
         archer9.SetScale(1.1f);
         archer9.SetSimpleAi();
         archer9.ai.AllowMove = false;
         archer9.ai.Enable();
 
-        var archer10 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn10, init: true);
+        var archer10 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn10);
         archer10.SetScale(0.9f);
         archer10.attackable.SetFlying();
         archer10.SetSimpleAi();
         archer10.ai.AllowMove = false;
         archer10.ai.Enable();
 
-        var archer105 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn105, init: true);
+        var archer105 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn105);
         archer105.SetScale(0.9f);
         archer105.attackable.SetFlying();
         archer105.SetSimpleAi();
         archer105.ai.AllowMove = false;
         archer105.ai.Enable();
 
-        var archer106 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn106, init: true);
+        var archer106 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn106);
         archer106.SetScale(0.9f);
         archer106.attackable.SetFlying();
         archer106.SetSimpleAi();
         archer106.ai.AllowMove = false;
         archer106.ai.Enable();
 
-        var archer11 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn11, init: true);
+        var archer11 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn11);
         archer11.SetScale(0.9f);
         archer11.attackable.SetFlying();
         archer11.SetSimpleAi();
         archer11.ai.AllowMove = false;
         archer11.ai.Enable();
 
-        var archer115 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn115, init: true);
+        var archer115 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn115);
         archer115.SetScale(0.9f);
         archer115.attackable.SetFlying();
         archer115.SetSimpleAi();
         archer115.ai.AllowMove = false;
         archer115.ai.Enable();
 
-        var archer116 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn116, init: true);
+        var archer116 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn116);
         archer116.SetScale(0.9f);
         archer116.attackable.SetFlying();
         archer116.SetSimpleAi();
         archer116.ai.AllowMove = false;
         archer116.ai.Enable();
 
-        var archer12 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn12, init: true);
+        var archer12 = Spawn(MonsterKind.ElfArcher, Player.Computer, MonsterSpawn12);
         archer12.SetSimpleAi();
         archer12.ai.AllowMove = false;
         archer12.ai.Enable();

@@ -38,7 +38,7 @@ public class StabilityTestScenario : NativeScenario
         yield return StartCoroutine(TestUnit(MonsterKind.ElfArcher));
         foreach (MonsterKind unit in System.Enum.GetValues(typeof(MonsterKind)))
         {
-            if (unit == MonsterKind.Empty || unit == MonsterKind.MonsterCount)
+            if (unit == MonsterKind.None || unit == MonsterKind.MonsterCount)
             {
                 continue;
             }

@@ -13,7 +13,7 @@ public class LanvavanScenario : NativeScenario
 
     protected override void StartScenario()
     {
-        StartCoroutine(RespawnHero(The.Players.Human, delayMin: 0, delayMax: 2));
+        StartCoroutine(RespawnHero(The.Players.Human, 0, 2));
         DevSetup.AutoResearch();
         StartCoroutine(Scenario());
     }

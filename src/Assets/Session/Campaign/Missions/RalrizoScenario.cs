@@ -27,7 +27,7 @@ public class RalrizoScenario : NativeScenario
         var alien = new WaveInfo(MonsterKind.RevoGirl, The.Players.Human);
         var alien2 = new WaveInfo(MonsterKind.Airship, The.Players.Human);
 
-        SpawnWave(can6, interval: 1, level: 1);
+        SpawnWave(can6, 0, 1, 1, level: 1);
         yield return new WaitForSeconds(1);
 
         for (int i = 0; i < 1; i++)

@@ -57,6 +57,8 @@ public class SimpleDialog : Dialog
 
     public void DefaultButtonClick()
     {
+        if (!config.ShutIfTap)
+            return;
         expireTime = Time.time;
         Result = config.DefaultAccept;
     }

@@ -16,5 +16,6 @@ public enum BuildingKind
 	PrismaticEnergiser,
 	PrismaticTower,
 	WarpGate,
-	Cage = 500
+	Cage = 500,
+	Unknown = None
 }

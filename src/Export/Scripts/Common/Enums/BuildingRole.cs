@@ -5,5 +5,6 @@ public enum BuildingRole
 	WoodGenerator,
 	CrystalGenerator,
 	DefenseTower,
-	RallyPoint
+	RallyPoint,
+	Unknown = None
 }

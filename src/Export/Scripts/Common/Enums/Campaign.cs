@@ -4,5 +4,6 @@ public enum Campaign
 	HumanCampaign,
 	NatureCampaign,
 	AliensCampaign,
-	DemoCampaign
+	DemoCampaign,
+	Tutorial, Human, HumanComputer, Nature, Evil, TraderCampaign1, TraderCampaign2, PlayerCampaign3
 }

@@ -3,5 +3,6 @@ public enum FinishState
 	None,
 	Win,
 	Disconnected,
-	Lose
+	Lose,
+	Victory = Win, Defeat = Lose
 }

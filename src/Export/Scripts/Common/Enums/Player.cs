@@ -9,5 +9,6 @@ public enum Player
 	Neutral = 6,
 	AgainstAll,
 	HumanAlly,
-	Max
+	Max,
+	Unknown = None
 }

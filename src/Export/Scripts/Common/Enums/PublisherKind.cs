@@ -5,5 +5,6 @@ public enum PublisherKind
     Fog,
     NotDoppler,
 	EvaVk,
-    Kongregate
+    Kongregate,
+    Local, Mitaro, MitaroVk, FogOfWar, AsyncInProject, Itch
 }

@@ -80,5 +80,8 @@ public enum SpellKind
 	Destruction,
 	ActivateFlamethrower,
 	PoisonousSmoke,
-	OrbitalBombardment
+	OrbitalBombardment,
+	AdditionalAmmo, AirMissle, All, Ammo, AntennaReception, Bomb, Booster, EarthShake, EnergyExplosion, EngulfingWindsOfGravity,
+	FanOfBlades, Fireball, Firestorm, GrenadeBattle, HealingRay, Hypnosis, JumpInTheBattleTAR, LightningStrike, MagicShield, MeteorRain, Missle,
+	PoisonBomb, PoisonCloud, TheRelentlessLaserOfLightning, Turret, Unsummon, Upgrade, WhirlwindStorm, DEFAULT = None
 }

@@ -1,5 +1,6 @@
 public enum SpellTarget
 {
 	OnEnemy,
-	OnFriend
+	OnFriend,
+	Enemy = OnEnemy
 }

@@ -158,7 +158,7 @@ public abstract class Spell : MonoBehaviour
         }
     }
 
-    public bool Cast(Attackable target, bool consumeResources = true, bool automatic = false)
+    public bool Cast(Attackable target = null, bool consumeResources = true, bool automatic = false)
     {
 		int autofire = 0;
         bool wasLeft = (lastCastFrame + 1) == Time.frameCount;
@@ -499,7 +499,7 @@ public abstract class Spell : MonoBehaviour
             }
             dist = (caster.graphTraveler.graph.GetMeleeDistance(caster.graphTraveler.graphPosition, pos));
         }
-        if (config.RangeKind == SpellRangeKind.Line)
+        if (config.RangeKind == RangeKind.Border)
         {
             dist -= caster.config.HalfWidth + someTarget.config.HalfWidth;
         }
@@ -806,7 +806,7 @@ public abstract class Spell : MonoBehaviour
         return true;
     }
     
-    public void AllowAction(Attackable target)
+    public void AllowAction(Attackable target = null)
     {
         if (CanContinueCast(target))
         {

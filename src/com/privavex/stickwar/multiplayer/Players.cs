@@ -293,7 +293,7 @@ public class Players
                 }
                 else
                 {
-                    computer = Session.CurrentCampaignConfig.DefaultPlayers[Player.Computer].Clone();
+                    computer = Session.CurrentCampaignConfig.DefaultPlayers[Player.Computer].Clone(Session.CurrentCampaignConfig.Campaign);
                 }
 
                 computer.CheckHero();

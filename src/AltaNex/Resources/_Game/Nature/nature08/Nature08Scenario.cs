@@ -62,47 +62,47 @@ internal class Nature08Scenario : NativeScenario
     The.ui.SetCinematicMode(false);
 
     The.ui.SetGoal("nature_mis_8_goa_1", new object[0]);
-    yield return (object) this.StartCoroutine(this.WaitForDeath((Unit) Wall));
+    yield return (object) this.StartCoroutine(this.WaitForDeath(Wall));
     this.StartCoroutine(this.initialGoal());
     if(EntKiller.IsAlive())
     {
       EntKiller.SetPlayer(The.Players.GetPlayer(Player.Neutral));
       yield return (object) new WaitForSeconds(1.5f);
-      this.ShowDialog(new DialogConfig((Unit) EntKiller, "nature_mis_8_ig_1_ent", 4f, (Texture2D) null, (string) null, false), false);
+      this.ShowDialog(new DialogConfig(EntKiller, "nature_mis_8_ig_1_ent", 4f, (Texture2D) null, (string) null, false), false);
       yield return (object) new WaitForSeconds(2.5f);
       EntKiller.StartMove(GraphDirection.Right);
       The.ui.SetGoal("nature_mis_8_goa_2", new object[0]);
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) EntKiller, this.PointOne, 2f));
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(EntKiller, this.PointOne, 2f));
       EntKiller.StopMove();
       EntKiller.SetSimpleAi();
       EntKiller.ai.AllowMove = false;
       EntKiller.ai.Enable();
-      EntKiller.StartLookAtTarget((Unit) NativeScenario.hero.attackable);
+      EntKiller.StartLookAtTarget(NativeScenario.hero.attackable);
       yield return (object) this.StartCoroutine(this.WaitForHeroAppearsWith(MonsterKind.EntBoss, 5f));
       EntKiller.ai.Disable();
       EntKiller.StartMove(GraphDirection.Right);
-      this.ShowDialog(new DialogConfig((Unit) EntKiller, "nature_mis_8_ig_2_ent", 2.5f, (Texture2D) null, (string) null, false), false);
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) EntKiller, this.PointTwo, 2f));
+      this.ShowDialog(new DialogConfig(EntKiller, "nature_mis_8_ig_2_ent", 2.5f, (Texture2D) null, (string) null, false), false);
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(EntKiller, this.PointTwo, 2f));
       EntKiller.StopMove();
       EntKiller.SetSimpleAi();
       EntKiller.ai.AllowMove = false;
       EntKiller.ai.Enable();
-      EntKiller.StartLookAtTarget((Unit) NativeScenario.hero.attackable);
+      EntKiller.StartLookAtTarget(NativeScenario.hero.attackable);
       yield return (object) this.StartCoroutine(this.WaitForHeroAppearsWith(MonsterKind.EntBoss, 5f));
       EntKiller.ai.Disable();
       EntKiller.StartMove(GraphDirection.Right);
-      this.ShowDialog(new DialogConfig((Unit) EntKiller, "nature_mis_8_ig_3_ent", 3f, (Texture2D) null, (string) null, false), false);
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) EntKiller, this.PointThree, 2f));
+      this.ShowDialog(new DialogConfig(EntKiller, "nature_mis_8_ig_3_ent", 3f, (Texture2D) null, (string) null, false), false);
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(EntKiller, this.PointThree, 2f));
       EntKiller.StopMove();
       EntKiller.SetSimpleAi();
       EntKiller.ai.AllowMove = false;
       EntKiller.ai.Enable();
-      EntKiller.StartLookAtTarget((Unit) NativeScenario.hero.attackable);
+      EntKiller.StartLookAtTarget(NativeScenario.hero.attackable);
       yield return (object) this.StartCoroutine(this.WaitForHeroAppearsWith(MonsterKind.EntBoss, 5f));
       EntKiller.ai.Disable();
       EntKiller.StartMove(GraphDirection.Right);
-      this.ShowDialog(new DialogConfig((Unit) EntKiller, "nature_mis_8_ig_4_ent", 3f, (Texture2D) null, (string) null, false), false);
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) EntKiller, this.LastPoint, 2f));
+      this.ShowDialog(new DialogConfig(EntKiller, "nature_mis_8_ig_4_ent", 3f, (Texture2D) null, (string) null, false), false);
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(EntKiller, this.LastPoint, 2f));
       EntKiller.animator.Death = true;
       yield return (object) new WaitForSeconds(0.2f);
       EntKiller.ai.Disable();
@@ -114,7 +114,7 @@ internal class Nature08Scenario : NativeScenario
 
   private IEnumerator initialGoal()
   {
-    yield return (object) this.StartCoroutine(this.WaitForDeath((Unit) this.EntKiller));
+    yield return (object) this.StartCoroutine(this.WaitForDeath(this.EntKiller));
     The.ui.SetGoal("tut_step_07R_goa_02", new object[0]);
   }
 
@@ -133,9 +133,9 @@ internal class Nature08Scenario : NativeScenario
     The.gameLogic.AllowSpawn(Player.Human);
     The.ui.SetGoal("nature_mis_8_goa_3", new object[0]);
     this.EntKiller = this.Spawn(MonsterKind.EntBoss, Player.AgainstAll, null, false, new int?(), false);
-    this.ShowDialog(new DialogConfig((Unit) this.EntKiller, "nature_mis_8_ou_1_ent", 3f, (Texture2D) null, (string) null, false), false);
+    this.ShowDialog(new DialogConfig(this.EntKiller, "nature_mis_8_ou_1_ent", 3f, (Texture2D) null, (string) null, false), false);
     NativeScenario.hero.attackable.ClearInvul();
-    yield return (object) this.StartCoroutine(this.WaitForDeath((Unit) this.EntKiller));
+    yield return (object) this.StartCoroutine(this.WaitForDeath(this.EntKiller));
     The.ui.SetCinematicMode(true);
     GameLogic.CollectAllResources();
     this.MoveAllMonstersToRight();

@@ -116,7 +116,7 @@ internal class Nature11Scenario : NativeScenario
 
   private IEnumerator HamHP()
   {
-    yield return (object) this.StartCoroutine(this.WaitForUnitHpLessPercent((Unit) this.Ham.attackable, 0.99f));
+    yield return (object) this.StartCoroutine(this.WaitForUnitHpLessPercent(this.Ham.attackable, 0.99f));
     this.Ham.ai.Enable();
     if(this.Tree.IsAlive())
       this.Tree.Destroy();
@@ -125,6 +125,6 @@ internal class Nature11Scenario : NativeScenario
   private IEnumerator HamTalk()
   {
     yield return (object) this.StartCoroutine(this.WaitForHeroAppearsAt(Ham, 15f));
-    yield return (object) this.ShowDialog(new DialogConfig((Unit) Ham, "nature_mis_11_ig_1_hamm", 2.5f, (Texture2D) null, (string) null, false), false);
+    yield return (object) this.ShowDialog(new DialogConfig(Ham, "nature_mis_11_ig_1_hamm", 2.5f, (Texture2D) null, (string) null, false), false);
   }
 }

@@ -70,7 +70,7 @@ internal class Nature12Scenario : NativeScenario
   {
     this.Cr1 = this.Spawn(MonsterKind.SteamoCopter, Player.ComputerAlly);
     Patrol(this.Cr1, new Node[2] {MeetingPoint,MeetingPoint1});
-    yield return (object) this.StartCoroutine(this.WaitForHeroAppearsAt((Unit) this.Cr1, 2f));
+    yield return (object) this.StartCoroutine(this.WaitForHeroAppearsAt(this.Cr1, 2f));
     this.Cr1.ai.Enable();
   }
 
@@ -81,13 +81,13 @@ internal class Nature12Scenario : NativeScenario
     Cr2.SetTargetNode(this.MeetingPoint2);
     this.StartCoroutine("Patrole2Step1");
     this.StartCoroutine(this.Cr2HP());
-    yield return (object) this.StartCoroutine(this.WaitForHeroAppearsAt((Unit) Cr2, 6f));
+    yield return (object) this.StartCoroutine(this.WaitForHeroAppearsAt(Cr2, 6f));
     Cr2.ai.Enable();
   }
 
   private IEnumerator Cr2HP()
   {
-    yield return (object) this.StartCoroutine(this.WaitForUnitHpLessPercent((Unit) this.Cr2.attackable, 0.99f));
+    yield return (object) this.StartCoroutine(this.WaitForUnitHpLessPercent(this.Cr2.attackable, 0.99f));
     Cr2.ai.Enable();
   }
 
@@ -95,7 +95,7 @@ internal class Nature12Scenario : NativeScenario
   {
     if(this.Cr2.IsAlive())
     {
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) this.Cr2, this.MeetingPoint2, 3f));
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(this.Cr2, this.MeetingPoint2, 3f));
       yield return (object) new WaitForSeconds(3f);
       this.StartCoroutine("Patrole2Step2");
     }
@@ -119,7 +119,7 @@ internal class Nature12Scenario : NativeScenario
   {
     if(this.Cr2.IsAlive())
     {
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) this.Cr2, this.MeetingPoint3, 3f));
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(this.Cr2, this.MeetingPoint3, 3f));
       yield return (object) new WaitForSeconds(3f);
       this.StartCoroutine("Patrole2Step4");
     }
@@ -162,7 +162,7 @@ internal class Nature12Scenario : NativeScenario
   {
     if(this.SL.IsAlive())
     {
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) this.SL, this.MeetingPoint4, 3f));
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(this.SL, this.MeetingPoint4, 3f));
       yield return (object) new WaitForSeconds(3f);
       this.StartCoroutine("PatroleSLStep2");
     }
@@ -186,7 +186,7 @@ internal class Nature12Scenario : NativeScenario
   {
     if(this.SL.IsAlive())
     {
-      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt((Unit) this.SL, this.MeetingPoint5, 3f));
+      yield return (object) this.StartCoroutine(this.WaitForUnitAppearsAt(this.SL, this.MeetingPoint5, 3f));
       yield return (object) new WaitForSeconds(3f);
       this.StartCoroutine("PatroleSLStep4");
     }

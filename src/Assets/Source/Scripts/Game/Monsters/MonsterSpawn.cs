@@ -17,7 +17,7 @@ public class MonsterSpawn : Spawn
 
 	public override void OnCreate()
 	{
-		if (InitialMonster != MonsterKind.Unknown)
+		if (InitialMonster != MonsterKind.None)
 		{
 			if (InitialPlayer == Player.Unknown)
 			{

@@ -57,5 +57,6 @@ public enum MonsterKind
 	DefaultHumanUnit = 310,
 	DefaultNatureUnit = 311,
 	DefaultInvaderUnit = 312,
-	MonsterCount = 313
+	MonsterCount = 313,
+	SteamHeroEnabler = 120, SawAntiControl = 121, NatureHeroEnabler = 227
 }

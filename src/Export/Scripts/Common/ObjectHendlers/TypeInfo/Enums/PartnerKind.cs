@@ -25,5 +25,6 @@ public enum PartnerKind
 	PlaystoreAndroid,
 	Amazon,
 	Draugiem,
-	AppStoreiOS
+	AppStoreiOS,
+	AppStore, DevelopersWidget, GooglePlay, Internal, MailRu, MrgAndroid, MrgIos, Steam, Vk2020, VkOld, VkSd, VkTest, VkWidget, VkWidgetWrathOfLords
 }

@@ -13,5 +13,6 @@ public enum SkillKind
 	ReloadSpeed,
 	ShotPerMinute,
 	MaxBullets,
-	UpgradeChance
+	UpgradeChance,
+	Learner
 }

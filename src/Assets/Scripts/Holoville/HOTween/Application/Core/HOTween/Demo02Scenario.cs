@@ -58,12 +58,12 @@ class Demo02Scenario : NativeScenario
 
 	IEnumerator Creep1()
 	{
-		Spawn(MonsterKind.Ent, Player.Computer, CrSpawn3, move: true);
-		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn1, move: true);
-		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn2, move: true);
-		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn4, move: true);
-		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn5, move: true);
-		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn6, move: true);
+		Spawn(MonsterKind.Ent, Player.Computer, CrSpawn3);
+		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn1);
+		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn2);
+		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn4);
+		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn5);
+		Spawn(MonsterKind.EntSmall, Player.Computer, CrSpawn6);
 		yield break;
 	}
 	IEnumerator AntWave()

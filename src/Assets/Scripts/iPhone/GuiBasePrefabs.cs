@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GuiBasePrefabs : MonoBehaviour
+{
+    private const string PopupPath = "ui/Popup/";
+
+    private static readonly Dictionary<string, string[][]> ExtraChildren = new Dictionary<string, string[][]>
+    {
+        {
+            "DifficultySelector", new[]
+            {
+                new[] { "", "Window", "UISprite" },
+                new[] { "easyButton|normalButton|hardButton|madButton", "Check", "UISprite" },
+                new[] { "easyButton|normalButton|hardButton|madButton", "RewardLabel", "UILabel" },
+                new[] { "easyButton|normalButton|hardButton|madButton", "OneTimeButton", "" },
+                new[] { "easyButton|normalButton|hardButton|madButton", "OneTimeButton/RewardLabel", "UILabel" }
+            }
+        }
+    };
+
+    public UIRoot uiRoot2D;
+    public UIRoot uiRoot3D;
+    public GameObject PanelCenter;
+    public GameObject PanelCenterNoResize;
+    public GameObject PanelCenter3D;
+    public GameObject PopupPanel;
+    public GameObject PopupPanelNoResize;
+    public GameObject PanelBottomLeft;
+    public GameObject PanelBottomRight;
+    public GameObject PanelBottom;
+    public GameObject AnchorBottom;
+    public GameObject PanelTopLeft;
+    public GameObject PanelTopRight;
+    public GameObject PanelTop;
+
+    private bool awoken;
+    private int lastScreenWidth;
+    private int lastScreenHeight;
+
+    private void Awake()
+    {
+        GuiBase.GuiPrefabs = this;
+        ManualAwake();
+    }
+
+    public void ManualAwake()
+    {
+        if (awoken)
+        {
+            return;
+        }
+        awoken = true;
+
+        Camera camera2D;
+        uiRoot2D = CreateRoot(uiRoot2D, "UIRoot2D", out camera2D);
+        Camera camera3D;
+        uiRoot3D = CreateRoot(uiRoot3D, "UIRoot3D", out camera3D);
+        camera3D.orthographic = false;
+        GuiBase.GuiCamera = camera2D;
+        GuiBase.GuiCamera3D = camera3D;
+
+        GameObject parent2D = camera2D.gameObject;
+        PanelCenter = CreatePanel(PanelCenter, parent2D, "PanelCenter", 0);
+        PanelCenterNoResize = CreatePanel(PanelCenterNoResize, parent2D, "PanelCenterNoResize", 0);
+        PanelCenter3D = CreatePanel(PanelCenter3D, camera3D.gameObject, "PanelCenter3D", 0);
+        PopupPanel = CreatePanel(PopupPanel, parent2D, "PopupPanel", 50);
+        PopupPanelNoResize = CreatePanel(PopupPanelNoResize, parent2D, "PopupPanelNoResize", 50);
+        PanelBottomLeft = CreatePanel(PanelBottomLeft, parent2D, "PanelBottomLeft", 0);
+        PanelBottomRight = CreatePanel(PanelBottomRight, parent2D, "PanelBottomRight", 0);
+        PanelBottom = CreatePanel(PanelBottom, parent2D, "PanelBottom", 0);
+        AnchorBottom = CreatePanel(AnchorBottom, parent2D, "AnchorBottom", 0);
+        PanelTopLeft = CreatePanel(PanelTopLeft, parent2D, "PanelTopLeft", 0);
+        PanelTopRight = CreatePanel(PanelTopRight, parent2D, "PanelTopRight", 0);
+        PanelTop = CreatePanel(PanelTop, parent2D, "PanelTop", 0);
+
+        RegisterPopups();
+        lastScreenWidth = Screen.width;
+        lastScreenHeight = Screen.height;
+        PlaceAnchors();
+    }
+
+    public void ManualUpdate()
+    {
+        if (!awoken)
+        {
+            ManualAwake();
+        }
+        if (lastScreenWidth != Screen.width || lastScreenHeight != Screen.height)
+        {
+            lastScreenWidth = Screen.width;
+            lastScreenHeight = Screen.height;
+            GuiBase.ResizeScreen();
+            PlaceAnchors();
+        }
+    }
+
+    private void Update()
+    {
+        ManualUpdate();
+    }
+
+    public void UpdateLanguage()
+    {
+        UpdateLanguage(uiRoot2D);
+        UpdateLanguage(uiRoot3D);
+    }
+
+    private static void UpdateLanguage(UIRoot root)
+    {
+        if (root == null)
+        {
+            return;
+        }
+        foreach (UILocalize localize in root.GetComponentsInChildren<UILocalize>(true))
+        {
+            localize.Localize();
+        }
+        root.BroadcastMessage("OnLocalize", Localization.instance, SendMessageOptions.DontRequireReceiver);
+    }
+
+    private UIRoot CreateRoot(UIRoot root, string rootName, out Camera camera)
+    {
+        if (root == null)
+        {
+            GameObject go = new GameObject(rootName);
+            go.transform.parent = transform;
+            root = go.AddComponent<UIRoot>();
+        }
+        camera = root.GetComponentInChildren<Camera>();
+        if (camera == null)
+        {
+            GameObject cameraObject = new GameObject("Camera");
+            cameraObject.transform.parent = root.transform;
+            cameraObject.layer = root.gameObject.layer;
+            camera = cameraObject.AddComponent<Camera>();
+            camera.orthographic = true;
+            camera.orthographicSize = 1f;
+            camera.nearClipPlane = -10f;
+            camera.farClipPlane = 10f;
+            cameraObject.AddComponent<UICamera>();
+        }
+        return root;
+    }
+
+    private static GameObject CreatePanel(GameObject panel, GameObject parent, string panelName, int depth)
+    {
+        if (panel != null)
+        {
+            return panel;
+        }
+        panel = NGUITools.AddChild(parent, null);
+        panel.name = panelName;
+        UIPanel uiPanel = panel.AddComponent<UIPanel>();
+        uiPanel.depth = depth;
+        return panel;
+    }
+
+    private void PlaceAnchors()
+    {
+        float halfWidth = GuiBase.screenWidth / 2f;
+        float halfHeight = GuiBase.screenHeight / 2f;
+        PanelTopLeft.transform.localPosition = new Vector3(-halfWidth, halfHeight, 0f);
+        PanelTopRight.transform.localPosition = new Vector3(halfWidth, halfHeight, 0f);
+        PanelTop.transform.localPosition = new Vector3(0f, halfHeight, 0f);
+        PanelBottomLeft.transform.localPosition = new Vector3(-halfWidth, -halfHeight, 0f);
+        PanelBottomRight.transform.localPosition = new Vector3(halfWidth, -halfHeight, 0f);
+        PanelBottom.transform.localPosition = new Vector3(0f, -halfHeight, 0f);
+        AnchorBottom.transform.localPosition = new Vector3(0f, -halfHeight, 0f);
+    }
+
+    private static void RegisterPopups()
+    {
+        foreach (Type type in typeof(IngamePopup).Assembly.GetTypes())
+        {
+            if (!typeof(IngamePopup).IsAssignableFrom(type) || type.IsAbstract || type.IsGenericTypeDefinition)
+            {
+                continue;
+            }
+            IngamePopup known;
+            if (PrefabLibrary.popups.TryGetValue(type, out known) && known != null)
+            {
+                continue;
+            }
+            IngamePopup popup = Resources.Load(PopupPath + type.Name, type) as IngamePopup;
+            if (popup == null)
+            {
+                continue;
+            }
+            CompleteWidgets(popup);
+            PrefabLibrary.popups[type] = popup;
+        }
+    }
+
+    private static void CompleteWidgets(IngamePopup popup)
+    {
+        for (int level = 0; level < 3; level++)
+        {
+            foreach (MonoBehaviour component in popup.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                if (component != popup && component.GetType().Assembly == typeof(IngamePopup).Assembly)
+                {
+                    PlayerLoop.FillSerializedFields(component);
+                }
+            }
+        }
+
+        foreach (Transform child in popup.GetComponentsInChildren<Transform>(true))
+        {
+            string lower = child.name.ToLowerInvariant();
+            if (child != popup.transform && lower.Contains("button") && child.FindChild("Label") == null)
+            {
+                AddChild(child, "Label", typeof(UILabel));
+            }
+        }
+
+        foreach (UILabel label in popup.GetComponentsInChildren<UILabel>(true))
+        {
+            if (label.GetComponent<LabelSizeListener>() == null)
+            {
+                label.gameObject.AddComponent<LabelSizeListener>();
+            }
+        }
+
+        string[][] extra;
+        if (ExtraChildren.TryGetValue(popup.GetType().Name, out extra))
+        {
+            foreach (string[] entry in extra)
+            {
+                Type componentType = entry[2].Length > 0 ? typeof(UIWidget).Assembly.GetType(entry[2]) : null;
+                if (entry[0].Length == 0)
+                {
+                    AddPath(popup.transform, entry[1], componentType);
+                    continue;
+                }
+                foreach (string owner in entry[0].Split('|'))
+                {
+                    Transform ownerTransform = popup.transform.FindChild(owner);
+                    if (ownerTransform != null)
+                    {
+                        AddPath(ownerTransform, entry[1], componentType);
+                    }
+                }
+            }
+        }
+    }
+
+    private static void AddPath(Transform parent, string path, Type componentType)
+    {
+        string[] parts = path.Split('/');
+        Transform current = parent;
+        for (int i = 0; i < parts.Length; i++)
+        {
+            Transform next = current.FindChild(parts[i]);
+            if (next == null)
+            {
+                next = AddChild(current, parts[i], i == parts.Length - 1 ? componentType : null);
+            }
+            current = next;
+        }
+    }
+
+    private static Transform AddChild(Transform parent, string childName, Type componentType)
+    {
+        GameObject go = new GameObject(childName);
+        go.transform.parent = parent;
+        go.layer = parent.gameObject.layer;
+        if (componentType != null)
+        {
+            go.AddComponent(componentType);
+        }
+        return go.transform;
+    }
+}

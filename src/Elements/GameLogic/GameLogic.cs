@@ -1,0 +1,800 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GameLogic : Script
+{
+    private const float DefaultLineHalfWidth = 50f;
+    private const float SpeedHackTolerance = 1.5f;
+    private const float SpeedHackWindow = 10f;
+    private const float MaxTimeScale = 4f;
+
+    public List<PrefabConfig> prefabConfig = new List<PrefabConfig>();
+    public Transform switchPrefab;
+    public DroppedResource droppedResourcePrefab;
+    public ArtifactObject artifactPrefab;
+    public bool AllowAggro = true;
+
+    internal GameGUI gui;
+    internal CameraScroller cameraScroller;
+    internal InputManager inputManager;
+    internal SoundQueue soundQueue;
+    internal Waves waves;
+    internal BackgroundCamera BackgroundCamera;
+    internal InvisibilityRegions invisibilityRegions = new InvisibilityRegions();
+    internal Dictionary<Race, RacePrefabConfig> raceSoundsMap = new Dictionary<Race, RacePrefabConfig>();
+    internal List<Slot> Slots = new List<Slot>();
+    internal List<BuildingSpawn> buildingSpawns = new List<BuildingSpawn>();
+
+    internal bool GameStarted;
+    internal bool GameEnded;
+    internal bool GameEndedWithCheats;
+    internal bool PreWinCalled;
+    internal bool ResurrectWindowCalled;
+    internal bool AllowRessurect;
+    internal bool AllowWaveSpells = true;
+    internal FinishState finishState = FinishState.None;
+
+    private NativeScenario scenario;
+    private readonly HashSet<Player> disallowedSpawn = new HashSet<Player>();
+    private readonly Dictionary<PlayerClass, SkirmishAI> skirmishAIs = new Dictionary<PlayerClass, SkirmishAI>();
+    private readonly List<bool> pauseStack = new List<bool>();
+    private readonly List<bool> pauseBlocksGui = new List<bool>();
+    private float timeScaleBeforePause = 1f;
+    private UIStatus statusBeforePause = UIStatus.Normal;
+    private int guiBlockingPauses;
+    private float gameStartTime;
+    private float? gameEndTime;
+    private Color dayAmbientLight;
+
+    private float speedHackRealStart;
+    private float speedHackRealLast;
+    private float speedHackGameStart;
+    private float speedHackExpected;
+    private static bool speedHackDetected;
+
+    public static bool WasHacked
+    {
+        get { return pint.WasHacked || speedHackDetected; }
+    }
+
+    public static bool UseCampaignProgress
+    {
+        get { return Session.GameType == GameType.Campaign; }
+    }
+
+    internal float GameTimeScale
+    {
+        get { return pauseStack.Count > 0 ? timeScaleBeforePause : Time.timeScale; }
+    }
+
+    #region Start
+
+    private void Awake()
+    {
+        GlobalSetup.CheckProjectSettings();
+        if (Session.GameType == GameType.None)
+            Session.GameType = GameType.Dev;
+        soundQueue = GetComponent<SoundQueue>() ?? gameObject.AddComponent<SoundQueue>();
+        inputManager = GetComponent<InputManager>() ?? gameObject.AddComponent<InputManager>();
+        waves = GetComponent<Waves>() ?? gameObject.AddComponent<Waves>();
+        if (GetComponent<ScreenManager>() == null)
+            gameObject.AddComponent<ScreenManager>();
+        if (GetComponent<AudioSource>() == null)
+            gameObject.AddComponent<AudioSource>();
+        BackgroundCamera = GetComponent<BackgroundCamera>() ?? gameObject.AddComponent<BackgroundCamera>();
+        dayAmbientLight = RenderSettings.ambientLight;
+
+        scenario = FindObjectOfType(typeof(NativeScenario)) as NativeScenario;
+        gui = GetComponent<GameGUI>() ?? FindObjectOfType(typeof(GameGUI)) as GameGUI;
+        var ui = GetComponent<UI>() ?? FindObjectOfType(typeof(UI)) as UI ?? gameObject.AddComponent<UI>();
+
+        if (prefabConfig.Count == 0)
+        {
+            foreach (PrefabConfig config in FindObjectsOfType(typeof(PrefabConfig)))
+                prefabConfig.Add(config);
+        }
+
+        foreach (Slot slot in FindObjectsOfType(typeof(Slot)))
+            Slots.Add(slot);
+        foreach (BuildingSpawn spawn in FindObjectsOfType(typeof(BuildingSpawn)))
+            buildingSpawns.Add(spawn);
+
+        Graph graph = CreateGraph();
+        var allGraph = new PlayerGraph(NodeKind.Waypoint);
+        allGraph.BuildAllGraph(graph);
+
+        var networkLogic = FindObjectOfType(typeof(NetworkLogic)) as NetworkLogic;
+        if (networkLogic != null)
+            networkLogic.logic = this;
+
+        The.Set(this, networkLogic, prefabConfig, graph, allGraph, ui);
+        The.CreatePlayers();
+
+        foreach (var pair in The.Players.players)
+        {
+            try
+            {
+                graph.AddPlayer(pair.Value, pair.Value == The.Players.Local && switchPrefab != null, switchPrefab);
+                pair.Value.Vision.ManualStart();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Cannot create graph for player " + pair.Key + ": " + e.Message);
+            }
+        }
+
+        FillRaceSounds();
+        ui.ManualStart();
+        cameraScroller = GetComponent<CameraScroller>() ?? gameObject.AddComponent<CameraScroller>();
+        Utils.ResetTimeScale();
+    }
+
+    private void Start()
+    {
+        foreach (var slot in Slots)
+            slot.ManualStart();
+
+        if (gui != null)
+        {
+            gui.ManualStart();
+            The.ui.OnGuiStarted();
+        }
+
+        foreach (var slot in Slots)
+        {
+            try
+            {
+                slot.ManualStart2();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Cannot start slot " + slot.name + ": " + e);
+            }
+        }
+
+        if (scenario != null)
+            scenario.OnGuiStart();
+
+        if (NetworkLogic.IsNetworkGame() && The.networkLogic != null)
+            The.networkLogic.TryStartGame();
+        else
+            StartGame();
+    }
+
+    internal void StartGame()
+    {
+        if (GameStarted)
+            return;
+        GameStarted = true;
+        gameStartTime = Time.time;
+        gameEndTime = null;
+        speedHackRealStart = speedHackRealLast = Time.realtimeSinceStartup;
+        speedHackGameStart = Time.time;
+        speedHackExpected = 0;
+        if (scenario != null && Session.GameType == GameType.Campaign && Session.CurrentLevel != null)
+            scenario.OnStartLevel();
+    }
+
+    private Graph CreateGraph()
+    {
+        var waypoints = new List<Node>();
+        var cameraNodes = new List<Node>();
+        foreach (Node node in FindObjectsOfType(typeof(Node)))
+        {
+            if (node.NodeKind == NodeKind.Waypoint)
+                waypoints.Add(node);
+            else if (node.NodeKind == NodeKind.Camera)
+                cameraNodes.Add(node);
+        }
+
+        if (waypoints.Count < 2)
+        {
+            foreach (var slot in Slots)
+            {
+                if (slot.GetComponent<Node>() == null)
+                    waypoints.Add(slot.gameObject.AddComponent<Node>());
+            }
+            if (waypoints.Count < 2)
+            {
+                Vector3 center = Camera.main != null ? new Vector3(Camera.main.transform.position.x, 0, 0) : Vector3.zero;
+                waypoints.Add(CreateNode("HumanCastleNode", center - new Vector3(DefaultLineHalfWidth, 0, 0), NodeKind.Waypoint));
+                waypoints.Add(CreateNode("ComputerCastleNode", center + new Vector3(DefaultLineHalfWidth, 0, 0), NodeKind.Waypoint));
+            }
+            LinkLine(waypoints);
+        }
+
+        if (cameraNodes.Count < 2)
+        {
+            Node left = null;
+            Node right = null;
+            foreach (var node in waypoints)
+            {
+                if (left == null || node.position.x < left.position.x)
+                    left = node;
+                if (right == null || node.position.x > right.position.x)
+                    right = node;
+            }
+            cameraNodes.Add(CreateNode("CameraLeft", left.position, NodeKind.Camera));
+            cameraNodes.Add(CreateNode("CameraRight", right.position, NodeKind.Camera));
+            LinkLine(cameraNodes);
+        }
+
+        var graph = new Graph();
+        graph.BuildGraph();
+        return graph;
+    }
+
+    private static Node CreateNode(string nodeName, Vector3 position, NodeKind kind)
+    {
+        var go = new GameObject(nodeName);
+        go.transform.position = position;
+        var node = go.AddComponent<Node>();
+        node.NodeKind = kind;
+        return node;
+    }
+
+    private static void LinkLine(List<Node> nodes)
+    {
+        nodes.Sort((a, b) => a.position.x.CompareTo(b.position.x));
+        for (int i = 0; i + 1 < nodes.Count; i++)
+        {
+            if (nodes[i].Next == null && nodes[i + 1].Next != nodes[i])
+                nodes[i].Next = nodes[i + 1];
+        }
+    }
+
+    private void FillRaceSounds()
+    {
+        var soundsSetup = GetComponent<SoundsSetup>() ?? FindObjectOfType(typeof(SoundsSetup)) as SoundsSetup;
+        if (soundsSetup != null && soundsSetup.Advisor != null)
+        {
+            foreach (var config in soundsSetup.Advisor)
+                raceSoundsMap[config.race] = config;
+        }
+        foreach (Race race in Enum.GetValues(typeof(Race)))
+        {
+            if (!raceSoundsMap.ContainsKey(race))
+            {
+                raceSoundsMap[race] = new RacePrefabConfig
+                {
+                    race = race,
+                    ConstructionComplete = new SoundPool(),
+                    UpgradeComplete = new SoundPool(),
+                    BuildingDestroyed = new SoundPool(),
+                    CrystalDepleted = new SoundPool(),
+                    WoodDepleted = new SoundPool(),
+                    UnderAttack = new SoundPool(),
+                    ResearchComplete = new SoundPool()
+                };
+            }
+        }
+    }
+
+    #endregion
+
+    #region Update
+
+    private void Update()
+    {
+        if (The.gameLogic != this)
+            return;
+
+        if (The.ui != null && The.ui.enabled)
+            The.ui.ManualUpdate();
+
+        invisibilityRegions.Update();
+
+        if (!GameStarted)
+            return;
+
+        UpdateVision();
+        CheckSpeedHack();
+
+        if (!GameEnded && cInput.GetKeyDown("Pause"))
+        {
+            if (IsPausedManual())
+                PopPause();
+            else
+                PushPause(true, true);
+        }
+
+        if (GlobalSetup.Cheats && !GameEnded && Utils.GetKeyDown(KeyCode.F10, true, true))
+            GameEndedWithCheats = true;
+    }
+
+    private void UpdateVision()
+    {
+        if (The.Players == null)
+            return;
+        foreach (var attackable in The.Cells.GetAllUnits())
+        {
+            if (!attackable.IsAlive() || attackable.player == null || attackable.config == null)
+                continue;
+            foreach (var pair in The.Players.players)
+            {
+                if (pair.Value == attackable.player || pair.Value.IsFriend(attackable.player))
+                    pair.Value.Vision.UpdateVision(attackable.transform, attackable.config.VisionRange);
+            }
+        }
+        foreach (var pair in The.Players.players)
+            pair.Value.Vision.ManualUpdate();
+    }
+
+    private void CheckSpeedHack()
+    {
+        if (!GlobalSetup.CheckSpeedHack || speedHackDetected || pauseStack.Count > 0)
+        {
+            speedHackRealStart = speedHackRealLast = Time.realtimeSinceStartup;
+            speedHackGameStart = Time.time;
+            speedHackExpected = 0;
+            return;
+        }
+        float real = Time.realtimeSinceStartup - speedHackRealStart;
+        speedHackExpected += (Time.realtimeSinceStartup - speedHackRealLast) * Mathf.Min(Time.timeScale, MaxTimeScale);
+        speedHackRealLast = Time.realtimeSinceStartup;
+        if (real < SpeedHackWindow)
+            return;
+        float passed = Time.time - speedHackGameStart;
+        if (passed > speedHackExpected * SpeedHackTolerance + 1f)
+        {
+            speedHackDetected = true;
+            Debug.LogError("Speed hack detected");
+        }
+        speedHackRealStart = Time.realtimeSinceStartup;
+        speedHackGameStart = Time.time;
+        speedHackExpected = 0;
+    }
+
+    #endregion
+
+    #region Pause
+
+    internal void PushPause(bool manual, bool blockGui)
+    {
+        if (pauseStack.Count == 0)
+        {
+            timeScaleBeforePause = Time.timeScale;
+            Time.timeScale = 0;
+        }
+        pauseStack.Add(manual);
+        if (blockGui)
+        {
+            if (guiBlockingPauses == 0 && The.ui != null)
+            {
+                statusBeforePause = The.ui.uiStatus;
+                The.ui.uiStatus = UIStatus.Popup;
+            }
+            guiBlockingPauses++;
+        }
+        pauseBlocksGui.Add(blockGui);
+        if (manual && gui != null)
+            gui.OnPause();
+    }
+
+    internal void PopPause()
+    {
+        if (pauseStack.Count == 0)
+        {
+            Debug.LogError("PopPause without PushPause");
+            return;
+        }
+        int last = pauseStack.Count - 1;
+        bool manual = pauseStack[last];
+        bool blockGui = pauseBlocksGui[last];
+        pauseStack.RemoveAt(last);
+        pauseBlocksGui.RemoveAt(last);
+        if (blockGui)
+        {
+            guiBlockingPauses--;
+            if (guiBlockingPauses == 0 && The.ui != null && The.ui.uiStatus == UIStatus.Popup)
+                The.ui.uiStatus = statusBeforePause;
+        }
+        if (manual && gui != null && !IsPausedManual())
+            gui.OnUnpause();
+        if (pauseStack.Count == 0)
+            Time.timeScale = timeScaleBeforePause;
+    }
+
+    internal bool IsPausedManual()
+    {
+        return pauseStack.Contains(true);
+    }
+
+    #endregion
+
+    #region Spawn
+
+    internal Monster AddMonster(PlayerClass player, MonsterKind monsterKind, Node spawn = null, bool idle = false, int? level = null, bool checkAllowSpawn = true, bool manaImpact = true)
+    {
+        if (player == null || GameEnded)
+            return null;
+        if (checkAllowSpawn && !IsSpawnAllowed(player))
+            return null;
+        UnitPrefabConfig prefab = PrefabLibrary.GetMonsterPrefabConfig(monsterKind, true);
+        if (prefab == null)
+            return null;
+
+        int monsterLevel = level ?? (player.MonsterLevel.ContainsKey(monsterKind) ? (int)player.MonsterLevel[monsterKind] : 1);
+        monsterLevel = Mathf.Clamp(monsterLevel, 1, Mathf.Max(1, MonstersSetup.GetMaxLevel(monsterKind)));
+        MonsterLevelConfig config = MonstersSetup.GetMonsterLevelConfig(monsterKind, monsterLevel);
+        if (!manaImpact)
+            config.BuyCost.Clear();
+
+        Transform instance = NetworkLogic.NetworkInstantiate(prefab.transform);
+        if (instance == null)
+            return null;
+        Monster monster = instance.GetComponent<Monster>();
+        monster.attackable = monster.GetComponent<Attackable>();
+        string monsterName = prefab.name + " " + player.Name;
+        monster.ConfigureComponents(player, monsterKind, config, monsterName, monsterLevel, false, spawn, idle);
+        if (NetworkLogic.IsNetworkGame())
+        {
+            monster.networkView.RPC("ConfigureMonsterRPC", RPCMode.Others, player.NetworkPlayer, (int)monsterKind, monsterLevel, monsterName, monster.graphTraveler.offset, false);
+        }
+
+        monster.SpellContainer = new SpellContainer(monster.attackable, monster.animator, player);
+        MonsterConfig monsterConfig = MonstersSetup.GetMonsterConfig(monsterKind, false);
+        if (monsterConfig != null)
+            monster.SpellContainer.AddSpells(monsterConfig.SpellConfig, monsterKind, monsterLevel, true, monsterLevel);
+
+        AbstractAI ai = monster.GetComponent<AbstractAI>() ?? monster.gameObject.AddComponent<MobAI>();
+        ai.ManualAwake();
+        ai.monster = monster;
+        ai.attackable = monster.attackable;
+        ai.SpellContainer = monster.SpellContainer;
+        ai.enabled = true;
+        monster.ai = ai;
+        monster.attackable.ai = ai;
+        ai.ManualStart(idle);
+        return monster;
+    }
+
+    internal int DetectMonsterLevel(Campaign campaign, Player player, MonsterKind monsterKind, int levelIndex)
+    {
+        int maxLevel = Mathf.Max(1, MonstersSetup.GetMaxLevel(monsterKind));
+        Dictionary<Player, Dictionary<MonsterKind, nfloat>> overrides;
+        Dictionary<MonsterKind, nfloat> overridesForPlayer;
+        nfloat overrideCurve;
+        if (DifficultyLevelsSetup.OvrrideMonsterLevelByScene.TryGetValue(campaign, out overrides)
+            && overrides.TryGetValue(player, out overridesForPlayer)
+            && overridesForPlayer.TryGetValue(monsterKind, out overrideCurve))
+        {
+            int? fixedLevel = overrideCurve.GetIntValue(levelIndex);
+            if (fixedLevel.HasValue)
+                return Mathf.Clamp(fixedLevel.Value, 1, maxLevel);
+        }
+
+        int result = 0;
+        Dictionary<Player, lfloat> defaults;
+        lfloat curve;
+        if (DifficultyLevelsSetup.DefaultMonsterLevelByScene.TryGetValue(campaign, out defaults) && defaults.TryGetValue(player, out curve))
+        {
+            DifficultyLevel difficulty = Session.sessionPlayer != null ? Session.sessionPlayer.DifficultyLevel : DifficultyLevel.Normal;
+            result = curve.GetIntValue(levelIndex, difficulty);
+        }
+
+        bool enemySide = player == Player.Computer || player == Player.ComputerAlly || player == Player.AgainstAll;
+        if (enemySide && Session.sessionPlayer != null)
+            result += Session.sessionPlayer.GetMonsterAddLevel();
+
+        if (result <= 0 && The.Players != null && The.Players.players.ContainsKey(player))
+        {
+            var playerClass = The.Players.GetPlayer(player);
+            if (playerClass.MonsterLevel.ContainsKey(monsterKind))
+                result = playerClass.MonsterLevel[monsterKind];
+        }
+        return Mathf.Clamp(result, 1, maxLevel);
+    }
+
+    internal void AllowSpawn(Player player)
+    {
+        disallowedSpawn.Remove(player);
+    }
+
+    internal void DisallowSpawn(Player player)
+    {
+        disallowedSpawn.Add(player);
+    }
+
+    internal bool IsSpawnAllowed(PlayerClass player)
+    {
+        return player != null && !GameEnded && !disallowedSpawn.Contains(player.player);
+    }
+
+    internal Monster FindAnyMonster(Player player, MonsterKind monsterKind)
+    {
+        foreach (var attackable in The.Cells.FindAllMonsters(player, monsterKind))
+        {
+            if (attackable.IsAlive())
+                return attackable.monster;
+        }
+        return null;
+    }
+
+    internal Building FindAnyBuilding(Player player, BuildingRole role)
+    {
+        foreach (Building building in FindObjectsOfType(typeof(Building)))
+        {
+            if (Building.IsAlive(building) && building.buildingRole == role
+                && building.attackable.player != null && building.attackable.player.player == player)
+                return building;
+        }
+        return null;
+    }
+
+    internal List<BuildingRole> GetAllowedBuildingsFromSlots()
+    {
+        var result = new List<BuildingRole>();
+        var local = The.Players.Local;
+        foreach (var spawn in buildingSpawns)
+        {
+            if (spawn.building != null || !spawn.slot.Enabled || !spawn.IsAllowedToBuid(local) || spawn.AllowedBuildings == null)
+                continue;
+            foreach (var role in spawn.AllowedBuildings)
+            {
+                if (!result.Contains(role))
+                    result.Add(role);
+            }
+        }
+        return result;
+    }
+
+    public static int GetBuildingMaxLevelForMission(BuildingKind buildingKind, PlayerClass player)
+    {
+        if (player == null || player.sessionPlayer == null)
+            return 0;
+        pint level;
+        if (!player.sessionPlayer.BuildingLevel.TryGetValue(buildingKind, out level))
+            return 0;
+        return Mathf.Min(level, BuildingsSetup.GetMaxLevel(buildingKind));
+    }
+
+    public static int GetBuildingConstructionLevel(BuildingKind buildingKind, PlayerClass player)
+    {
+        int maxLevel = GetBuildingMaxLevelForMission(buildingKind, player);
+        if (player != null && player.Control == PlayerControl.Computer && Session.GameType == GameType.Campaign)
+            return Mathf.Max(1, maxLevel);
+        return 1;
+    }
+
+    #endregion
+
+    #region Skirmish AI
+
+    internal void AddSkirmishAI(PlayerClass player, SkirmishConfig config)
+    {
+        if (player == null)
+            return;
+        RemoveSkimishAI(player);
+        var ai = gameObject.AddComponent<SkirmishAI>();
+        skirmishAIs[player] = ai;
+        ai.ManualStart(player, config);
+    }
+
+    internal void RemoveSkimishAI(PlayerClass player)
+    {
+        SkirmishAI ai;
+        if (player == null || !skirmishAIs.TryGetValue(player, out ai))
+            return;
+        skirmishAIs.Remove(player);
+        if (ai != null)
+        {
+            ai.StopAllCoroutines();
+            Destroy(ai);
+        }
+    }
+
+    #endregion
+
+    #region Resources and artifacts
+
+    internal void DropResource(ResourceType resourceType, int amount, GraphPosition graphPosition, int index)
+    {
+        if (amount <= 0 || GameEnded)
+            return;
+        var resources = new GameResources();
+        resources[resourceType] = amount;
+        if (droppedResourcePrefab == null || graphPosition.Edge == null)
+        {
+            if (The.Players.Local != null)
+                The.Players.Local.Increase(resources);
+            return;
+        }
+        var drop = (DroppedResource)Instantiate(droppedResourcePrefab, graphPosition.GetGraphPosition(), Quaternion.identity);
+        drop.ManualStart(resources, graphPosition, resourceType, index);
+        graphPosition.Edge.AddObject(drop);
+    }
+
+    internal void CollectResource(PlayerClass walker, DroppedResource resource, GameResources resources)
+    {
+        if (walker == null || resource == null)
+            return;
+        resource.CollectResource(walker, resources);
+        if (gui != null && walker == The.Players.Local)
+            gui.NotifyResourcesGathered();
+    }
+
+    public static void CollectAllResources()
+    {
+        if (The.Players == null || The.Players.Local == null)
+            return;
+        foreach (AbstractDroppedResource resource in FindObjectsOfType(typeof(AbstractDroppedResource)))
+        {
+            if (resource.collected)
+                continue;
+            if (resource.Collect(The.Players.Local) == WalkResult.Destroyed && resource.GraphPosition.Edge != null)
+                resource.GraphPosition.Edge.RemoveObject(resource);
+        }
+    }
+
+    internal void TryDropArtifacts(Dictionary<ArtifactKind, lfloat> drops, GraphPosition graphPosition, int index)
+    {
+        if (drops == null || artifactPrefab == null || Session.sessionPlayer == null || graphPosition.Edge == null || GameEnded)
+            return;
+        int levelIndex = Session.CurrentLevel != null ? Session.CurrentLevel.Index : 1;
+        foreach (var pair in drops)
+        {
+            if (UnityEngine.Random.Range(0f, 1f) >= pair.Value.GetValue(levelIndex))
+                continue;
+            var config = ArtifactsSetup.Artifacts.ContainsKey(pair.Key) ? ArtifactsSetup.Artifacts[pair.Key] : null;
+            int artifactLevel = config != null && config.ShopArtifactLevel != null ? Mathf.Max(1, config.ShopArtifactLevel.GetIntValue(levelIndex)) : 1;
+            Artifact artifact = Session.sessionPlayer.CreateArtifact(pair.Key, artifactLevel);
+            var drop = (ArtifactObject)Instantiate(artifactPrefab, graphPosition.GetGraphPosition(), Quaternion.identity);
+            drop.ManualStart(artifact, graphPosition, index);
+            graphPosition.Edge.AddObject(drop);
+            index++;
+        }
+    }
+
+    #endregion
+
+    #region Visibility and night
+
+    internal void AddInvisibleRegion(Vector3 position, float radius, float duration, float fadeWidth)
+    {
+        invisibilityRegions.Add(position, radius, duration, fadeWidth);
+    }
+
+    internal bool IsVisible(PlayerClass player, Attackable target, Attackable caster)
+    {
+        if (!Attackable.IsAlive(target) || player == null)
+            return false;
+        if (target.player == player || player.IsFriend(target.player))
+            return true;
+        if (caster != null && invisibilityRegions.IsInSameRegion(caster.Position, target.Position))
+            return true;
+        if (player == The.Players.Local)
+            return target.IsVisible();
+        return player.Vision.IsVisible(target.Position) && invisibilityRegions.GetVisibleK(target.Position) > 0.0001f;
+    }
+
+    internal void SetNight(float percent, Color ambientColor)
+    {
+        RenderSettings.ambientLight = Color.Lerp(dayAmbientLight, ambientColor, Mathf.Clamp01(percent));
+    }
+
+    #endregion
+
+    #region End
+
+    internal float GetGameDuration()
+    {
+        if (!GameStarted)
+            return 0;
+        return (gameEndTime ?? Time.time) - gameStartTime;
+    }
+
+    internal void SetEndGameTime()
+    {
+        gameEndTime = Time.time;
+    }
+
+    internal void EndGame(FinishState state)
+    {
+        if (GameEnded)
+            return;
+        finishState = state;
+        SetEndGameTime();
+        GameEnded = true;
+        AllowWaveSpells = false;
+        AllowRessurect = false;
+        foreach (var player in new List<PlayerClass>(skirmishAIs.Keys))
+            RemoveSkimishAI(player);
+        if (The.Players != null)
+        {
+            foreach (var pair in The.Players.players)
+            {
+                disallowedSpawn.Add(pair.Key);
+                pair.Value.CalculateStatistics();
+            }
+        }
+        if (waves != null)
+            waves.StopAllCoroutines();
+        if (The.ui != null)
+            The.ui.ClearGoal();
+    }
+
+    internal void OnQuit()
+    {
+        pauseStack.Clear();
+        pauseBlocksGui.Clear();
+        guiBlockingPauses = 0;
+        Utils.ResetTimeScale();
+        if (!GameEnded)
+            EndGame(FinishState.None);
+        if (The.gameLogic == this)
+        {
+            if (The.Players != null)
+                The.Players.Clear();
+            The.OnGameEnd();
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (The.gameLogic == this)
+            OnQuit();
+    }
+
+    #endregion
+}
+
+public class BackgroundCamera : MonoBehaviour
+{
+    internal List<DialogCloud> dialogs = new List<DialogCloud>();
+
+    private void LateUpdate()
+    {
+        dialogs.RemoveAll(x => x == null);
+        if (The.camera == null)
+            return;
+        foreach (var dialog in dialogs)
+            dialog.transform.rotation = The.camera.transform.rotation;
+    }
+}
+
+public class InvisibilityRegions
+{
+    private class Region
+    {
+        public Vector3 Center;
+        public float Radius;
+        public float Fade;
+        public float Expire;
+    }
+
+    private readonly List<Region> regions = new List<Region>();
+
+    public void Add(Vector3 center, float radius, float duration, float fade)
+    {
+        regions.Add(new Region { Center = center, Radius = radius, Fade = Mathf.Max(0.01f, fade), Expire = Time.time + duration });
+    }
+
+    public void Update()
+    {
+        regions.RemoveAll(x => x.Expire <= Time.time);
+    }
+
+    public float GetVisibleK(Vector3 position)
+    {
+        float result = 1f;
+        foreach (var region in regions)
+        {
+            float distance = Mathf.Abs(position.x - region.Center.x);
+            result = Mathf.Min(result, Mathf.Clamp01((distance - region.Radius) / region.Fade));
+        }
+        return result;
+    }
+
+    public bool IsInSameRegion(Vector3 a, Vector3 b)
+    {
+        foreach (var region in regions)
+        {
+            if (Mathf.Abs(a.x - region.Center.x) <= region.Radius && Mathf.Abs(b.x - region.Center.x) <= region.Radius)
+                return true;
+        }
+        return false;
+    }
+}

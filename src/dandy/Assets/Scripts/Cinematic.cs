@@ -1,0 +1,84 @@
+using UnityEngine;
+
+public class Cinematic : Script
+{
+    private const float FastForwardScale = 4f;
+
+    public DialogCloudCinematic dialogPanel;
+    public Transform topLine;
+    public Transform bottomLine;
+    public GameObject fastForwardButton;
+    public float lineHeight = 80f;
+
+    internal bool cinematicEnabled;
+    private bool fastForward;
+
+    public void SetEnabled(bool enabled, bool animate)
+    {
+        cinematicEnabled = enabled;
+        NGUITools.SetActive(gameObject, enabled);
+        if (enabled)
+        {
+            ResizeLines();
+            if (animate)
+            {
+                if (topLine != null)
+                    TweenPosition.Begin(topLine.gameObject, 0.5f, topLine.localPosition).from = topLine.localPosition + new Vector3(0, lineHeight, 0);
+                if (bottomLine != null)
+                    TweenPosition.Begin(bottomLine.gameObject, 0.5f, bottomLine.localPosition).from = bottomLine.localPosition - new Vector3(0, lineHeight, 0);
+            }
+            if (fastForwardButton != null)
+                UIEventListener.Get(fastForwardButton).onClick = delegate(GameObject go) { ToggleFastForward(); };
+        }
+        else
+        {
+            CancelFastForward(true);
+        }
+    }
+
+    private void ToggleFastForward()
+    {
+        if (fastForward)
+        {
+            CancelFastForward(true);
+        }
+        else
+        {
+            fastForward = true;
+            Utils.SetTimeScale(FastForwardScale, false);
+        }
+    }
+
+    public void CancelFastForward(bool fastForward)
+    {
+        if (this.fastForward && fastForward)
+        {
+            this.fastForward = false;
+            Utils.ResetTimeScale();
+        }
+    }
+
+    public DialogCloudCinematic GetDialogPanel()
+    {
+        if (dialogPanel == null)
+            dialogPanel = GetComponentInChildren<DialogCloudCinematic>();
+        if (dialogPanel != null)
+            NGUITools.SetActive(dialogPanel.gameObject, true);
+        return dialogPanel;
+    }
+
+    public void ResizeLines()
+    {
+        float halfHeight = GuiBase.screenHeight / GuiBase.resizeKoef / 2f;
+        if (topLine != null)
+            topLine.localPosition = new Vector3(0, halfHeight - lineHeight / 2f, topLine.localPosition.z);
+        if (bottomLine != null)
+            bottomLine.localPosition = new Vector3(0, -halfHeight + lineHeight / 2f, bottomLine.localPosition.z);
+    }
+
+    private void Update()
+    {
+        if (cinematicEnabled && Input.GetKeyDown(KeyCode.Escape))
+            ToggleFastForward();
+    }
+}

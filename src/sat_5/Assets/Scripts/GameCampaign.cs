@@ -1,0 +1,4 @@
+public static class GameCampaign
+{
+    public const Campaign None = Campaign.None;
+}
