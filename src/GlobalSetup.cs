@@ -104,7 +104,7 @@ public static class GlobalSetup
     public static bool StatisticEnabled = true;
     internal static string MasterServerAddress = string.IsNullOrEmpty(Server) ? "master.game-host.example" : new Uri(Server).Host;
     internal static string StatisticsLoggerHost = string.IsNullOrEmpty(Server) ? "logger.stats.example" : new Uri(Server).Host;
-    private static string OnServer(string url) { return string.IsNullOrEmpty(Server) ? url : new Uri(new Uri(Server), new Uri(url).PathAndQuery.TrimStart('/')).ToString(); }
+    internal static string OnServer(string url) { return string.IsNullOrEmpty(Server) ? url : new Uri(new Uri(Server), new Uri(url).PathAndQuery.TrimStart('/')).ToString(); }
     internal static string LobbyServerAddressPayments = LobbyServerAddress;
 
 

@@ -434,7 +434,7 @@ public static class PartnerSetup {
             var publishers = new Dictionary<PublisherKind, PublisherConfig>();
             publishers.Add(PublisherKind.Local, new PublisherConfig {
                 FastAssetBundleServers =
-                    new AssetBundleServers {{"http://assets.studio.example/content/" + GlobalSetup.AssetBundleVersion + "/", AssetBundleSource.Local}}
+                    new AssetBundleServers {{GlobalSetup.OnServer("http://assets.studio.example/content/") + GlobalSetup.AssetBundleVersion + "/", AssetBundleSource.Local}}
             });
             publishers.Add(PublisherKind.Mitaro, new PublisherConfig {
                 FastAssetBundleServers =

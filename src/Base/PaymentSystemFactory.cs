@@ -19,6 +19,7 @@ public class PaymentSystemFactory
             case PartnerKind.None:
                 paymentService = gameObject.AddComponent<EmptyPaymentService>();
                 break;
+            case PartnerKind.DevelopersWidget:
             case PartnerKind.Cheats:
                 paymentService = gameObject.AddComponent<CheatsPaymentService>();
                 break;

@@ -28,11 +28,7 @@ namespace GameServer
             int statsPort = IntArgument(args, "stats-port", 0);
             string baseUrl = "http://127.0.0.1:" + port + "/";
             var server = new Server(baseUrl);
-
-            var listener = new HttpListener();
-            listener.Prefixes.Add(baseUrl);
-            listener.Prefixes.Add("http://localhost:" + port + "/");
-            listener.Start();
+            HttpListener listener = Start(port, server);
             Console.WriteLine("GameServer listening on " + baseUrl);
 
             if (statsPort > 0)
@@ -41,10 +37,25 @@ namespace GameServer
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
-            Task.Run(() => Accept(listener, server));
             stop.Wait();
             listener.Close();
             return 0;
+        }
+
+        // Starts the stand-in on 127.0.0.1:port inside the calling process (tests host it so); Close() stops it.
+        public static HttpListener Start(int port)
+        {
+            return Start(port, new Server("http://127.0.0.1:" + port + "/"));
+        }
+
+        private static HttpListener Start(int port, Server server)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Prefixes.Add("http://localhost:" + port + "/");
+            listener.Start();
+            Task.Run(() => Accept(listener, server));
+            return listener;
         }
 
         private static int IntArgument(string[] args, string name, int fallback)

@@ -89,7 +89,7 @@ namespace GameServer
             public string Status;
         }
 
-        // Paths outside /rest/: the lobby list, the stats and benchmark posts, the page a payment link opens.
+        // Paths outside /rest/: the lobby list, the asset bundles' list, the stats and benchmark posts, the page a payment link opens.
         public Reply Plain(string path, string query, string body)
         {
             lock (sync)
@@ -101,6 +101,10 @@ namespace GameServer
                     var host = new JsonObject { ["url"] = baseUrl + "adlobby" + version, ["w"] = 1 };
                     return Reply.Json(new JsonObject { ["s"] = new JsonArray(host) }.ToJsonString());
                 }
+                // The asset bundles' host: files.txt lists the bundles (pack and size a line) that it holds; it holds none,
+                // the players it serves have every scene in their build.
+                if (path.StartsWith("/content/") && file == "files.txt")
+                    return Reply.Text(string.Empty);
                 if (path.EndsWith("/stats/stats.php") || path.EndsWith("/benchmark/benchmark.php"))
                 {
                     statistics.Add(path + query + " " + body);

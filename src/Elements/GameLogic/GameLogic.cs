@@ -133,13 +133,22 @@ public class GameLogic : Script
 
     private void Start()
     {
+        if (gui == null)
+            gui = FindObjectOfType(typeof(GameGUI)) as GameGUI;
         foreach (var slot in Slots)
             slot.ManualStart();
 
         if (gui != null)
         {
-            gui.ManualStart();
-            The.ui.OnGuiStarted();
+            try
+            {
+                gui.ManualStart();
+                The.ui.OnGuiStarted();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Cannot start the GUI: " + e);
+            }
         }
 
         foreach (var slot in Slots)
@@ -189,18 +198,23 @@ public class GameLogic : Script
                 cameraNodes.Add(node);
         }
 
-        if (waypoints.Count < 2)
+        if (!waypoints.Exists(x => x.Next != null || x.Next2 != null))
         {
             foreach (var slot in Slots)
             {
                 if (slot.GetComponent<Node>() == null)
                     waypoints.Add(slot.gameObject.AddComponent<Node>());
             }
-            if (waypoints.Count < 2)
+            if (buildingSpawns.Count == 0)
             {
+                // No map in the scene: a line from castle to castle, the scenario's points spread along it.
                 Vector3 center = Camera.main != null ? new Vector3(Camera.main.transform.position.x, 0, 0) : Vector3.zero;
-                waypoints.Add(CreateNode("HumanCastleNode", center - new Vector3(DefaultLineHalfWidth, 0, 0), NodeKind.Waypoint));
-                waypoints.Add(CreateNode("ComputerCastleNode", center + new Vector3(DefaultLineHalfWidth, 0, 0), NodeKind.Waypoint));
+                Vector3 left = center - new Vector3(DefaultLineHalfWidth, 0, 0);
+                Vector3 right = center + new Vector3(DefaultLineHalfWidth, 0, 0);
+                for (int i = 0; i < waypoints.Count; i++)
+                    waypoints[i].transform.position = Vector3.Lerp(left, right, (i + 1f) / (waypoints.Count + 1));
+                waypoints.Add(CreateCastle("HumanCastleNode", left, Player.Human));
+                waypoints.Add(CreateCastle("ComputerCastleNode", right, Player.Computer));
             }
             LinkLine(waypoints);
         }
@@ -233,6 +247,22 @@ public class GameLogic : Script
         var node = go.AddComponent<Node>();
         node.NodeKind = kind;
         return node;
+    }
+
+    private Node CreateCastle(string nodeName, Vector3 position, Player player)
+    {
+        var go = new GameObject(nodeName);
+        go.transform.position = position;
+        var slot = go.AddComponent<Slot>();
+        var spawn = go.AddComponent<BuildingSpawn>();
+        spawn.InitialPlayer = player;
+        spawn.InitialBuilding = BuildingRole.Main;
+        spawn.WhoCanBuild = WhoCanBuildEnum.None;
+        spawn.AllowedBuildings = new List<BuildingRole>();
+        spawn.BuildingLevelLimit = new List<BuildingLevelLimit>();
+        Slots.Add(slot);
+        buildingSpawns.Add(spawn);
+        return go.AddComponent<Node>();
     }
 
     private static void LinkLine(List<Node> nodes)
@@ -557,6 +587,87 @@ public class GameLogic : Script
         if (player != null && player.Control == PlayerControl.Computer && Session.GameType == GameType.Campaign)
             return Mathf.Max(1, maxLevel);
         return 1;
+    }
+
+    // A kind that the level's prefab configs lack gets a plain prefab from Resources with the components the game
+    // configures (ConfigureComponents/ConfigureBuilding turn them on), registered in the prefab library.
+    internal static UnitPrefabConfig AddPlainMonsterPrefab(MonsterKind monsterKind)
+    {
+        if (MonstersSetup.GetMonsterConfig(monsterKind, false) == null)
+            return null;
+        var prefab = (UnitPrefabConfig)Resources.Load("Monsters/" + monsterKind, typeof(UnitPrefabConfig));
+        prefab.MonsterKind = monsterKind;
+        AddDisabled(prefab.gameObject, typeof(Monster), typeof(Attackable), typeof(GraphTraveler), typeof(HealthBar), typeof(MobAnimatorEmpty));
+        var config = NewPrefabConfig();
+        config.Monsters.Add(prefab);
+        PrefabLibrary.Add(new List<PrefabConfig> { config });
+        Destroy(config.gameObject);
+        return prefab;
+    }
+
+    internal static BuildingPrefabConfig AddPlainBuildingPrefab(BuildingKind buildingKind)
+    {
+        if (buildingKind == BuildingKind.None)
+            return null;
+        var prefab = (BuildingPrefabConfig)Resources.Load("Buildings/" + buildingKind, typeof(BuildingPrefabConfig));
+        prefab.BuildingKind = buildingKind;
+        AddDisabled(prefab.gameObject, typeof(Building), typeof(Attackable), typeof(GraphTraveler), typeof(HealthBar));
+        var config = NewPrefabConfig();
+        config.Buildings.Add(prefab);
+        PrefabLibrary.Add(new List<PrefabConfig> { config });
+        Destroy(config.gameObject);
+        return prefab;
+    }
+
+    // A spell's script is the class named after its kind (or kind + "Spell"); building units is a UnitBuildSpell, the
+    // reloads a ReloadSpell; the units' plain attacks (melee, arrows, shots) are NormalAttack.
+    internal static SpellPrefabConfig AddPlainSpellPrefab(SpellKind spellKind)
+    {
+        if (spellKind == SpellKind.None)
+            return null;
+        var assembly = typeof(Spell).Assembly;
+        Type script = assembly.GetType(spellKind.ToString()) ?? assembly.GetType(spellKind + "Spell");
+        if (script == null || script.IsAbstract || !typeof(Spell).IsAssignableFrom(script))
+        {
+            string name = spellKind.ToString();
+            script = name.StartsWith("BuildUnitOnSlot") ? typeof(UnitBuildOnSlotSpell)
+                : name.StartsWith("BuildUnit") ? typeof(UnitBuildNormalSpell)
+                : name.EndsWith("Reload") ? typeof(ReloadSpell)
+                : typeof(NormalAttack);
+        }
+        var prefab = (SpellPrefabConfig)Resources.Load("Spells/" + spellKind, typeof(SpellPrefabConfig));
+        prefab.SpellKind = spellKind;
+        if (prefab.GetComponent<Spell>() == null)
+            prefab.gameObject.AddComponent(script);
+        var config = NewPrefabConfig();
+        config.Spells.Add(prefab);
+        PrefabLibrary.Add(new List<PrefabConfig> { config });
+        Destroy(config.gameObject);
+        return prefab;
+    }
+
+    private static void AddDisabled(GameObject prefab, params Type[] components)
+    {
+        foreach (var type in components)
+        {
+            var component = (prefab.GetComponent(type) ?? prefab.AddComponent(type)) as Behaviour;
+            if (component != null)
+                component.enabled = false;
+        }
+    }
+
+    private static PrefabConfig NewPrefabConfig()
+    {
+        var config = new GameObject("PlainPrefabs").AddComponent<PrefabConfig>();
+        config.Spells = new List<SpellPrefabConfig>();
+        config.Buildings = new List<BuildingPrefabConfig>();
+        config.Monsters = new List<UnitPrefabConfig>();
+        config.Monsters3D = new List<UnitPrefabConfig>();
+        config.DamageEffects = new List<DamageEffectPrefab>();
+        config.DialogFaces = new List<Texture2D>();
+        config.Popups = new List<IngamePopup>();
+        config.MusicTracks = new List<MusicConfig>();
+        return config;
     }
 
     #endregion

@@ -417,6 +417,7 @@ namespace UnityEngine
             foreach (var f in Cloner.Fields(c.GetType(), true).ToList())
             {
                 if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+                if (f.FieldType == c.GetType()) continue; // a link to another of its kind (a node's next node) stays empty
                 Type t = f.FieldType;
                 object v = f.GetValue(c);
                 if (typeof(Object).IsAssignableFrom(t))
@@ -434,11 +435,19 @@ namespace UnityEngine
                 {
                     var list = v as IList;
                     if (list == null) { list = (IList)Activator.CreateInstance(t); list.Add(null); f.SetValue(c, list); }
-                    for (int i = 0; i < list.Count; i++)
-                        if (Object.IsNull(list[i] as Object)) list[i] = Placeholder(t.GetGenericArguments()[0], f.Name, c, depth);
+                    for (int i = list.Count - 1; i >= 0; i--)
+                        if (Object.IsNull(list[i] as Object)) { list[i] = Placeholder(t.GetGenericArguments()[0], f.Name, c, depth); if (list[i] == null) list.RemoveAt(i); }
                 }
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && v == null)
+                    f.SetValue(c, Activator.CreateInstance(t));
+                else if (v == null && IsSerializableClass(t))
+                    f.SetValue(c, Activator.CreateInstance(t)); // Unity deserializes a [Serializable] class field to an instance
             }
         }
+
+        static bool IsSerializableClass(Type t) =>
+            t.IsClass && t.IsSerializable && !t.IsAbstract && !t.IsArray && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t)
+            && t != typeof(string) && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null;
 
         static Object Placeholder(Type t, string name, Component owner, int depth)
         {

@@ -25,6 +25,12 @@ namespace UnityEngine
             {
                 var g = new GameObject(name, true);
                 asset = g;
+                // A prefab loaded whole is a visual (the game's bars, effects): it has a renderer, as theirs do.
+                if (!typeof(Component).IsAssignableFrom(type)) g.Attach(new MeshRenderer(), false);
+                // A prefab named after a script carries that script (the game's ProjectConfig prefab).
+                Type named = type == typeof(Object) || type == typeof(GameObject) || type == typeof(Transform) ? Messages.FindType(name) : null;
+                if (named != null && typeof(MonoBehaviour).IsAssignableFrom(named) && !named.IsAbstract)
+                    PlayerLoop.Fill(g.Attach((Component)Activator.CreateInstance(named, true), false), 1);
                 if (typeof(Component).IsAssignableFrom(type))
                 {
                     if (type == typeof(Transform) || type == typeof(Component)) asset = g.transform;

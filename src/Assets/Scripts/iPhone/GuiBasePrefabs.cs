@@ -206,6 +206,14 @@ public class GuiBasePrefabs : MonoBehaviour
             }
         }
 
+        foreach (IngamePopup nested in popup.GetComponentsInChildren<IngamePopup>(true))
+        {
+            if (nested != popup)
+            {
+                nested.gameObject.SetActive(false);
+            }
+        }
+
         foreach (Transform child in popup.GetComponentsInChildren<Transform>(true))
         {
             string lower = child.name.ToLowerInvariant();

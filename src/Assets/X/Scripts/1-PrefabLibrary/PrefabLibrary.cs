@@ -49,6 +49,10 @@ public static class PrefabLibrary
 		if (spells.TryGetValue(spellKind, out spell) && spell != null)
 			return spell;
 
+		spell = GameLogic.AddPlainSpellPrefab(spellKind);
+		if (spell != null)
+			return spell;
+
 		if (assert)
 			Debug.LogError(string.Format("Cannot find spell {0} prefab", spellKind));
 		return null;
@@ -64,6 +68,10 @@ public static class PrefabLibrary
 		BuildingPrefabConfig building;
 		if (buildings.TryGetValue(buildingKind, out building))
 			return buildings[buildingKind];
+
+		building = GameLogic.AddPlainBuildingPrefab(buildingKind);
+		if (building != null)
+			return building;
 
 		Debug.LogError(string.Format("Cannot find building {0} prefab", buildingKind));
 		return null;
@@ -83,6 +91,10 @@ public static class PrefabLibrary
 			return monster;
 
 		monster = monsters3D[(int)monsterKind];
+		if (monster != null)
+			return monster;
+
+		monster = GameLogic.AddPlainMonsterPrefab(monsterKind);
 		if (monster != null)
 			return monster;
 

@@ -99,7 +99,7 @@ public class IngamePopup : MonoBehaviour
         shownPopups.RemoveAll(p => p == null);
         for (int i = shownPopups.Count - 1; i >= 0; i--)
         {
-            if (shownPopups[i].gameObject.activeInHierarchy && !shownPopups[i].closing)
+            if (shownPopups[i].gameObject.activeInHierarchy)
             {
                 return shownPopups[i] == this;
             }
@@ -309,7 +309,7 @@ public class IngamePopup : MonoBehaviour
     {
         foreach (UIButton button in GetComponentsInChildren<UIButton>(true))
         {
-            if (button.enabled)
+            if (button.enabled && NGUITools.FindInParents<IngamePopup>(button.gameObject) == this)
             {
                 button.enabled = false;
                 disabledByPopup.Add(button);
@@ -317,7 +317,7 @@ public class IngamePopup : MonoBehaviour
         }
         foreach (Collider collider in GetComponentsInChildren<Collider>(true))
         {
-            if (collider.enabled)
+            if (collider.enabled && NGUITools.FindInParents<IngamePopup>(collider.gameObject) == this)
             {
                 collider.enabled = false;
                 disabledColliders.Add(collider);
