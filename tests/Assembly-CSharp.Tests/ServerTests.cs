@@ -1,0 +1,134 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The game talks to the game-server stand-in (stubs/GameServer), started in this process on a free 127.0.0.1 port.
+// The game gets its address the way a web player does, as `server=` in the page's URL, which GlobalSetup reads
+// (Utils.GetArgument) when its type initialises: that is done before any test, so no test reaches a host the code names.
+static class GameServerSetting
+{
+    [ModuleInitializer]
+    internal static void Start()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        GameServer.Program.Start(port);
+        string page = Application.absoluteURL;
+        Application.absoluteURL = "http://127.0.0.1/steamdefense.html?server=http://127.0.0.1:" + port + "/";
+        RuntimeHelpers.RunClassConstructor(typeof(GlobalSetup).TypeHandle);
+        Application.absoluteURL = page;
+    }
+}
+
+public class ServerTests : GameTest, IntegrationCallback
+{
+    bool ready;
+    string failure;
+
+    public ServerTests()
+    {
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
+        Session.sessionPlayer = null;
+        Session.Save = null;
+    }
+
+    // MainMenu.Start: IntegrationService.StartSystem fetches the lobby list, makes the partner's payment service,
+    // which signs in with the partner's user id, then the save state is settled and the menu is told.
+    IntegrationService SignIn(string uid)
+    {
+        ready = false;
+        failure = null;
+        string page = Application.srcValue;
+        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=" + uid; // the partner's page hands the user id
+        var service = new GameObject("IntegrationService").AddComponent<IntegrationService>();
+        try { service.StartSystem(this); Assert.True(RunUntil(() => ready || failure != null), "no answer to the sign-in"); }
+        finally { Application.srcValue = page; }
+        Assert.Null(failure);
+        return service;
+    }
+
+    static bool RunUntil(Func<bool> done, int frames = 3000)
+    {
+        for (int i = 0; i < frames && !done(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(1); }
+        return done();
+    }
+
+    [Fact]
+    public void ThePlayerSignsInThroughThePartnersPaymentServiceAndKeepsHisUserId()
+    {
+        string uid = "player-" + Guid.NewGuid().ToString("N");
+        IntegrationService service = SignIn(uid);
+        Assert.True(service.IsAuthorized());
+        Assert.Equal(uid, service.GetClientUid());
+    }
+
+    [Fact]
+    public void ProgressSavedToTheServerIsLoadedOnANewDevice()
+    {
+        string uid = "saver-" + Guid.NewGuid().ToString("N");
+        SignIn(uid);
+        SessionPlayer player = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        player.AddBonusGold(777);
+        Session.Save = player;
+        string hash;
+        player.GetSaveTextAndHash(out hash);
+        Session.SaveToServer(false);
+        Assert.True(RunUntil(() => !SaveTransactions.Create().HasHash(hash)), "the save was not taken");
+
+        // another device: nothing saved here, the server's save is loaded at sign-in
+        PlayerLoop.Reset();
+        PlayerPrefs.DeleteAll();
+        Session.Save = null;
+        SignIn(uid);
+        Assert.NotNull(Session.Save);
+        Assert.Equal(player.GetPlainSaceText(), Session.Save.GetPlainSaceText());
+    }
+
+    [Fact]
+    public void AResponseWhoseSignatureDoesNotFitIsRefused()
+    {
+        WWWRequest www = WWWRequestEncoder.EncodeRequestWWWPost(new DeviceAuthRequest("signed-" + Guid.NewGuid().ToString("N"), "CHEATS"));
+        www.www.Send();
+        Assert.True(RunUntil(() => www.www.isDone));
+        Assert.NotNull(WWWRequestEncoder.DecodeResponse<LoginToken>(www));
+
+        string genuine = www.www.ResponseText();
+        www.www.response.bytes = Encoding.UTF8.GetBytes(genuine.Replace("\"loginToken\":\"", "\"loginToken\":\"forged"));
+        Error error = Assert.Throws<Error>(() => WWWRequestEncoder.DecodeResponse<LoginToken>(www));
+        Assert.Equal("Signature is wrong", error.error);
+    }
+
+    [Fact]
+    public void APurchaseIsNeverPaid()
+    {
+        IntegrationService service = SignIn("buyer-" + Guid.NewGuid().ToString("N"));
+        Assert.True(RunUntil(() => service.Get(WealthType.RUBIES) > 0), "the wealth was not synchronised");
+        int rubies = service.Get(WealthType.RUBIES);
+
+        var uiRoot = new GameObject("UI Root"); // the shop's screen lives under it
+        uiRoot.SetActive(false);
+        PlayerLoop.FillSerializedFields(uiRoot.AddComponent<UIRoot>());
+        PlayerLoop.FillSerializedFields(uiRoot.AddComponent<GuiBasePrefabs>());
+        uiRoot.SetActive(true);
+
+        service.PaymentService.Purchase(ItemType.purchase_25_rubies);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PaymentErrorPopup)));
+        RunUntil(() => false, 1500); // 30 s of game time: the wealth is synchronised again
+        Assert.Equal(rubies, service.Get(WealthType.RUBIES));
+    }
+
+    void IntegrationCallback.OnLoginFailed(string message) { failure = "login failed: " + message; }
+    void IntegrationCallback.OnConnectionFailed(string errorMessage) { failure = "connection failed: " + errorMessage; }
+    void IntegrationCallback.OnAuthorizationSuccessSaveReady() { ready = true; }
+    void IntegrationCallback.OnRubiesChanged() { }
+    void IntegrationCallback.OnLoadFromBackup() { failure = "load from backup"; }
+    void IntegrationCallback.OnFriendsReceived() { }
+    void IntegrationCallback.OnPaymentSystemInit() { }
+}
