@@ -1,11 +1,22 @@
 // Start (from the repository; the game writes PlayerPrefs.txt into the current folder, hence the empty one):
 //   dotnet run --project stubs/GameServer -- --port 8090 &
-//   cd "$(mktemp -d)" && dotnet run --project "$OLDPWD/host" -- server=http://127.0.0.1:8090/ partner=mda --wait 300 --click SkipButton --wait 900 --click Singleplayer --wait 100 --click HumanCampaign --wait 100 --key Space --wait 100 --key Space --wait 300 --list
-// It goes Logo -> Loader (intro comic: Skip) -> MainMenu (partner mda, the developer's site: without its page no login,
-// so after the 8 s auth timeout the menu opens offline) -> Singleplayer -> campaign choice (HumanCampaign, free for a
-// new profile) -> Loading ("press any key") -> level01comix -> Loading -> level01, whose Level01Scenario starts.
+//   cd "$(mktemp -d)" && dotnet run --project "$OLDPWD/host" -- server=http://127.0.0.1:8090/ --wait 300 --click SkipButton --wait 900 --list --click Singleplayer --wait 100 --click HumanCampaign --wait 100 --key Space --wait 100 --list --wait 3800 --list
+// What each step shows ("[host] scene X" when a scene loads, "[host] clickable: ..." for each --list):
+//   --wait 300             Logo, then Loader with the intro comic ("Loaded files.txt").
+//   --click SkipButton     skips the intro comic: MainMenu (logged twice) and MainMenuAdditive.
+//   --wait 900 --list      the partner (PartnerSetup's default, DevelopersWidget, whose cheats payment service answers
+//                          unpaid) signs in against the server stand-in ("Authorized!"; a new player has no save: the
+//                          server's 404 NoSavesFound); the menu's buttons: Singleplayer, Skirmish, Profile, Multiplayer, Options.
+//   --click Singleplayer   the campaign choice popup; --click HumanCampaign (free for a new profile) picks campaign1:
+//                          "Loading scene level01comix", the Loading scene ("press any key").
+//   --key Space --wait 100 --list   level01comix: the Level01Comixx comic shows its pages, frames and bubbles one by one
+//                          (SkipButton and NextButton on screen; NextButton steps, SkipButton skips to the level).
+//   --wait 3800 --list     the comic ends by itself after its ~66 s: "Loading scene level01", the Loading scene (its hint
+//                          timer ends it; a key ends it sooner), then level01: GameLogic starts the HUD (GameGUI, the
+//                          BottomPanel with its ability buttons, ConfigButton, ButtonBuild, MaximizeMinimizeButton,
+//                          SoundOnOffButton), the Level01Scenario spawns the hero (with his Healing) and its intro
+//                          cinematic talks (nextDialog, fastForwardButton); the tutorial's goals and dialogs follow.
 // A new profile meets the upgrade screen only once a level is done (SessionPlayer.LoadUpgradeScreenOrNextLevel).
-// Without partner= the game takes PartnerSetup's default DevelopersWidget, which needs a case in PaymentSystemFactory.
 //
 // The host that does Unity's part for the game's scripts: it registers the scenes (their root objects and the
 // game's components on them, since the scenes themselves are not written), loads the first scene and runs the
@@ -84,7 +95,23 @@ public static class Scenes
             {
                 if (runner.comixPrefab != null) Object.DestroyImmediate(runner.comixPrefab.gameObject);
                 runner.comixPrefab = (Comix)Resources.Load(type.Name, type);
+                ComixParts(runner.comixPrefab);
             }
+    }
+
+    // A level comic's pages, frames and speech bubbles, as many as the level comics' scripts show (up to page 2, frame 9,
+    // bubble 9): children of the comic that its script shows one by one (as PopupTests builds Level01Comixx).
+    static void ComixParts(Comix comix)
+    {
+        if (comix.pages.Count > 0) return;
+        comix.frames.Clear();
+        comix.bubbles.Clear();
+        for (int i = 0; i < 10; i++)
+        {
+            if (i < 3) comix.pages.Add(Child(comix.gameObject, "Page" + i).AddComponent<ComixPage>());
+            comix.frames.Add(Child(comix.gameObject, "Frame" + i).transform);
+            comix.bubbles.Add(Child(comix.gameObject, "Bubble" + i));
+        }
     }
 
     // The campaign choice popup prefab: per campaign a button (collider off until the campaign is enabled) holding the
@@ -108,6 +135,71 @@ public static class Scenes
         return screen.gameObject;
     }
 
+    // A level scene's objects: the scenario's building spawns stand on slots (Spawn.Awake looks for its Slot), where
+    // the player may build the buildings a slot holds (generators, towers); the level's HUD.
+    static void LevelScene(GameObject root)
+    {
+        foreach (var scenario in root.GetComponents<NativeScenario>())
+            foreach (var field in scenario.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                var spawn = field.GetValue(scenario) as BuildingSpawn;
+                if (spawn == null || spawn.GetComponent<Slot>() != null) continue;
+                spawn.gameObject.AddComponent<Slot>();
+                if (spawn.AllowedBuildings.Count == 0)
+                    spawn.AllowedBuildings.AddRange(new[] { BuildingRole.WoodGenerator, BuildingRole.CrystalGenerator, BuildingRole.DefenseTower });
+            }
+        foreach (var gui in root.GetComponents<GameGUI>())
+            Hud(gui);
+    }
+
+    // The level HUD's prefabs, completed as GuiBasePrefabs completes the popups: the game's components inside filled
+    // (three levels deep), and the children that the HUD code looks up by name, with the widgets it reads on them.
+    static void Hud(GameGUI gui)
+    {
+        var panel = gui.BottomPanelPrefab;
+        foreach (var prefab in new Component[] { panel, gui.SmallUpgradeButtonPrefab, gui.SmallBuildPanelPrefab, gui.cinematicPrefab })
+            for (int level = 0; level < 3; level++)
+                foreach (var component in prefab.GetComponentsInChildren<MonoBehaviour>(true))
+                    if (component != prefab && component.GetType().Assembly == Game) PlayerLoop.FillSerializedFields(component);
+        Path(panel.headerPanelResourcesRight, "ResourceListenerGold");
+        Path(panel.headerPanelResourcesRight, "MaximizeMinimizeButton/BackgroundMinMax", typeof(UISprite));
+        Path(panel.headerPanelResourcesRight, "SoundOnOffButton/BackgroundSoundToggle", typeof(UISprite));
+        Path(panel.headerPanelLeft, "ConfigButton");
+        Path(panel.headerPanelRight, "ButtonBuild");
+        Path(panel.goalPanel, "BackgroundGoalNgui", typeof(UISprite));
+        Path(panel.goalPanel, "Top");
+        if (panel.ExpBar.facePanel.GetComponent<Collider>() == null) panel.ExpBar.facePanel.AddComponent<BoxCollider>();
+        foreach (var button in new[] { panel.tierButton, gui.SmallUpgradeButtonPrefab })
+        {
+            foreach (var sprite in new[] { "LoadingFill", "Life", "Image", "Border" })
+                Path(button.transform, sprite, typeof(UISprite), typeof(XmlSprite));
+            Path(button.transform, "Enqued");
+            Path(button.transform, "Price");
+            Path(button.transform, "Level/InfoLabel", typeof(XmlLabel));
+            Path(button.transform, "UpgradeLabel", typeof(UILocalize));
+        }
+        Path((Transform)Resources.Load("AimPoint/AimPoint", typeof(Transform)), "", typeof(Animation));
+        // The speech cloud over a unit: its label, its dialog, its collider and its 23-vertex cloud mesh (DialogCloud.UpdateMesh).
+        var cloud = Path((Transform)Resources.Load("DialogCloud/DialogCloud", typeof(Transform)), "", typeof(SimpleDialog), typeof(BoxCollider), typeof(MeshFilter));
+        Path(cloud, "Label", typeof(UILabel));
+        var filter = cloud.GetComponent<MeshFilter>();
+        if (filter.sharedMesh == null) filter.sharedMesh = new Mesh { name = "DialogCloud", vertices = new Vector3[23], uv = new Vector2[23] };
+        var dialog = gui.cinematicPrefab.dialogPanel;
+        Path(dialog.transform, "", typeof(SimpleDialog));
+        Path(dialog.nextDialog.transform, "", typeof(BoxCollider));
+    }
+
+    // The child at the path below parent (made where missing), with the given components.
+    static Transform Path(Transform parent, string path, params Type[] components)
+    {
+        var current = parent;
+        foreach (var name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            current = current.FindChild(name) ?? Child(current.gameObject, name).transform;
+        foreach (var type in components)
+            if (current.GetComponent(type) == null) current.gameObject.AddComponent(type);
+        return current;
+    }
+
     static GameObject Child(GameObject parent, string name)
     {
         var child = new GameObject(name);
@@ -125,12 +217,14 @@ public static class Scenes
 
     static string[] UiRoot => new[] { "UI Root", "UIRoot", "GuiBasePrefabs" };
 
-    static string[][] Level(string scenario) => new[] { UiRoot, new[] { "Scenario", scenario }, new[] { "GameLogic", "GameLogic" }, new[] { "GameGUI", "GameGUI" } };
+    static string[][] Level(string scenario) => new[] { UiRoot, new[] { "Scenario", scenario }, new[] { "GameLogic", "GameLogic" }, new[] { "GameGUI", "GameGUI", "XmlAtlas", "Dialogs" } };
 
     // Registers the scenes with the Unity stand-in's player loop.
     public static void Register()
     {
         AddCampaignLevels();
+        foreach (var scene in All.Keys)
+            if (All[scene].Any(root => root[0] == "GameGUI") && !Setup.ContainsKey(scene)) Setup[scene] = LevelScene;
         PlayerLoop.SceneNames = All.Keys.ToList();
         PlayerLoop.SceneLoader = Load;
     }
@@ -243,9 +337,9 @@ static class Program
             switch (args[i])
             {
                 case "--frames": case "--wait": PlayerLoop.RunFrames(int.Parse(value)); i++; ranFrames = true; break;
-                case "--click": Click(value); i++; break;
-                case "--key": Press((KeyCode)Enum.Parse(typeof(KeyCode), value, true)); i++; break;
-                case "--list": foreach (var line in Clickables()) Console.WriteLine("[host] clickable: " + line); break;
+                case "--click": Ui.Click(value); i++; break;
+                case "--key": Ui.Press((KeyCode)Enum.Parse(typeof(KeyCode), value, true)); i++; break;
+                case "--list": foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line); break;
             }
             if (PlayerLoop.QuitRequested) break;
         }
@@ -253,7 +347,12 @@ static class Program
         Console.WriteLine("[host] stopped at frame " + Time.frameCount + " in scene " + Application.loadedLevelName);
         return 0;
     }
+}
 
+// What the player does on screen: the clickable objects (a UI object with a click handler, by its name and label text),
+// a click on one of them, a key press.
+public static class Ui
+{
     static IEnumerable<GameObject> Active() =>
         Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeInHierarchy);
 
@@ -263,20 +362,21 @@ static class Program
     static string Label(GameObject go) =>
         string.Join(" ", go.GetComponentsInChildren<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)).Select(l => l.text));
 
-    static IEnumerable<string> Clickables() =>
+    public static IEnumerable<string> Clickables() =>
         Active().Where(Receives).Select(g => g.name + (Label(g).Length > 0 ? " \"" + Label(g) + "\"" : ""));
 
-    static void Click(string text)
+    public static bool Click(string text)
     {
         var hit = Active().Where(Receives).FirstOrDefault(g => string.Equals(g.name, text, StringComparison.OrdinalIgnoreCase))
                ?? Active().Where(Receives).FirstOrDefault(g => Label(g).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
-        if (hit == null) { Console.WriteLine("[host] nothing to click named \"" + text + "\""); return; }
+        if (hit == null) { Console.WriteLine("[host] nothing to click named \"" + text + "\""); return false; }
         Console.WriteLine("[host] click " + hit.name);
         UICamera.Click(hit);
         PlayerLoop.RunFrames(1);
+        return true;
     }
 
-    static void Press(KeyCode key)
+    public static void Press(KeyCode key)
     {
         Console.WriteLine("[host] key " + key);
         Input.SetKey(key, true);

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class PopupTests : GameTest
+public class PopupTests : GameTest, IntegrationCallback
 {
     // The GUI base prefabs as the host's scenes put them: a "UI Root" holding UIRoot and GuiBasePrefabs.
     static void UiRoot()
@@ -84,7 +85,6 @@ public class PopupTests : GameTest
         var stats = Shown<StatisticsPopup>();
         var menu = stats.BeforeClosePopup;
         Assert.False(menu.gameObject.activeInHierarchy);
-        menu.CloseCross.gameObject.AddComponent<BoxCollider>(); // NGUI clicks reach a collider
 
         Assert.True(UICamera.Click(stats.crossButton.gameObject));
         PlayerLoop.RunFrames(30);
@@ -134,4 +134,47 @@ public class PopupTests : GameTest
         Session.CurrentLevel = null;
         Session.GameType = GameType.None;
     }
+
+    // The ruby shop as the main menu opens it, signed in through the partner's payment service (the server stand-in):
+    // one button per ruby pack, each going to the payment service, which answers unpaid.
+    [Fact]
+    public void EachRubyPackButtonOfThePaymentWindowGoesToThePaymentServiceWhichLeavesItUnpaid()
+    {
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
+        string page = Application.srcValue;
+        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=shopper-" + System.Guid.NewGuid().ToString("N");
+        var service = new GameObject("IntegrationService").AddComponent<IntegrationService>();
+        service.StartSystem(this);
+        for (int i = 0; i < 3000 && (service.Get(WealthType.RUBIES) == 0 || !Session.PaymentServiceExists()); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(1); }
+        Application.srcValue = page;
+        int rubies = service.Get(WealthType.RUBIES);
+        Assert.True(rubies > 0 && Session.PaymentServiceExists());
+        UiRoot();
+
+        ItemType[] packs = service.paymentService.ListAvailableRubiesPacks();
+        Assert.NotEmpty(packs);
+        for (int k = 0; k < packs.Length; k++)
+        {
+            GuiBase.OpenPaymentWindow();
+            PlayerLoop.RunFrames(60);
+            var shop = Shown<BuyScreenNew>();
+            Assert.Equal(packs.Length, shop.buyRubyButtonList.Count);
+            Assert.True(UICamera.Click(shop.buyRubyButtonList[k].gameObject));
+            PlayerLoop.RunFrames(30);
+            var error = Shown<PaymentErrorPopup>();
+            Assert.NotNull(error);
+            error.Close();
+            PlayerLoop.RunFrames(30);
+        }
+        Assert.Equal(rubies, service.Get(WealthType.RUBIES));
+        Session.Save = Session.sessionPlayer = null;
+    }
+
+    void IntegrationCallback.OnLoginFailed(string message) { }
+    void IntegrationCallback.OnConnectionFailed(string errorMessage) { }
+    void IntegrationCallback.OnAuthorizationSuccessSaveReady() { }
+    void IntegrationCallback.OnRubiesChanged() { }
+    void IntegrationCallback.OnLoadFromBackup() { }
+    void IntegrationCallback.OnFriendsReceived() { }
+    void IntegrationCallback.OnPaymentSystemInit() { }
 }

@@ -140,15 +140,8 @@ public class GameLogic : Script
 
         if (gui != null)
         {
-            try
-            {
-                gui.ManualStart();
-                The.ui.OnGuiStarted();
-            }
-            catch (Exception e)
-            {
-                Debug.LogError("Cannot start the GUI: " + e);
-            }
+            gui.ManualStart();
+            The.ui.OnGuiStarted();
         }
 
         foreach (var slot in Slots)
@@ -205,7 +198,7 @@ public class GameLogic : Script
                 if (slot.GetComponent<Node>() == null)
                     waypoints.Add(slot.gameObject.AddComponent<Node>());
             }
-            if (buildingSpawns.Count == 0)
+            if (!buildingSpawns.Exists(x => x.InitialBuilding == BuildingRole.Main))
             {
                 // No map in the scene: a line from castle to castle, the scenario's points spread along it.
                 Vector3 center = Camera.main != null ? new Vector3(Camera.main.transform.position.x, 0, 0) : Vector3.zero;

@@ -69,8 +69,16 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, position, rotation);
 
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type) => Find(type, false).ToArray();
+        public static Object[] FindObjectsOfType(Type type) => Typed(type, Find(type, false));
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+        // As Unity's, the array is of the asked type, so `FindObjectsOfType(typeof(X)) as X[]` works.
+        internal static Object[] Typed(Type type, IEnumerable<Object> found)
+        {
+            var list = found.ToList();
+            var array = (Object[])Array.CreateInstance(type, list.Count);
+            for (int i = 0; i < list.Count; i++) array[i] = list[i];
+            return array;
+        }
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T), false).Cast<T>().ToArray();
 
         // Scene objects that are active (components: on an active object); assets and inactive ones only when `all`.

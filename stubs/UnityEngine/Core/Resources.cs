@@ -64,7 +64,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object[] FindObjectsOfTypeAll(Type type) => Object.Find(type, true).ToArray();
+        public static Object[] FindObjectsOfTypeAll(Type type) => Object.Typed(type, Object.Find(type, true));
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1f };
 
         internal static void ClearCache() => cache.Clear();

@@ -200,10 +200,19 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         internal Mesh meshField;
+        Mesh ownMesh;
+        public Mesh sharedMesh { get => meshField; set => meshField = value; }
+        // As Unity's: the filter's own copy of its shared mesh (made on first use), so editing it leaves the prefab's alone.
         public Mesh mesh
         {
-            get { if (IsNull(meshField)) meshField = new Mesh(); return meshField; }
-            set => meshField = value;
+            get
+            {
+                if (IsNull(meshField)) meshField = ownMesh = new Mesh();
+                else if (!ReferenceEquals(meshField, ownMesh))
+                    meshField = ownMesh = new Mesh { name = meshField.name, vertices = meshField.vertices, uv = meshField.uv, triangles = meshField.triangles };
+                return meshField;
+            }
+            set => meshField = ownMesh = value;
         }
     }
 

@@ -17,7 +17,19 @@ public class GuiBasePrefabs : MonoBehaviour
                 new[] { "easyButton|normalButton|hardButton|madButton", "OneTimeButton", "" },
                 new[] { "easyButton|normalButton|hardButton|madButton", "OneTimeButton/RewardLabel", "UILabel" }
             }
-        }
+        },
+        {
+            "DailyBonusPopup", new[]
+            {
+                new[] { "Day1|Day2|Day3|Day4|Day5", "Back", "UISprite" },
+                new[] { "Day1|Day2|Day3|Day4|Day5", "Arrow", "UISprite" },
+                new[] { "Day1|Day2|Day3|Day4|Day5", "Label", "UILabel" }
+            }
+        },
+        { "WinScreenNewBuildings", new[] { new[] { "ButtonPanel", "PanelBackground", "UISprite" } } },
+        { "WinScreenNewItemsAvailable", new[] { new[] { "ButtonPanel", "PanelBackground", "UISprite" } } },
+        { "SmallUnitInfoPopup", new[] { new[] { "panelContents", "", "UIPanel" } } },
+        { "SmallBuildingInfoPopup", new[] { new[] { "panelContents", "", "UIPanel" } } }
     };
 
     public UIRoot uiRoot2D;
@@ -172,6 +184,14 @@ public class GuiBasePrefabs : MonoBehaviour
 
     private static void RegisterPopups()
     {
+        Transform smallPopupButton = Resources.Load(PopupPath + "SmallPopupButton", typeof(Transform)) as Transform;
+        if (smallPopupButton != null)
+        {
+            AddPath(smallPopupButton, "ButtonLabel", typeof(UILabel));
+            AddPath(smallPopupButton, "ButtonBg", typeof(UISprite));
+            AddPath(smallPopupButton, "", typeof(UIButton));
+            AddPath(smallPopupButton, "", typeof(BoxCollider));
+        }
         foreach (Type type in typeof(IngamePopup).Assembly.GetTypes())
         {
             if (!typeof(IngamePopup).IsAssignableFrom(type) || type.IsAbstract || type.IsGenericTypeDefinition)
@@ -214,21 +234,56 @@ public class GuiBasePrefabs : MonoBehaviour
             }
         }
 
-        foreach (Transform child in popup.GetComponentsInChildren<Transform>(true))
+        CompleteShopEntries(popup);
+
+        // the close buttons are clicked through their colliders, which the popup disables while another popup is above it
+        foreach (CloseButton close in popup.GetComponentsInChildren<CloseButton>(true))
         {
-            string lower = child.name.ToLowerInvariant();
-            if (child != popup.transform && lower.Contains("button") && child.FindChild("Label") == null)
+            AddPath(close.transform, "", typeof(BoxCollider));
+        }
+        foreach (CloseCross cross in popup.GetComponentsInChildren<CloseCross>(true))
+        {
+            AddPath(cross.transform, "", typeof(BoxCollider));
+        }
+
+        // a gift timer counts down on its own label
+        foreach (GiftTimer timer in popup.GetComponentsInChildren<GiftTimer>(true))
+        {
+            AddPath(timer.transform, "", typeof(UILabel));
+        }
+
+        // the small info popups scroll their contents in a clipped panel and colour their upgrade buttons
+        DefaultSmallPopup small = popup as DefaultSmallPopup;
+        if (small != null)
+        {
+            AddPath(small.panelContents, "", typeof(UIPanel));
+            foreach (GameObject button in new[] { small.buttonUpgrade, small.buttonUpgradeRuby })
             {
-                AddChild(child, "Label", typeof(UILabel));
+                AddPath(button.transform, "ButtonLabel", typeof(UILabel));
+                AddPath(button.transform, "ButtonBg", typeof(UISprite));
+                AddPath(button.transform, "", typeof(UIButton));
+                AddPath(button.transform, "", typeof(BoxCollider));
             }
         }
 
-        foreach (UILabel label in popup.GetComponentsInChildren<UILabel>(true))
+        // the friend button and the new item button are prefabs of their own: they run only as the copies the popups make
+        SendMassGiftPopup massGift = popup as SendMassGiftPopup;
+        if (massGift != null && massGift.extistingFriendButtonPrefab.transform.parent != null)
         {
-            if (label.GetComponent<LabelSizeListener>() == null)
-            {
-                label.gameObject.AddComponent<LabelSizeListener>();
-            }
+            DestroyImmediate(massGift.extistingFriendButtonPrefab.gameObject);
+            massGift.extistingFriendButtonPrefab = Resources.Load(PopupPath + "FriendButton", typeof(FriendButton)) as FriendButton;
+        }
+        WinScreenNewBuildings newBuildings = popup as WinScreenNewBuildings;
+        if (newBuildings != null && newBuildings.newItemPrefab.parent != null)
+        {
+            DestroyImmediate(newBuildings.newItemPrefab.gameObject);
+            newBuildings.newItemPrefab = NewItemButton();
+        }
+        WinScreenNewItemsAvailable newItems = popup as WinScreenNewItemsAvailable;
+        if (newItems != null && newItems.newItemPrefab.parent != null)
+        {
+            DestroyImmediate(newItems.newItemPrefab.gameObject);
+            newItems.newItemPrefab = NewItemButton();
         }
 
         string[][] extra;
@@ -252,10 +307,108 @@ public class GuiBasePrefabs : MonoBehaviour
                 }
             }
         }
+
+        foreach (Transform child in popup.GetComponentsInChildren<Transform>(true))
+        {
+            string lower = child.name.ToLowerInvariant();
+            if (child != popup.transform && lower.Contains("button") && child.FindChild("Label") == null)
+            {
+                AddChild(child, "Label", typeof(UILabel));
+            }
+        }
+
+        ListenLabelSizes(popup);
+    }
+
+    // A new building, unit, spell or artifact on the win screens: icon, name, level and the expiry timer, clicked for details.
+    private static Transform NewItemButton()
+    {
+        Transform button = Resources.Load(PopupPath + "NewItemButton", typeof(Transform)) as Transform;
+        AddPath(button, "", typeof(UIPanel));
+        AddPath(button, "", typeof(BoxCollider));
+        AddPath(button, "Label", typeof(UILabel));
+        AddPath(button, "ItemPanel/Sprite", typeof(UISprite));
+        AddPath(button, "ItemPanel/QtyPanel/LabelCount", typeof(UILabel));
+        AddPath(button, "ItemPanel/TimeoutPanel/Timer", typeof(CountDown));
+        ListenLabelSizes(button);
+        return button;
+    }
+
+    private static void ListenLabelSizes(Component root)
+    {
+        foreach (UILabel label in root.GetComponentsInChildren<UILabel>(true))
+        {
+            if (label.GetComponent<LabelSizeListener>() == null)
+            {
+                label.gameObject.AddComponent<LabelSizeListener>();
+            }
+        }
+    }
+
+    // The shop windows' entries: BuyScreenNew makes one button per ruby pack from its ButtonPrefab, the gold and
+    // stars windows hold one entry per exchange rate; each entry fades in on its own UIPanel and is clicked.
+    private static void CompleteShopEntries(IngamePopup popup)
+    {
+        BuyScreenNew rubies = popup as BuyScreenNew;
+        if (rubies != null)
+        {
+            rubies.buyRubyButtonList.Clear();
+            ShopEntry(rubies.ButtonPrefab.gameObject, "Money", "PriceButton/ButtonBack/ButtonLabel", "BonusButton/ButtonBack/ButtonBackGlow/BonusLabel");
+            AddPath(rubies.ButtonPrefab.transform, "PriceButton/ButtonBack/ButtonIcon", typeof(UISprite));
+            AddPath(rubies.ButtonPrefab.transform, "Lighter", null);
+            AddPath(rubies.ButtonPrefab.transform, "DialogTweenBlue", null);
+            AddPath(rubies.ButtonPrefab.transform, "DialogTweenRed", null);
+        }
+        BuyGoldBigScreenNew gold = popup as BuyGoldBigScreenNew;
+        if (gold != null)
+        {
+            ShopEntries(popup, gold.buyGold, RubySetup.GoldExchangeRates.Count);
+        }
+        BuyStarsScreenPopup stars = popup as BuyStarsScreenPopup;
+        if (stars != null)
+        {
+            ShopEntries(popup, stars.buyGold, RubySetup.StarsExchangeRates.Count);
+        }
+    }
+
+    private static void ShopEntries(IngamePopup popup, List<GameObject> entries, int count)
+    {
+        while (entries.Count < count)
+        {
+            entries.Add(AddChild(popup.transform, "BuyButton" + entries.Count, null).gameObject);
+        }
+        foreach (GameObject entry in entries)
+        {
+            ShopEntry(entry, "Money", "PriceButton/ButtonLabel", "BonusButton/BonusLabel");
+        }
+    }
+
+    private static void ShopEntry(GameObject entry, params string[] labels)
+    {
+        if (entry.GetComponent<UIPanel>() == null)
+        {
+            entry.AddComponent<UIPanel>();
+        }
+        if (entry.GetComponent<Collider>() == null)
+        {
+            entry.AddComponent<BoxCollider>();
+        }
+        foreach (string label in labels)
+        {
+            AddPath(entry.transform, label, typeof(UILabel));
+        }
     }
 
     private static void AddPath(Transform parent, string path, Type componentType)
     {
+        if (path.Length == 0)
+        {
+            if (componentType != null && parent.GetComponent(componentType) == null)
+            {
+                parent.gameObject.AddComponent(componentType);
+            }
+            return;
+        }
         string[] parts = path.Split('/');
         Transform current = parent;
         for (int i = 0; i < parts.Length; i++)

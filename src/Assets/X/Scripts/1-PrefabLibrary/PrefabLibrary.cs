@@ -66,8 +66,8 @@ public static class PrefabLibrary
 	public static BuildingPrefabConfig GetBuildingPrefabConfig(BuildingKind buildingKind)
 	{
 		BuildingPrefabConfig building;
-		if (buildings.TryGetValue(buildingKind, out building))
-			return buildings[buildingKind];
+		if (buildings.TryGetValue(buildingKind, out building) && building != null)
+			return building;
 
 		building = GameLogic.AddPlainBuildingPrefab(buildingKind);
 		if (building != null)

@@ -29,6 +29,8 @@ public class SimpleDialog : Dialog
 
     private void Update()
     {
+        if (config == null)
+            return;
         base.Update();
         if (expireTime != null && IsExpired())
         {

@@ -1000,6 +1000,14 @@ public class PlayerClass
             }
             heroSpellContainer.AddSpells(monsterSpells, heroKind, level, true, level);
         }
+        // the race's special hero spells (Healing, the med pack), whose buttons the BottomPanel shows on its right
+        if (TiersSetup.AdditionalSpellsRight.ContainsKey(Race))
+        {
+            foreach (var tier in TiersSetup.AdditionalSpellsRight[Race].Values)
+            {
+                ResearchSpells(tier);
+            }
+        }
         newHero.ai = newHero.GetComponent<AbstractAI>();
         if (Control == PlayerControl.Computer)
         {
