@@ -16,7 +16,9 @@
 //                          BottomPanel with its ability buttons, ConfigButton, ButtonBuild, MaximizeMinimizeButton,
 //                          SoundOnOffButton), the Level01Scenario spawns the hero (with his Healing) and its intro
 //                          cinematic talks (nextDialog, fastForwardButton); the tutorial's goals and dialogs follow.
-// A new profile meets the upgrade screen only once a level is done (SessionPlayer.LoadUpgradeScreenOrNextLevel).
+// A new profile meets the upgrade screen only once a level is done (SessionPlayer.LoadUpgradeScreenOrNextLevel): the
+// unlock panel's units tab over the campaign's world map; toMapButton shows the map's level buttons (LevelButton2, ...),
+// a level button (then the difficulty choice, e.g. normalButton) loads that level.
 //
 // The host that does Unity's part for the game's scripts: it registers the scenes (their root objects and the
 // game's components on them, since the scenes themselves are not written), loads the first scene and runs the
@@ -45,7 +47,7 @@ public static class Scenes
         { "LoadingVersus", new[] { UiRoot, new[] { "LoadingVersus", "ScreenManager", "LoadingVersus" } } },
         { "MainMenu", new[] { UiRoot, new[] { "IntegrationService", "IntegrationService" }, new[] { "MainMenu", "ScreenManager", "Multiplayer", "AdditiveLoader", "MainMenu" } } },
         { "MainMenuAdditive", new string[0][] },
-        { "UpgradeScreen", new[] { UiRoot, new[] { "UpgradeScreen", "ScreenManager", "UpgradeScreen" } } },
+        { "UpgradeScreen", new[] { UiRoot, new[] { "UpgradeScreen", "ScreenManager", "Multiplayer", "UpgradeScreen" } } },
         { "Multiplayer", new[] { UiRoot, new[] { "Multiplayer", "ScreenManager", "Multiplayer" } } },
         { "StarringComixScene", new[] { UiRoot, new[] { "StarringComix", "StarringComix" } } },
         { "Benchmark2", Level("BenchmarkScenario") },
@@ -62,6 +64,7 @@ public static class Scenes
         { "Loading", LoadingLabels },
         { "LoadingVersus", LoadingLabels },
         { "MainMenu", MenuButtons },
+        { "UpgradeScreen", UpgradeScreenPrefabs },
     };
 
     // The main menu's button prefabs: an NGUI image button with its sprite, collider and label (MainMenu.AddButton uses them).
@@ -133,6 +136,89 @@ public static class Scenes
                 (texture.transform.FindChild(hidden) ?? Child(texture, hidden).transform).gameObject.SetActive(false);
         }
         return screen.gameObject;
+    }
+
+    // The upgrade screen's prefabs: the world map (made from the WorldMap script, with the campaigns' maps) and the unlock
+    // panel, their game components inside filled (three levels deep) and the children that their code looks up by name.
+    static void UpgradeScreenPrefabs(GameObject root)
+    {
+        foreach (var screen in root.GetComponents<UpgradeScreen>())
+        {
+            if (screen.WorldMapPrefab == null || screen.WorldMapPrefab.GetComponent<WorldMap>() == null)
+            {
+                if (screen.WorldMapPrefab != null) Object.DestroyImmediate(screen.WorldMapPrefab.gameObject);
+                screen.WorldMapPrefab = WorldMapPrefab().transform;
+            }
+            var panel = screen.WindowPanelUnlockPrefab;
+            FillInside(panel);
+            Path(panel.MoneyPanel, "Bank", typeof(BoxCollider));
+            Path(panel.transform, "WindowBg");
+            foreach (var button in new DefaultUnlockButton[] { panel.UnitUnlockButtonPrefab, panel.SpellUnlockButtonPrefab, panel.BuildingUnlockButtonPrefab })
+            {
+                Path(button.transform, "", typeof(BoxCollider), typeof(UIButtonScale));
+                Path(button.transform, "TextureGameObject/Texture", typeof(UISprite));
+            }
+            Path(panel.SpellUnlockButtonPrefab.transform, "SpellDescr", typeof(UILabel));
+            foreach (var label in new[] { "OtherIcons/LabelWood", "OtherIcons/LabelCrystal", "OtherIcons/LabelHealth", "OtherIcons/LabelTime", "DescrBottom" })
+                Path(panel.BuildingUnlockButtonPrefab.transform, label, typeof(UILabel));
+            foreach (var button in new[] { panel.heroButton, panel.buildButton, panel.levelsButton, panel.unlocksButton, panel.equipmentButton, panel.menuButton, panel.toMapButton, panel.nextButton, panel.prevButton })
+            {
+                Path(button.transform, "", typeof(BoxCollider));
+                Path(button.transform, "Background", typeof(UISprite));
+            }
+        }
+    }
+
+    static WorldMap WorldMapPrefab()
+    {
+        var map = (WorldMap)Resources.Load("WorldMap", typeof(WorldMap));
+        if (map.HumanMap.transform.FindChild("LevelButtons") != null) return map;
+        FillInside(map);
+        Path(map.draggablePanel.transform, "", typeof(UIPanel));
+        Path(map.friendList.chatWindowPrefab.ChatLog, "", typeof(UILabel));
+        Object.DestroyImmediate(map.HumanMap);
+        Object.DestroyImmediate(map.NatureMap);
+        map.HumanMap = CampaignMap(Campaign.HumanCampaign);
+        map.NatureMap = CampaignMap(Campaign.NatureCampaign);
+        return map;
+    }
+
+    // A campaign's map: its Texture and its LevelButtons, one per level of the campaign (and the endless level's where the
+    // campaign has one), each with the icon, dialog, stars and dots that LevelButtonNew shows.
+    static GameObject CampaignMap(Campaign campaign)
+    {
+        var map = ((Transform)Resources.Load(campaign + "Map", typeof(Transform))).gameObject;
+        Path(map.transform, "Texture", typeof(UITexture));
+        var buttons = Path(map.transform, "LevelButtons");
+        var config = CampaignSetup.Campaigns[campaign];
+        foreach (var level in config.Levels.Select(l => l.Index).Concat(config.IsEndlessEnabled() ? new[] { config.Levels.Count + 1 } : new int[0]))
+        {
+            bool endless = level > config.Levels.Count;
+            var button = Path(buttons, endless ? "LevelButtonEndless" : "LevelButton" + level, typeof(UIButton), typeof(BoxCollider), typeof(LevelButtonNew));
+            var script = button.GetComponent<LevelButtonNew>();
+            script.levelIndex = level;
+            script.endlessLevel = endless;
+            Path(button, "Icon", typeof(UISprite));
+            Path(button, "Dialog/Label", typeof(UILabel));
+            Path(button, "Dialog/DialogWindow", typeof(UISprite));
+            Path(button, "Stars/StarsDone", typeof(UISprite));
+            Path(button, "Stars/StarsUndone", typeof(UISprite));
+            Path(button, "Dots/Dot", typeof(UISprite));
+        }
+        return map;
+    }
+
+    // A prefab's game components inside filled with placeholders, three levels deep (as GuiBasePrefabs completes the popups).
+    static void FillInside(Component prefab)
+    {
+        ProjectAssets.Refer(prefab);
+        for (int level = 0; level < 3; level++)
+            foreach (var component in prefab.GetComponentsInChildren<MonoBehaviour>(true))
+                if (component != prefab && component.GetType().Assembly == Game)
+                {
+                    PlayerLoop.FillSerializedFields(component);
+                    ProjectAssets.Refer(component);
+                }
     }
 
     // A level scene's objects: the scenario's building spawns stand on slots (Spawn.Awake looks for its Slot), where
@@ -314,7 +400,7 @@ public static class ProjectAssets
             {
                 var placeholder = field.GetValue(component) as Object;
                 var asset = Resources.Load(component.GetType().Name + "." + field.Name, field.FieldType);
-                if (asset == null) continue;
+                if (asset == null || asset == placeholder) continue;
                 if (placeholder != null) Object.DestroyImmediate(placeholder is Component ? ((Component)placeholder).gameObject : placeholder);
                 field.SetValue(component, asset);
             }
