@@ -1,6 +1,5 @@
-// Start (from the repository; the game writes PlayerPrefs.txt into the current folder, hence the empty one):
-//   dotnet run --project stubs/GameServer -- --port 8090 &
-//   cd "$(mktemp -d)" && dotnet run --project "$OLDPWD/host" -- server=http://127.0.0.1:8090/ --wait 300 --click SkipButton --wait 900 --list --click Singleplayer --wait 100 --click HumanCampaign --wait 100 --key Space --wait 100 --list --wait 3800 --list
+// Start (from the repository; the game writes PlayerPrefs.txt into the current folder, hence the empty one): the README's
+// command, which starts the game-server stand-in on 8090 and runs this host with server=http://127.0.0.1:8090/ and its steps.
 // What each step shows ("[host] scene X" when a scene loads, "[host] clickable: ..." for each --list):
 //   --wait 300             Logo, then Loader with the intro comic ("Loaded files.txt").
 //   --click SkipButton     skips the intro comic: MainMenu (logged twice) and MainMenuAdditive.
@@ -10,21 +9,28 @@
 //   --click Singleplayer   the campaign choice popup; --click HumanCampaign (free for a new profile) picks campaign1:
 //                          "Loading scene level01comix", the Loading scene ("press any key").
 //   --key Space --wait 100 --list   level01comix: the Level01Comixx comic shows its pages, frames and bubbles one by one
-//                          (SkipButton and NextButton on screen; NextButton steps, SkipButton skips to the level).
-//   --wait 3800 --list     the comic ends by itself after its ~66 s: "Loading scene level01", the Loading scene (its hint
-//                          timer ends it; a key ends it sooner), then level01: GameLogic starts the HUD (GameGUI, the
-//                          BottomPanel with its ability buttons, ConfigButton, ButtonBuild, MaximizeMinimizeButton,
-//                          SoundOnOffButton), the Level01Scenario spawns the hero (with his Healing) and its intro
-//                          cinematic talks (nextDialog, fastForwardButton); the tutorial's goals and dialogs follow.
-// A new profile meets the upgrade screen only once a level is done (SessionPlayer.LoadUpgradeScreenOrNextLevel): the
-// unlock panel's units tab over the campaign's world map; toMapButton shows the map's level buttons (LevelButton2, ...),
-// a level button (then the difficulty choice, e.g. normalButton) loads that level.
+//                          (SkipButton and NextButton on screen); --click SkipButton skips to the level.
+//   --wait 1900 --list     "Loading scene level01", the Loading scene, then level01: GameLogic starts the HUD (the
+//                          BottomPanel with its ability buttons: steamshot, revogirl, healing ...), the Level01Scenario
+//                          spawns the hero, who walks to the lumbermill's slot in its intro cinematic; the slots' build
+//                          buttons (lumbermill-building-icon16 in .../LumbermillPoint/...), the tutorial's dialog cloud.
+//   --click "LumbermillPoint lumbermill"   the lumbermill is built (the tutorial speeds it up); --click revogirl researches
+//                          Revo girls, the second builds one; she walks right and stops at the second slot, where
+//                          --click "SecondLumbermillPoint lumbermill" builds the second lumbermill; --click revogirl another girl.
+//   --hold RightArrow 400  the hero, let go, walks right to the shooting lesson; ants come; --hold Alpha1 800 shoots them
+//                          (a bullet a shot); --key F1 sends girls; --hold RightArrow 600 --hold Alpha1 1500 walks on
+//                          and shoots at the computer's castle, which falls: "Saved to server hash:...".
+//   --wait 600 --list      the victory screen (rewardButton ...); --click rewardButton: the Loading scene, then
+//                          UpgradeScreen: the unlock panel's units tab over the campaign's world map; --click toMapButton
+//                          shows the map's level buttons (LevelButton2, ...); --click LevelButton2, --click normalButton
+//                          (the difficulty) loads level02, whose scenario starts its intro cinematic (nextDialog).
 //
 // The host that does Unity's part for the game's scripts: it registers the scenes (their root objects and the
 // game's components on them, since the scenes themselves are not written), loads the first scene and runs the
 // player loop. Game arguments (name=value) reach the game through the command line, as Unity's do.
 // Host arguments, run in order:  --frames N (run N frames; default: until Application.Quit)  --wait N
-// --click TEXT (a UI object by its label text or name)  --key KEYCODE  --list (the clickable objects now on screen)
+// --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents)  --key KEYCODE
+// --hold KEYCODE N (held for N frames)  --list (the clickable objects now on screen)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -234,9 +240,29 @@ public static class Scenes
                 if (spawn.AllowedBuildings.Count == 0)
                     spawn.AllowedBuildings.AddRange(new[] { BuildingRole.WoodGenerator, BuildingRole.CrystalGenerator, BuildingRole.DefenseTower });
             }
+        foreach (var scenario in root.GetComponents<NativeScenario>())
+        {
+            string layout;
+            if (!Layouts.TryGetValue(scenario.GetType().Name, out layout)) continue;
+            var items = layout.Split(' ');
+            for (int i = 0; i + 1 < items.Length; i += 2)
+            {
+                var value = scenario.GetType().GetField(items[i]).GetValue(scenario);
+                var points = value as System.Collections.IList ?? new[] { value };
+                for (int k = 0; k < points.Count; k++)
+                    ((Component)points[k]).transform.position = new Vector3(float.Parse(items[i + 1]) + 2 * k, 0, 0);
+            }
+        }
         foreach (var gui in root.GetComponents<GameGUI>())
             Hud(gui);
     }
+
+    // Where a level's scene puts the scenario's points on the way from the player's castle (left) to the computer's
+    // (right), as its tutorial walks them; a level not listed has its points spread along the way in field order.
+    static readonly Dictionary<string, string> Layouts = new Dictionary<string, string>
+    {
+        { "Level01Scenario", "HeroSpawn -42 LumbermillPoint -32 SecondLumbermillPoint -20 girlsStopPoint -14 ShootTraningPoint -6 AntMove -2 ShootTraningSpawnPoint 8 ShootTraningSpawnPoint2 10 IdleAnts 24 IdleArchers 32" },
+    };
 
     // The level HUD's prefabs, completed as GuiBasePrefabs completes the popups: the game's components inside filled
     // (three levels deep), and the children that the HUD code looks up by name, with the widgets it reads on them.
@@ -244,10 +270,40 @@ public static class Scenes
     {
         var panel = gui.BottomPanelPrefab;
         foreach (var prefab in new Component[] { panel, gui.SmallUpgradeButtonPrefab, gui.SmallBuildPanelPrefab, gui.cinematicPrefab })
-            for (int level = 0; level < 3; level++)
-                foreach (var component in prefab.GetComponentsInChildren<MonoBehaviour>(true))
-                    if (component != prefab && component.GetType().Assembly == Game) PlayerLoop.FillSerializedFields(component);
-        Path(panel.headerPanelResourcesRight, "ResourceListenerGold");
+            FillInside(prefab);
+        // The bottom panel's ability buttons are AbilityButtons (their shortcut keys and prices), with the children Awake looks up.
+        if (!(panel.AbilityButtonPrefab is AbilityButton))
+        {
+            var ability = (AbilityButton)Resources.Load("AbilityButton", typeof(AbilityButton));
+            Path(ability.transform, "", typeof(BoxCollider));
+            Path(ability.ShortCutPanel.transform, "KeycodeLabel", typeof(UILabel));
+            foreach (var price in new[] { "Crystal", "Wood", "Bullets", "Energy", "Gold" })
+                Path(ability.Price.transform, price + "/Label", typeof(UILabel));
+            Object.DestroyImmediate(panel.AbilityButtonPrefab.gameObject);
+            panel.AbilityButtonPrefab = ability;
+        }
+        // The campaign victory screen: its stars are sprites, its reward and stats buttons clickable.
+        var win = gui.WinScreenNewPrefab;
+        FillInside(win);
+        foreach (var star in new[] { win.star1, win.star2, win.star3, win.star4 })
+            Path(star, "", typeof(UISprite));
+        foreach (var button in new[] { win.rewardButton, win.rewardButtonSmall, win.statsButton, win.shareButton, win.shareButtonBig })
+            Path(button.transform, "", typeof(BoxCollider));
+        // The price that floats up from a button when paid: its Label moves and fades.
+        Path((Transform)Resources.Load("PriceCost", typeof(Transform)), "Label", typeof(UILabel), typeof(TweenPosition));
+        // A slot's build button and a building's upgrade button send Activate when clicked (NGUI's UIButtonMessage in the prefab).
+        foreach (var button in new Component[] { gui.SmallBuildPanelPrefab.smallBuildButtonPrefab, gui.SmallUpgradeButtonPrefab })
+            Path(button.transform, "", typeof(BoxCollider), typeof(UIButtonMessage)).GetComponent<UIButtonMessage>().functionName = "Activate";
+        // The header's wood, crystal and gold counters, with the sprites and labels a ResourcesListener shows.
+        foreach (var type in new[] { ResourceType.Wood, ResourceType.Crystal, ResourceType.Gold })
+        {
+            var counter = Path(panel.headerPanelResourcesRight, "ResourceListener" + type, typeof(ResourcesListener), typeof(BoxCollider));
+            counter.GetComponent<ResourcesListener>().ListenerResourceType = type;
+            foreach (var part in new[] { "Resources-Orb", "Resources-Bg", "Resources-Frame", "Icon" })
+                Path(counter, part, typeof(UISprite));
+            foreach (var part in new[] { "Label", "LabelFull" })
+                Path(counter, part, typeof(UILabel));
+        }
         Path(panel.headerPanelResourcesRight, "MaximizeMinimizeButton/BackgroundMinMax", typeof(UISprite));
         Path(panel.headerPanelResourcesRight, "SoundOnOffButton/BackgroundSoundToggle", typeof(UISprite));
         Path(panel.headerPanelLeft, "ConfigButton");
@@ -425,6 +481,7 @@ static class Program
                 case "--frames": case "--wait": PlayerLoop.RunFrames(int.Parse(value)); i++; ranFrames = true; break;
                 case "--click": Ui.Click(value); i++; break;
                 case "--key": Ui.Press((KeyCode)Enum.Parse(typeof(KeyCode), value, true)); i++; break;
+                case "--hold": Ui.Hold((KeyCode)Enum.Parse(typeof(KeyCode), value, true), int.Parse(args[i + 2])); i += 2; ranFrames = true; break;
                 case "--list": foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line); break;
             }
             if (PlayerLoop.QuitRequested) break;
@@ -443,18 +500,34 @@ public static class Ui
         Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeInHierarchy);
 
     static bool Receives(GameObject go) =>
-        go.GetComponents<MonoBehaviour>().Any(c => c is UIEventListener || c.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+        go.GetComponents<MonoBehaviour>().Any(c => c is UIEventListener || HasOnClick(c.GetType()));
+
+    static bool HasOnClick(Type type) =>
+        type != null && (type.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null || HasOnClick(type.BaseType));
 
     static string Label(GameObject go) =>
         string.Join(" ", go.GetComponentsInChildren<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)).Select(l => l.text));
 
-    public static IEnumerable<string> Clickables() =>
-        Active().Where(Receives).Select(g => g.name + (Label(g).Length > 0 ? " \"" + Label(g) + "\"" : ""));
+    // What is seen of it beside its text: its icons' sprite names, and where it stands (the objects it is under).
+    static string Looks(GameObject go) =>
+        string.Join(" ", go.GetComponentsInChildren<UISprite>().Select(x => x.spriteName).Concat(go.GetComponentsInChildren<XmlSprite>().Select(x => x.spriteName))
+            .Where(x => !string.IsNullOrEmpty(x)).Distinct()) + " in " + string.Join("/", Ancestors(go));
 
+    static IEnumerable<string> Ancestors(GameObject go)
+    {
+        for (var t = go.transform.parent; t != null; t = t.parent) yield return t.name;
+    }
+
+    public static IEnumerable<string> Clickables() =>
+        Active().Where(Receives).Select(g => g.name + (Label(g).Length > 0 ? " \"" + Label(g) + "\"" : "") + " [" + Looks(g) + "]");
+
+    // By its name, else by its label text, else by words all found in its name, text, icons and the objects it is under.
     public static bool Click(string text)
     {
+        var words = text.Split(' ');
         var hit = Active().Where(Receives).FirstOrDefault(g => string.Equals(g.name, text, StringComparison.OrdinalIgnoreCase))
-               ?? Active().Where(Receives).FirstOrDefault(g => Label(g).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+               ?? Active().Where(Receives).FirstOrDefault(g => Label(g).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+               ?? Active().Where(Receives).FirstOrDefault(g => words.All(w => (g.name + " " + Label(g) + " " + Looks(g)).IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
         if (hit == null) { Console.WriteLine("[host] nothing to click named \"" + text + "\""); return false; }
         Console.WriteLine("[host] click " + hit.name);
         UICamera.Click(hit);
@@ -462,11 +535,14 @@ public static class Ui
         return true;
     }
 
-    public static void Press(KeyCode key)
+    public static void Press(KeyCode key) => Hold(key, 1);
+
+    // Holds a key down for some frames, then lets it go.
+    public static void Hold(KeyCode key, int frames)
     {
-        Console.WriteLine("[host] key " + key);
+        Console.WriteLine("[host] key " + key + (frames > 1 ? " held for " + frames + " frames" : ""));
         Input.SetKey(key, true);
-        PlayerLoop.RunFrames(1);
+        PlayerLoop.RunFrames(frames);
         Input.SetKey(key, false);
         PlayerLoop.RunFrames(1);
     }

@@ -280,7 +280,7 @@ public class MobAI : AbstractAI
             monster.StopMove();
             monster.StartLookAtTarget(target);
         }
-        else
+        else if (AllowMove)
         {
             monster.StartMove(target.graphTraveler.graphPosition);
         }
@@ -333,6 +333,10 @@ public class MobAI : AbstractAI
 
     public virtual bool MoveToDefaultPosition()
     {
+        if (!AllowMove)
+        {
+            return false;
+        }
         if (monster.ContinueToFollowTarget())
         {
             return true;

@@ -161,3 +161,16 @@ public class UIButtonScale : MonoBehaviour
         TweenScale.Begin(tweenTarget.gameObject, duration, isPressed ? Times(pressed) : (mHovered ? Times(hover) : mScale)).method = UITweener.Method.EaseInOut;
     }
 }
+
+// A prefab's button that, when clicked, sends its function name to a target (itself by default) with the button as argument.
+public class UIButtonMessage : MonoBehaviour
+{
+    public GameObject target;
+    public string functionName;
+
+    void OnClick()
+    {
+        if (enabled && !string.IsNullOrEmpty(functionName))
+            (target ?? gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+    }
+}

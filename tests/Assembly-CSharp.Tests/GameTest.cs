@@ -14,6 +14,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         PlayerLoop.Reset();
+        GuiBase.ResourceListeners.Clear(); // the resource counters of an earlier test's world, dropped without OnDestroy
         PlayerPrefs.FilePath = prefs;
         PlayerPrefs.Reload();
     }

@@ -1,11 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class GameLogic : Script
 {
     private const float DefaultLineHalfWidth = 50f;
+    private const float CastleMargin = 5f;
     private const float SpeedHackTolerance = 1.5f;
     private const float SpeedHackWindow = 10f;
     private const float MaxTimeScale = 4f;
@@ -200,12 +202,21 @@ public class GameLogic : Script
             }
             if (!buildingSpawns.Exists(x => x.InitialBuilding == BuildingRole.Main))
             {
-                // No map in the scene: a line from castle to castle, the scenario's points spread along it.
+                // No map in the scene: a line from castle to castle, the scenario's points on it where the scene put
+                // them, or spread along it where the scene left them all in one place.
                 Vector3 center = Camera.main != null ? new Vector3(Camera.main.transform.position.x, 0, 0) : Vector3.zero;
                 Vector3 left = center - new Vector3(DefaultLineHalfWidth, 0, 0);
                 Vector3 right = center + new Vector3(DefaultLineHalfWidth, 0, 0);
-                for (int i = 0; i < waypoints.Count; i++)
-                    waypoints[i].transform.position = Vector3.Lerp(left, right, (i + 1f) / (waypoints.Count + 1));
+                if (waypoints.Exists(x => x.position.x != waypoints[0].position.x))
+                {
+                    left = new Vector3(waypoints.Min(x => x.position.x) - CastleMargin, 0, 0);
+                    right = new Vector3(waypoints.Max(x => x.position.x) + CastleMargin, 0, 0);
+                }
+                else
+                {
+                    for (int i = 0; i < waypoints.Count; i++)
+                        waypoints[i].transform.position = Vector3.Lerp(left, right, (i + 1f) / (waypoints.Count + 1));
+                }
                 waypoints.Add(CreateCastle("HumanCastleNode", left, Player.Human));
                 waypoints.Add(CreateCastle("ComputerCastleNode", right, Player.Computer));
             }
@@ -314,6 +325,11 @@ public class GameLogic : Script
 
         UpdateVision();
         CheckSpeedHack();
+        foreach (var pair in The.Players.players)
+        {
+            pair.Value.StopHeroIfNotMoved();
+            pair.Value.CastQueuedSpells();
+        }
 
         if (!GameEnded && cInput.GetKeyDown("Pause"))
         {
@@ -607,6 +623,20 @@ public class GameLogic : Script
         AddDisabled(prefab.gameObject, typeof(Building), typeof(Attackable), typeof(GraphTraveler), typeof(HealthBar));
         var config = NewPrefabConfig();
         config.Buildings.Add(prefab);
+        PrefabLibrary.Add(new List<PrefabConfig> { config });
+        Destroy(config.gameObject);
+        return prefab;
+    }
+
+    // A hit's effect (blood, sparks): the game's Blood effect, which emits from the particle systems it holds.
+    internal static DamageEffectPrefab AddPlainDamageEffectPrefab(DamageEffect damageEffect)
+    {
+        if (damageEffect == DamageEffect.None)
+            return null;
+        var prefab = (Blood)Resources.Load("DamageEffects/" + damageEffect, typeof(Blood));
+        prefab.DamageEffect = damageEffect;
+        var config = NewPrefabConfig();
+        config.DamageEffects.Add(prefab);
         PrefabLibrary.Add(new List<PrefabConfig> { config });
         Destroy(config.gameObject);
         return prefab;

@@ -14,11 +14,12 @@ public class GameResources : Dictionary<ResourceType, int>
         Set(ResourceType.Crystal, crystal);
     }
 
-    public GameResources(int wood, int crystal, int energy, int gold)
+    // The game's data passes gold third and energy (bullets, mana) fourth: Healing costs (0, 0, 100, 0) in gold, SteamShot (0, 0, 0, 1) a bullet.
+    public GameResources(int wood, int crystal, int gold, int energy)
         : this(wood, crystal)
     {
-        Set(ResourceType.Energy, energy);
         Set(ResourceType.Gold, gold);
+        Set(ResourceType.Energy, energy);
     }
 
     public GameResources(GameResources other)

@@ -12,6 +12,7 @@ public class Cinematic : Script
 
     internal bool cinematicEnabled;
     private bool fastForward;
+    private DialogCloudCinematic currentPanel;
 
     public void SetEnabled(bool enabled, bool animate)
     {
@@ -58,13 +59,21 @@ public class Cinematic : Script
         }
     }
 
+    // A closed dialog destroys its panel (DialogCloudCinematic.Configure): each dialog gets a copy of the prefab's panel,
+    // which stays hidden as the template; an open one is reused.
     public DialogCloudCinematic GetDialogPanel()
     {
         if (dialogPanel == null)
             dialogPanel = GetComponentInChildren<DialogCloudCinematic>();
-        if (dialogPanel != null)
-            NGUITools.SetActive(dialogPanel.gameObject, true);
-        return dialogPanel;
+        if (dialogPanel == null)
+            return null;
+        if (currentPanel == null)
+        {
+            NGUITools.SetActive(dialogPanel.gameObject, false);
+            currentPanel = NGUITools.AddChild(gameObject, dialogPanel.gameObject).GetComponent<DialogCloudCinematic>();
+        }
+        NGUITools.SetActive(currentPanel.gameObject, true);
+        return currentPanel;
     }
 
     public void ResizeLines()

@@ -144,9 +144,9 @@ public class UI : Script
         var local = The.Players.Local;
         if (local == null || !Monster.IsAlive(local.Hero))
             return;
-        if (Input.GetKeyDown(KeyCode.LeftArrow) || Input.GetKeyDown(KeyCode.A))
+        if (Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.A))
             local.MoveHero(GraphDirection.Left);
-        else if (Input.GetKeyDown(KeyCode.RightArrow) || Input.GetKeyDown(KeyCode.D))
+        else if (Input.GetKey(KeyCode.RightArrow) || Input.GetKey(KeyCode.D))
             local.MoveHero(GraphDirection.Right);
     }
 
@@ -238,7 +238,9 @@ public class UI : Script
             CancelSpell(targetingSpell);
 
         bool result;
-        if (spell.caster != null && spell.spellContainer != null)
+        if (spell.config.DefaultAttack)
+            result = spell.Cast(null, true, false); // the hero's own attack fires now: Spell.OnEnqueue never queues it
+        else if (spell.caster != null && spell.spellContainer != null)
             result = spell.spellContainer.Enqueue(spell);
         else
             result = spell.Cast(null, true, false);

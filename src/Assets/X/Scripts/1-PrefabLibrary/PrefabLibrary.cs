@@ -109,6 +109,10 @@ public static class PrefabLibrary
 		if (damageEffects.TryGetValue(damageEffect, out damageEffectPref))
 			return damageEffectPref;
 
+		damageEffectPref = GameLogic.AddPlainDamageEffectPrefab(damageEffect);
+		if (damageEffectPref != null)
+			return damageEffectPref;
+
 		Debug.Log(string.Format("Cannot find damage effects {0} prefab", damageEffect));
 		return null;
 	}

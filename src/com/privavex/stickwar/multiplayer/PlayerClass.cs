@@ -44,6 +44,8 @@ public class PlayerClass
 
     private Node rallyNode;
 
+    private int heroMoveFrame = -1;
+
     private ProtectedResources resources;
 
     private readonly ResourceSpeed resourceFractions = new ResourceSpeed();
@@ -1022,11 +1024,31 @@ public class PlayerClass
         return newHero;
     }
 
+    // The hero walks while he is told to each frame (a move key held, a scenario's loop); left alone, he stops.
     public void MoveHero(GraphDirection direction)
     {
         if (Hero != null && Hero.CanMove())
         {
             Hero.StartMove(direction);
+            heroMoveFrame = Time.frameCount;
+        }
+    }
+
+    // The spells queued from the HUD (the hero's shot, a unit to build once it can be paid) are cast as soon as they can be.
+    internal void CastQueuedSpells()
+    {
+        if (Monster.IsAlive(Hero))
+            Hero.SpellContainer.TryCastQueuedSpell();
+        UnitBuildContainer.TryCastQueuedSpell();
+    }
+
+    internal void StopHeroIfNotMoved()
+    {
+        if (heroMoveFrame >= 0 && Time.frameCount > heroMoveFrame + 1)
+        {
+            heroMoveFrame = -1;
+            if (Monster.IsAlive(Hero))
+                Hero.StopMove();
         }
     }
 

@@ -12,7 +12,7 @@ public class ResourceConfig
     {
         get
         {
-            return new GameResources(Wood, Crystals, Energy, Gold);
+            return new GameResources(Wood, Crystals, Gold, Energy);
         }
     }
 }
