@@ -86,6 +86,13 @@ public static class Scenes
                         go.AddComponent<UIImageButton>().target = Child(go, "Background").AddComponent<UISprite>();
                         Child(go, "Label").AddComponent<UILabel>();
                     }
+        // The friend list's own prefabs (its friend buttons, its chat window) stay prefabs; the chat log is a label.
+        foreach (var menu in root.GetComponents<MainMenu>())
+            if (menu.friendListPrefab != null)
+            {
+                FillInside(menu.friendListPrefab);
+                Path(menu.friendListPrefab.chatWindowPrefab.ChatLog, "", typeof(UILabel));
+            }
         foreach (var menu in root.GetComponents<MainMenu>())
             if (menu.campaignSelectionScreenPrefab == null || menu.campaignSelectionScreenPrefab.GetComponent<CampaignSelectionScreen>() == null)
             {
@@ -444,13 +451,20 @@ public static class ProjectAssets
         return config;
     }
 
-    // Points a scene component's references to project assets at them: the ProjectConfig prefab; the prefabs (fields named
+    // Points a scene component's references to project assets at them: the ProjectConfig prefab; no prefab configs (the
+    // game makes a plain prefab for each kind it is asked for); the prefabs (fields named
     // ...Prefab, which the code instantiates) as assets, not as live scene objects, so that only their copies run; and the
     // localization's language files (one TextAsset per language of the config, named after it; their texts are not here).
     public static void Refer(Component component)
     {
         foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             if (field.FieldType == typeof(ProjectConfig)) field.SetValue(component, Config);
+            else if (field.FieldType == typeof(List<PrefabConfig>))
+            {
+                foreach (var placeholder in (List<PrefabConfig>)field.GetValue(component) ?? new List<PrefabConfig>())
+                    if (placeholder != null) Object.DestroyImmediate(placeholder.gameObject);
+                field.SetValue(component, new List<PrefabConfig>());
+            }
             else if (field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) && !field.FieldType.IsAbstract
                      && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
             {

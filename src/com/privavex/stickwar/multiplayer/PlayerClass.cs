@@ -1399,6 +1399,11 @@ public class PlayerClass
         FindMainSpawns(out ownMain, out enemyMain);
         defaultSpawn = ownMain.HasValue ? GetNearest(waypoints, ownMain.Value) : (DefaultDirection == GraphDirection.Right ? left : right);
         defaultTarget = enemyMain.HasValue ? GetNearest(waypoints, enemyMain.Value) : (DefaultDirection == GraphDirection.Right ? right : left);
+        if (defaultSpawn == defaultTarget)
+        {
+            // a player with no castle of its own (AgainstAll) comes from the other end of the way
+            defaultSpawn = defaultTarget == left ? right : left;
+        }
     }
 
     private void DetectDefaultDirection()
