@@ -607,10 +607,7 @@ public class GameLogic : Script
         var prefab = (UnitPrefabConfig)Resources.Load("Monsters/" + monsterKind, typeof(UnitPrefabConfig));
         prefab.MonsterKind = monsterKind;
         AddDisabled(prefab.gameObject, typeof(Monster), typeof(Attackable), typeof(GraphTraveler), typeof(HealthBar), typeof(MobAnimatorEmpty));
-        var config = NewPrefabConfig();
-        config.Monsters.Add(prefab);
-        PrefabLibrary.Add(new List<PrefabConfig> { config });
-        Destroy(config.gameObject);
+        AddToLibrary(config => config.Monsters.Add(prefab));
         return prefab;
     }
 
@@ -621,10 +618,7 @@ public class GameLogic : Script
         var prefab = (BuildingPrefabConfig)Resources.Load("Buildings/" + buildingKind, typeof(BuildingPrefabConfig));
         prefab.BuildingKind = buildingKind;
         AddDisabled(prefab.gameObject, typeof(Building), typeof(Attackable), typeof(GraphTraveler), typeof(HealthBar));
-        var config = NewPrefabConfig();
-        config.Buildings.Add(prefab);
-        PrefabLibrary.Add(new List<PrefabConfig> { config });
-        Destroy(config.gameObject);
+        AddToLibrary(config => config.Buildings.Add(prefab));
         return prefab;
     }
 
@@ -635,10 +629,7 @@ public class GameLogic : Script
             return null;
         var prefab = (Blood)Resources.Load("DamageEffects/" + damageEffect, typeof(Blood));
         prefab.DamageEffect = damageEffect;
-        var config = NewPrefabConfig();
-        config.DamageEffects.Add(prefab);
-        PrefabLibrary.Add(new List<PrefabConfig> { config });
-        Destroy(config.gameObject);
+        AddToLibrary(config => config.DamageEffects.Add(prefab));
         return prefab;
     }
 
@@ -662,10 +653,7 @@ public class GameLogic : Script
         prefab.SpellKind = spellKind;
         if (prefab.GetComponent<Spell>() == null)
             prefab.gameObject.AddComponent(script);
-        var config = NewPrefabConfig();
-        config.Spells.Add(prefab);
-        PrefabLibrary.Add(new List<PrefabConfig> { config });
-        Destroy(config.gameObject);
+        AddToLibrary(config => config.Spells.Add(prefab));
         return prefab;
     }
 
@@ -677,6 +665,15 @@ public class GameLogic : Script
             if (component != null)
                 component.enabled = false;
         }
+    }
+
+    // Hands plain prefabs to the PrefabLibrary through a throwaway PrefabConfig that holds them.
+    private static void AddToLibrary(Action<PrefabConfig> add)
+    {
+        var config = NewPrefabConfig();
+        add(config);
+        PrefabLibrary.Add(new List<PrefabConfig> { config });
+        Destroy(config.gameObject);
     }
 
     private static PrefabConfig NewPrefabConfig()
