@@ -533,15 +533,22 @@ public static class Ui
     }
 
     public static IEnumerable<string> Clickables() =>
-        Active().Where(Receives).Select(g => g.name + (Label(g).Length > 0 ? " \"" + Label(g) + "\"" : "") + " [" + Looks(g) + "]");
+        from g in Active().Where(Receives)
+        let label = Label(g)
+        select g.name + (label.Length > 0 ? " \"" + label + "\"" : "") + " [" + Looks(g) + "]";
 
     // By its name, else by its label text, else by words all found in its name, text, icons and the objects it is under.
     public static bool Click(string text)
     {
         var words = text.Split(' ');
-        var hit = Active().Where(Receives).FirstOrDefault(g => string.Equals(g.name, text, StringComparison.OrdinalIgnoreCase))
-               ?? Active().Where(Receives).FirstOrDefault(g => Label(g).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
-               ?? Active().Where(Receives).FirstOrDefault(g => words.All(w => (g.name + " " + Label(g) + " " + Looks(g)).IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
+        var clickable = Active().Where(Receives).ToList();
+        var hit = clickable.FirstOrDefault(g => string.Equals(g.name, text, StringComparison.OrdinalIgnoreCase))
+               ?? clickable.FirstOrDefault(g => Label(g).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+               ?? clickable.FirstOrDefault(g =>
+                  {
+                      string seen = g.name + " " + Label(g) + " " + Looks(g);
+                      return words.All(w => seen.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+                  });
         if (hit == null) { Console.WriteLine("[host] nothing to click named \"" + text + "\""); return false; }
         Console.WriteLine("[host] click " + hit.name);
         UICamera.Click(hit);
