@@ -38,7 +38,7 @@ using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-public static class Scenes
+public static partial class Scenes
 {
     public const string First = "Logo";
     static readonly Assembly Game = Assembly.Load("Assembly-CSharp");
@@ -508,7 +508,7 @@ static class Program
 
 // What the player does on screen: the clickable objects (a UI object with a click handler, by its name and label text),
 // a click on one of them, a key press.
-public static class Ui
+public static partial class Ui
 {
     static IEnumerable<GameObject> Active() =>
         Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeInHierarchy);
