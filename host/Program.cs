@@ -432,7 +432,9 @@ public static class ProjectAssets
 {
     // The ProjectConfig prefab (Resources/ProjectConfig, which GlobalSetup.CheckProjectSettings also loads): the settings
     // the player was built with. The host is a standalone player: every scene is in the build, none streams from bundles.
-    public static readonly ProjectConfig Config = MakeConfig();
+    // Made anew in a new world (a test's), whose objects the last world's are not.
+    public static ProjectConfig Config => config != null ? config : (config = MakeConfig());
+    static ProjectConfig config;
 
     static ProjectConfig MakeConfig()
     {
