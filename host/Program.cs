@@ -1,7 +1,8 @@
 // Start (from the repository; the game writes PlayerPrefs.txt into the current folder, hence the empty one): the README's
 // command, which starts the game-server stand-in on 8090 and runs this host with server=http://127.0.0.1:8090/ and its steps.
 // What each step shows ("[host] scene X" when a scene loads, "[host] clickable: ..." for each --list):
-//   --wait 300             Logo, then Loader with the intro comic ("Loaded files.txt").
+//   --wait 300             Logo, then Loader with the intro comic ("Loaded files.txt"), its pages 1-8 loaded as the scenes
+//                          InitialComix1..8; left alone, it plays to its end (near frame 9200) and loads MainMenu by itself.
 //   --click SkipButton     skips the intro comic: MainMenu (logged twice) and MainMenuAdditive.
 //   --wait 900 --list      the partner (PartnerSetup's default, DevelopersWidget, whose cheats payment service answers
 //                          unpaid) signs in against the server stand-in ("Authorized!"; a new player has no save: the
@@ -66,7 +67,7 @@ public static partial class Scenes
     // What a scene's objects hold beyond the game's components and placeholders, set after FillSerializedFields.
     static readonly Dictionary<string, Action<GameObject>> Setup = new Dictionary<string, Action<GameObject>>
     {
-        { "Loader", LoadingLabels },
+        { "Loader", root => { LoadingLabels(root); IntroComix(root); } },
         { "Loading", LoadingLabels },
         { "LoadingVersus", LoadingLabels },
         { "MainMenu", MenuButtons },
@@ -104,29 +105,28 @@ public static partial class Scenes
     // A level's comic scene: its ComixRunner shows the level's comic prefab (the Comix class named after the level, e.g. Level01Comixx).
     static void LevelComix(GameObject root, string level)
     {
-        string prefix = char.ToUpperInvariant(level[0]) + level.Substring(1) + "Comix";
-        var type = Game.GetTypes().FirstOrDefault(t => typeof(Comix).IsAssignableFrom(t) && t.Name.StartsWith(prefix, StringComparison.Ordinal));
+        var type = ComixType(char.ToUpperInvariant(level[0]) + level.Substring(1) + "Comix");
         foreach (var runner in root.GetComponents<ComixRunner>())
             if (type != null)
             {
                 if (runner.comixPrefab != null) Object.DestroyImmediate(runner.comixPrefab.gameObject);
-                runner.comixPrefab = (Comix)Resources.Load(type.Name, type);
-                ComixParts(runner.comixPrefab);
+                runner.comixPrefab = ComixPrefab(type);
             }
     }
 
-    // A level comic's pages, frames and speech bubbles, as many as the level comics' scripts show (up to page 2, frame 9,
-    // bubble 9): children of the comic that its script shows one by one (as PopupTests builds Level01Comixx).
-    static void ComixParts(Comix comix)
+    // A comic's pages, frames and speech bubbles, by default as many as the level comics' scripts show (up to page 2,
+    // frame 9, bubble 9): children of the comic that its script shows one by one (as PopupTests builds Level01Comixx).
+    // Its pages are not named Page1..Page8: the intro comic finds the pages it loads by those names (InitialComixPaged.FindPage).
+    static void ComixParts(Comix comix, int pages = 3, int frames = 10, int bubbles = 10)
     {
         if (comix.pages.Count > 0) return;
         comix.frames.Clear();
         comix.bubbles.Clear();
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < Math.Max(pages, Math.Max(frames, bubbles)); i++)
         {
-            if (i < 3) comix.pages.Add(Child(comix.gameObject, "Page" + i).AddComponent<ComixPage>());
-            comix.frames.Add(Child(comix.gameObject, "Frame" + i).transform);
-            comix.bubbles.Add(Child(comix.gameObject, "Bubble" + i));
+            if (i < pages) comix.pages.Add(Child(comix.gameObject, "ComixPage" + i).AddComponent<ComixPage>());
+            if (i < frames) comix.frames.Add(Child(comix.gameObject, "Frame" + i).transform);
+            if (i < bubbles) comix.bubbles.Add(Child(comix.gameObject, "Bubble" + i));
         }
     }
 
@@ -372,6 +372,7 @@ public static partial class Scenes
     public static void Register()
     {
         AddCampaignLevels();
+        AddIntroPages();
         foreach (var scene in All.Keys)
             if (All[scene].Any(root => root[0] == "GameGUI") && !Setup.ContainsKey(scene)) Setup[scene] = LevelScene;
         PlayerLoop.SceneNames = All.Keys.ToList();

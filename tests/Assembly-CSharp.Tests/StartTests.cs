@@ -102,7 +102,7 @@ public class StartTests : GameTest
         Assert.True(RunUntil(() => The.gameLogic.GameEnded), "the computer's castle stands");
     }
 
-    static bool RunUntil(Func<bool> done, int frames = 3000)
+    internal static bool RunUntil(Func<bool> done, int frames = 3000)
     {
         for (int i = 0; i < frames && !done(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(i % 10 == 0 ? 1 : 0); }
         return done();

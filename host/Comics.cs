@@ -1,0 +1,54 @@
+// The scenes' comics and what stood around them in Unity's scenes: the logo's animation, the Loader's intro comic with
+// the scenes of its pages, the Starring comic and the campaign's final screen with its finish comic.
+using System;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Scenes
+{
+    // The comic class whose name starts with prefix (e.g. Level01Comix: Level01Comixx; HumanFinishComix: HumanFinishComixScript).
+    static Type ComixType(string prefix) =>
+        Game.GetTypes().FirstOrDefault(t => typeof(Comix).IsAssignableFrom(t) && t.Name.StartsWith(prefix, StringComparison.Ordinal));
+
+    // A comic prefab made from its class, with its parts (see ComixParts) and the project's assets it refers to.
+    static Comix ComixPrefab(Type type, int pages = 3, int frames = 10, int bubbles = 10)
+    {
+        var comix = (Comix)Resources.Load(type.Name, type);
+        ProjectAssets.Refer(comix);
+        ComixParts(comix, pages, frames, bubbles);
+        return comix;
+    }
+
+    // The Loader's intro comic, InitialComixPaged (LoaderUI hands it the SkipStepButton), holds its first page; it loads
+    // the other eight from the scenes InitialComix1..8 and finds each by its name (Page1..Page8). A page is its own frame
+    // and holds its speech bubble (Baloon), as Comix takes them when a comic has no frame or bubble list.
+    static void IntroComix(GameObject root)
+    {
+        foreach (var loader in root.GetComponents<LoaderUI>())
+        {
+            if (loader.comixPrefab != null) Object.DestroyImmediate(loader.comixPrefab.gameObject);
+            var comix = (InitialComixPaged)Resources.Load("InitialComix", typeof(InitialComixPaged));
+            if (comix.pages.Count == 0) comix.pages.Add(IntroPage(Child(comix.gameObject, "Page0")));
+            loader.comixPrefab = comix;
+        }
+    }
+
+    static void AddIntroPages()
+    {
+        for (int i = 1; i <= 8; i++)
+        {
+            All["InitialComix" + i] = new[] { new[] { "Page" + i, "ComixPage" } };
+            Setup["InitialComix" + i] = root => IntroPage(root);
+        }
+    }
+
+    // A page of the intro comic: its bubble is hidden until the comic shows it.
+    static ComixPage IntroPage(GameObject go)
+    {
+        var page = go.GetComponent<ComixPage>() ?? go.AddComponent<ComixPage>();
+        page.Baloon = Path(go.transform, "Baloon").gameObject;
+        page.Baloon.SetActive(false);
+        return page;
+    }
+}
