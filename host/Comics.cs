@@ -20,6 +20,12 @@ public static partial class Scenes
         return comix;
     }
 
+    // The logo scene's logo plays its animation once LogoScene has shown the logo it found beside the player.
+    static void LogoShown(GameObject root)
+    {
+        if (root.GetComponent<LogoScene>() != null) root.AddComponent<LogoAnimation>();
+    }
+
     // The Loader's intro comic, InitialComixPaged (LoaderUI hands it the SkipStepButton), holds its first page; it loads
     // the other eight from the scenes InitialComix1..8 and finds each by its name (Page1..Page8). A page is its own frame
     // and holds its speech bubble (Baloon), as Comix takes them when a comic has no frame or bubble list.
@@ -50,5 +56,34 @@ public static partial class Scenes
         page.Baloon = Path(go.transform, "Baloon").gameObject;
         page.Baloon.SetActive(false);
         return page;
+    }
+}
+
+// Unity's logo animation, which called LogoScene.StartLoader when it had played: the logo that LogoScene put on screen
+// stays there for the animation's time, then the loader starts.
+public class LogoAnimation : MonoBehaviour
+{
+    const float Seconds = 2;
+    LogoScene scene;
+    Texture blank;
+    float shownAt = -1;
+
+    void Start()
+    {
+        scene = GetComponent<LogoScene>();
+        blank = scene.Logo.mainTexture;
+    }
+
+    void Update()
+    {
+        if (shownAt < 0)
+        {
+            if (scene.Logo.mainTexture != blank) shownAt = Time.time;
+        }
+        else if (Time.time >= shownAt + Seconds)
+        {
+            enabled = false;
+            scene.StartLoader();
+        }
     }
 }

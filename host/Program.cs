@@ -67,6 +67,7 @@ public static partial class Scenes
     // What a scene's objects hold beyond the game's components and placeholders, set after FillSerializedFields.
     static readonly Dictionary<string, Action<GameObject>> Setup = new Dictionary<string, Action<GameObject>>
     {
+        { "Logo", LogoShown },
         { "Loader", root => { LoadingLabels(root); IntroComix(root); } },
         { "Loading", LoadingLabels },
         { "LoadingVersus", LoadingLabels },

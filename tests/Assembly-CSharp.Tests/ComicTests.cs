@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -26,6 +27,32 @@ public class ComicTests : GameTest
             return Application.loadedLevelName == scene;
         }, frames);
         return shown;
+    }
+
+    // A logo/logo.jpg beside the player (the folder above Application.dataPath): the logo scene shows it, then the loader starts.
+    [Fact]
+    public void LogoBesideThePlayerIsShownThenTheLoaderStarts()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "steamdefense-logo-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(folder, "logo"));
+        Directory.CreateDirectory(Path.Combine(folder, "Player_Data"));
+        // A 64x32 JPEG: its start, frame header and end.
+        File.WriteAllBytes(Path.Combine(folder, "logo", "logo.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, 0, 32, 0, 64, 1, 1, 0x11, 0, 0xFF, 0xD9 });
+        string dataPath = Application.dataPath;
+        Application.dataPath = Path.Combine(folder, "Player_Data");
+        try
+        {
+            PlayerLoop.LoadFirstScene(Scenes.First);
+            var logo = Find<LogoScene>().Logo;
+            Assert.True(RunUntil(() => logo.mainTexture is Texture2D && logo.mainTexture.width == 64, 100), "the logo is not shown");
+            Assert.Equal("Logo", Application.loadedLevelName);
+            Assert.True(RunUntil(() => Application.loadedLevelName == "Loader", 500), "the loader does not start");
+        }
+        finally
+        {
+            Application.dataPath = dataPath;
+            Directory.Delete(folder, true);
+        }
     }
 
     // The Loader's intro comic: the SkipStepButton steps on from the first page's bubble to the next page; left alone,
