@@ -57,6 +57,18 @@ public static partial class Scenes
         page.Baloon.SetActive(false);
         return page;
     }
+
+    // The Starring comic, shown by the scene's ComixRunner: 18 pages, each its own frame (the comic animates frame 3's
+    // label once page 3 is shown, before the frame fades in, so the frame can't be a hidden child of its own).
+    static void StarringComixPrefab(GameObject root)
+    {
+        foreach (var runner in root.GetComponents<ComixRunner>())
+        {
+            if (runner.comixPrefab != null) Object.DestroyImmediate(runner.comixPrefab.gameObject);
+            runner.comixPrefab = ComixPrefab(typeof(StarringComix), 18, 0, 0);
+            Path(runner.comixPrefab.pages[3].transform, "Label", typeof(UILabel));
+        }
+    }
 }
 
 // Unity's logo animation, which called LogoScene.StartLoader when it had played: the logo that LogoScene put on screen

@@ -56,7 +56,7 @@ public static partial class Scenes
         { "MainMenuAdditive", new string[0][] },
         { "UpgradeScreen", new[] { UiRoot, new[] { "UpgradeScreen", "ScreenManager", "Multiplayer", "UpgradeScreen" } } },
         { "Multiplayer", new[] { UiRoot, new[] { "Multiplayer", "ScreenManager", "Multiplayer" } } },
-        { "StarringComixScene", new[] { UiRoot, new[] { "StarringComix", "StarringComix" } } },
+        { "StarringComixScene", new[] { UiRoot, new[] { "StarringComix", "ScreenManager", "ComixRunner" } } },
         { "Benchmark2", Level("BenchmarkScenario") },
         { "AllUnits", Level("AllUnitsScenario") },
         { "BotWars2", Level("BotWars2Scenario") },
@@ -73,6 +73,7 @@ public static partial class Scenes
         { "LoadingVersus", LoadingLabels },
         { "MainMenu", MenuButtons },
         { "UpgradeScreen", UpgradeScreenPrefabs },
+        { "StarringComixScene", StarringComixPrefab },
     };
 
     // The main menu's button prefabs: an NGUI image button with its sprite, collider and label (MainMenu.AddButton uses them).

@@ -71,4 +71,20 @@ public class ComicTests : GameTest
         Assert.Equal(SceneManager.MainMenu, Application.loadedLevelName);
         Assert.Equal(Enumerable.Range(1, 8), pages.OrderBy(i => i));
     }
+
+    // Options -> Starring in the main menu: the Starring comic plays its 18 pages, then the main menu comes back.
+    [Fact]
+    public void StarringPlaysItsPagesAndReturnsToTheMainMenu()
+    {
+        PlayerLoop.LoadFirstScene(Scenes.First);
+        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("SkipButton"))), "no intro comic to skip");
+        Assert.True(Ui.Click("SkipButton"));
+        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("\"Options\""))), "no main menu");
+        Assert.True(Ui.Click("Options"));
+        Assert.True(Ui.Click("Starring"));
+        Assert.True(RunUntil(() => Find<StarringComix>() != null), "no Starring comic");
+        var pages = PagesShownUntil(Find<StarringComix>(), SceneManager.MainMenu, 9000);
+        Assert.Equal(SceneManager.MainMenu, Application.loadedLevelName);
+        Assert.Equal(Enumerable.Range(0, 18), pages.OrderBy(i => i));
+    }
 }

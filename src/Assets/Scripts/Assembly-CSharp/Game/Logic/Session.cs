@@ -132,8 +132,14 @@ public static class Session
 		LoadScene(level.Scene);
 	}
 
+	// With no level chosen (a comic shown from the main menu's options: Starring) it goes back to the main menu.
 	public static void LoadCurrentGameLevel()
 	{
+		if (CurrentLevel == null)
+		{
+			LoadScene(SceneManager.MainMenu);
+			return;
+		}
 		LoadLevel(CurrentLevel);
 	}
 
