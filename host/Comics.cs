@@ -69,6 +69,24 @@ public static partial class Scenes
             Path(runner.comixPrefab.pages[3].transform, "Label", typeof(UILabel));
         }
     }
+
+    // The final screen's prefab: the MainMenu button, the StatsWindow's Label and the Logo's Text that FinalScreen moves and
+    // fills. A campaign with a finish comic (the human campaign's HumanFinishComixScript) shows it first.
+    static void FinalScreenParts(GameObject root)
+    {
+        foreach (var screen in root.GetComponents<FinalScreen>())
+        {
+            var prefab = screen.winScreenPrefab.transform;
+            Path(prefab, "MainMenu", typeof(BoxCollider));
+            Path(prefab, "StatsWindow/Label", typeof(UILabel));
+            Path(prefab, "Logo/Text");
+            var campaign = Session.CurrentCampaignConfig;
+            var type = campaign == null ? null : ComixType(campaign.Campaign.ToString().Replace("Campaign", "") + "FinishComix");
+            if (type == null) continue;
+            screen.enabled = false;
+            root.AddComponent<FinishComix>().comixPrefab = ComixPrefab(type);
+        }
+    }
 }
 
 // Unity's logo animation, which called LogoScene.StartLoader when it had played: the logo that LogoScene put on screen
@@ -97,5 +115,22 @@ public class LogoAnimation : MonoBehaviour
             enabled = false;
             scene.StartLoader();
         }
+    }
+}
+
+// The final scene's finish comic: it plays, then the final screen beside it starts.
+public class FinishComix : MonoBehaviour
+{
+    public Comix comixPrefab;
+
+    void Start()
+    {
+        GuiBase.CheckOrAddUIRoot();
+        var comix = NGUITools.AddChild(GuiBase.PanelCenter, comixPrefab.gameObject).GetComponent<Comix>();
+        comix.StartComix(() =>
+        {
+            Destroy(comix.gameObject);
+            GetComponent<FinalScreen>().enabled = true;
+        });
     }
 }

@@ -57,6 +57,7 @@ public static partial class Scenes
         { "UpgradeScreen", new[] { UiRoot, new[] { "UpgradeScreen", "ScreenManager", "Multiplayer", "UpgradeScreen" } } },
         { "Multiplayer", new[] { UiRoot, new[] { "Multiplayer", "ScreenManager", "Multiplayer" } } },
         { "StarringComixScene", new[] { UiRoot, new[] { "StarringComix", "ScreenManager", "ComixRunner" } } },
+        { "FinalScreen", new[] { UiRoot, new[] { "FinalScreen", "FinalScreen" } } },
         { "Benchmark2", Level("BenchmarkScenario") },
         { "AllUnits", Level("AllUnitsScenario") },
         { "BotWars2", Level("BotWars2Scenario") },
@@ -74,6 +75,7 @@ public static partial class Scenes
         { "MainMenu", MenuButtons },
         { "UpgradeScreen", UpgradeScreenPrefabs },
         { "StarringComixScene", StarringComixPrefab },
+        { "FinalScreen", FinalScreenParts },
     };
 
     // The main menu's button prefabs: an NGUI image button with its sprite, collider and label (MainMenu.AddButton uses them).

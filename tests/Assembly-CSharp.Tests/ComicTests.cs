@@ -87,4 +87,26 @@ public class ComicTests : GameTest
         Assert.Equal(SceneManager.MainMenu, Application.loadedLevelName);
         Assert.Equal(Enumerable.Range(0, 18), pages.OrderBy(i => i));
     }
+
+    // The last level of the human campaign won, the victory screen's reward button goes on: the campaign's finish comic
+    // plays, then the final screen tells the campaign completed, and its MainMenu button leads to the main menu.
+    [Fact]
+    public void CampaignEndShowsTheFinishComicThenTheFinalScreen()
+    {
+        var player = Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        foreach (var level in CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels) player.CompleteLevel(level);
+        player.LoadUpgradeScreenOrNextLevel();
+        Assert.True(RunUntil(() => Application.loadedLevelName == "FinalScreen"), "no final screen: " + Application.loadedLevelName);
+        Assert.True(RunUntil(() => Find<HumanFinishComixScript>() != null), "no finish comic");
+        var comix = Find<HumanFinishComixScript>();
+        Assert.Null(Find<FinalScreen>().winScreen);
+        Assert.True(RunUntil(() => comix.bubbles[9].activeSelf, 5000), "the comic does not reach its last bubble");
+        Assert.True(RunUntil(() => Find<FinalScreen>().winScreen != null, 500), "the final screen does not follow the comic");
+        Assert.True(comix == null);
+        var stats = Find<FinalScreen>().winScreen.FindChild("StatsWindow/Label").GetComponent<UILabel>();
+        Assert.Contains("CampaignCompleted", stats.text);
+        Assert.True(Ui.Click("MainMenu"));
+        Assert.True(RunUntil(() => Application.loadedLevelName == SceneManager.MainMenu), "no main menu");
+        Session.Save = Session.sessionPlayer = null;
+    }
 }
