@@ -652,7 +652,7 @@ public class GameLogic : Script
         var prefab = (SpellPrefabConfig)Resources.Load("Spells/" + spellKind, typeof(SpellPrefabConfig));
         prefab.SpellKind = spellKind;
         if (prefab.GetComponent<Spell>() == null)
-            prefab.gameObject.AddComponent(script);
+            PlayerLoop.FillSerializedFields(prefab.gameObject.AddComponent(script)); // with the prefabs it holds (a JetPack its burning)
         AddToLibrary(config => config.Spells.Add(prefab));
         return prefab;
     }
