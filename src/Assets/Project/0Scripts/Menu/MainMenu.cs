@@ -737,7 +737,7 @@ public class MainMenu : Script, IntegrationCallback
 
 	void SaveQuality() {
 		QualityDetection.SetAutotuneQuality(autodetectQuality);
-		QualityDetection.SetQuality(selectedQualityButton, false, true);
+		QualityDetection.SetQuality((int)qualityLevels[selectedQualityButton], false, true);
 	}
 
 	void LoadQuality() {
