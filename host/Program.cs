@@ -29,8 +29,9 @@
 // game's components on them, since the scenes themselves are not written), loads the first scene and runs the
 // player loop. Game arguments (name=value) reach the game through the command line, as Unity's do.
 // Host arguments, run in order:  --frames N (run N frames; default: until Application.Quit)  --wait N
-// --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents)  --key KEYCODE
-// --hold KEYCODE N (held for N frames)  --list (the clickable objects now on screen)
+// --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents; an OnGUI control)
+// --key KEYCODE[+KEYCODE...]  --hold KEYCODE[+KEYCODE...] N (held for N frames)  --type TEXT (see host/Input.cs)
+// --list (the clickable objects now on screen, the OnGUI controls)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -76,6 +77,7 @@ public static partial class Scenes
     // The main menu's button prefabs: an NGUI image button with its sprite, collider and label (MainMenu.AddButton uses them).
     static void MenuButtons(GameObject root)
     {
+        MenuParts(root);
         foreach (var menu in root.GetComponents<MainMenu>())
             if (menu.ButtonPanelPrefab != null)
                 foreach (var button in new[] { menu.ButtonPanelPrefab.buttonPrefab, menu.ButtonPanelPrefab.bigButtonPrefab })
@@ -155,6 +157,7 @@ public static partial class Scenes
     // panel, their game components inside filled (three levels deep) and the children that their code looks up by name.
     static void UpgradeScreenPrefabs(GameObject root)
     {
+        MenuParts(root);
         foreach (var screen in root.GetComponents<UpgradeScreen>())
         {
             if (screen.WorldMapPrefab == null || screen.WorldMapPrefab.GetComponent<WorldMap>() == null)
@@ -494,9 +497,13 @@ static class Program
             {
                 case "--frames": case "--wait": PlayerLoop.RunFrames(int.Parse(value)); i++; ranFrames = true; break;
                 case "--click": Ui.Click(value); i++; break;
-                case "--key": Ui.Press((KeyCode)Enum.Parse(typeof(KeyCode), value, true)); i++; break;
-                case "--hold": Ui.Hold((KeyCode)Enum.Parse(typeof(KeyCode), value, true), int.Parse(args[i + 2])); i += 2; ranFrames = true; break;
-                case "--list": foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line); break;
+                case "--key": Ui.Press(Ui.Keys(value)); i++; break;
+                case "--hold": Ui.Hold(Ui.Keys(value), int.Parse(args[i + 2])); i += 2; ranFrames = true; break;
+                case "--type": Ui.Type(value); i++; break;
+                case "--list":
+                    foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line);
+                    foreach (var line in Ui.GuiControls()) Console.WriteLine("[host] gui: " + line);
+                    break;
             }
             if (PlayerLoop.QuitRequested) break;
         }
@@ -513,11 +520,13 @@ public static partial class Ui
     static IEnumerable<GameObject> Active() =>
         Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeInHierarchy);
 
+    // What a click reaches: NGUI's OnClick and OnPress, and the engine's OnMouseDown on an object with a collider.
     static bool Receives(GameObject go) =>
-        go.GetComponents<MonoBehaviour>().Any(c => c is UIEventListener || HasOnClick(c.GetType()));
+        go.GetComponents<MonoBehaviour>().Any(c => c is UIEventListener || Has(c.GetType(), "OnClick") || Has(c.GetType(), "OnPress")
+            || Has(c.GetType(), "OnMouseDown") && go.GetComponent<Collider>() != null);
 
-    static bool HasOnClick(Type type) =>
-        type != null && (type.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null || HasOnClick(type.BaseType));
+    static bool Has(Type type, string method) =>
+        type != null && (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null || Has(type.BaseType, method));
 
     static string Label(GameObject go) =>
         string.Join(" ", go.GetComponentsInChildren<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)).Select(l => l.text));
@@ -537,34 +546,29 @@ public static partial class Ui
         let label = Label(g)
         select g.name + (label.Length > 0 ? " \"" + label + "\"" : "") + " [" + Looks(g) + "]";
 
-    // By its name, else by its label text, else by words all found in its name, text, icons and the objects it is under.
+    // By its exact name (case first), else by its label text (whole, then a part), else by words all found in its name,
+    // text, icons and the objects it is under; the OnGUI controls (drawn over the rest) before the NGUI objects.
     public static bool Click(string text)
     {
         var words = text.Split(' ');
-        var clickable = Active().Where(Receives).ToList();
-        var hit = clickable.FirstOrDefault(g => string.Equals(g.name, text, StringComparison.OrdinalIgnoreCase))
-               ?? clickable.FirstOrDefault(g => Label(g).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
-               ?? clickable.FirstOrDefault(g =>
+        var targets = GuiTargets().Concat(Active().Where(Receives).Select(g => new Target(g.name, () => Label(g), () => Looks(g), () => ClickObject(g)))).ToList();
+        var hit = targets.FirstOrDefault(t => t.Name == text)
+               ?? targets.FirstOrDefault(t => string.Equals(t.Name, text, StringComparison.OrdinalIgnoreCase))
+               ?? targets.FirstOrDefault(t => string.Equals(t.Label, text, StringComparison.OrdinalIgnoreCase))
+               ?? targets.FirstOrDefault(t => t.Label.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+               ?? targets.FirstOrDefault(t =>
                   {
-                      string seen = g.name + " " + Label(g) + " " + Looks(g);
+                      string seen = t.Name + " " + t.Label + " " + t.Looks;
                       return words.All(w => seen.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
                   });
         if (hit == null) { Console.WriteLine("[host] nothing to click named \"" + text + "\""); return false; }
-        Console.WriteLine("[host] click " + hit.name);
-        UICamera.Click(hit);
+        Console.WriteLine("[host] click " + hit.Name + (hit.Label.Length > 0 && hit.Label != hit.Name ? " \"" + hit.Label + "\"" : ""));
+        hit.Click();
         PlayerLoop.RunFrames(1);
         return true;
     }
 
-    public static void Press(KeyCode key) => Hold(key, 1);
+    public static void Press(params KeyCode[] keys) => Hold(keys, 1);
 
-    // Holds a key down for some frames, then lets it go.
-    public static void Hold(KeyCode key, int frames)
-    {
-        Console.WriteLine("[host] key " + key + (frames > 1 ? " held for " + frames + " frames" : ""));
-        Input.SetKey(key, true);
-        PlayerLoop.RunFrames(frames);
-        Input.SetKey(key, false);
-        PlayerLoop.RunFrames(1);
-    }
+    public static void Hold(KeyCode key, int frames) => Hold(new[] { key }, frames);
 }

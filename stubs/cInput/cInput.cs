@@ -145,8 +145,10 @@ public static class cGUI
     public static GUISkin cSkin;
     public static bool showingInputGUI;
 
+    // Shows or hides the menu, which the hidden driver draws (made again if a new world has lost it, as cInput inits on use).
     public static void ToggleGUI()
     {
+        cInput.Init();
         showingInputGUI = !showingInputGUI;
         if (!showingInputGUI) cInput.scanAction = null;
     }

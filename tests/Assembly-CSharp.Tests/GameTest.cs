@@ -15,6 +15,8 @@ public abstract class GameTest : IDisposable
     {
         PlayerLoop.Reset();
         GuiBase.ResourceListeners.Clear(); // the resource counters of an earlier test's world, dropped without OnDestroy
+        foreach (var prefabs in new System.Collections.IDictionary[] { PrefabLibrary.spells, PrefabLibrary.buildings, PrefabLibrary.damageEffects })
+            prefabs.Clear(); // an earlier test's world's prefabs, destroyed with it (the engine's assets stay)
         PlayerPrefs.FilePath = prefs;
         PlayerPrefs.Reload();
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the player loop (script callbacks, coroutines, Invoke, Destroy, level changes) driven by the host.
+// Stand-in for the Unity engine: the player loop (script callbacks and OnGUI, coroutines, Invoke, Destroy, level changes) driven by the host.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,6 +61,9 @@ namespace UnityEngine
             Time.Reset();
             Resources.ClearCache();
             MediaState.Reset();
+            GUI.BeginFrame();
+            GUI.EndFrame();
+            GUIUtility.keyboardControl = 0;
         }
 
         static void Safe(Action a, string what)
@@ -96,6 +99,9 @@ namespace UnityEngine
             RunInvokes();
             RunRoutines(1);
             Broadcast("LateUpdate");
+            GUI.BeginFrame();
+            Broadcast("OnGUI");
+            GUI.EndFrame();
             RunRoutines(3);
             foreach (var (obj, due) in pendingDestroys.ToList())
                 if (due <= Time.now + Eps)

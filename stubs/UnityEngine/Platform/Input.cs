@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] touchList = new Touch[0];
         static Vector3 mouse;
+        static string typed = "";
 
         static Input()
         {
@@ -38,8 +39,17 @@ namespace UnityEngine
         public static int touchCount => touchList.Length;
         public static bool anyKey => held.Count > 0 || buttonsHeld.Count > 0;
         public static bool anyKeyDown => pressed.Count > 0 || buttonsPressed.Count > 0;
+        // The characters typed in this frame ("\n" for Return, "\b" for Backspace, as Unity gives them).
+        public static string inputString => typed;
 
-        public static void SetKey(KeyCode key, bool down) => Change(held, pressed, released, key, down);
+        public static void Type(string text) => typed += text;
+
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down && !held.Contains(key))
+                typed += key == KeyCode.Return || key == KeyCode.KeypadEnter ? "\n" : key == KeyCode.Backspace ? "\b" : "";
+            Change(held, pressed, released, key, down);
+        }
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
         public static void SetMousePosition(Vector3 position) => mouse = position;
         public static void SetButton(string name, bool down) => Change(buttonsHeld, buttonsPressed, buttonsReleased, name, down);
@@ -96,9 +106,10 @@ namespace UnityEngine
             throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
 
-        // After each frame: the "Down"/"Up" edges expire, finished touches go away, the rest become stationary.
+        // After each frame: the typed characters and the "Down"/"Up" edges expire, finished touches go away, the rest become stationary.
         static void EndFrame()
         {
+            typed = "";
             pressed.Clear();
             released.Clear();
             buttonsPressed.Clear();

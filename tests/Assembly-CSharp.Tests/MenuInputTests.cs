@@ -1,0 +1,165 @@
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The main menu's jobs that need more than a click: the developer key chord and the OnGUI menus (typing into their
+// text fields, choosing in their grids), as the host's user reaches them.
+public class MenuInputTests : GameTest, IDisposable
+{
+    // The main menu of a new player (the partner's page hands the user id), signed in against the server stand-in.
+    void MainMenu()
+    {
+        Session.Save = Session.sessionPlayer = null;
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
+        string page = Application.srcValue;
+        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=menu-" + Guid.NewGuid().ToString("N");
+        try
+        {
+            Scenes.Register();
+            PlayerLoop.LoadFirstScene("MainMenu");
+            Assert.True(RunUntil(() => Session.IntegrationService != null && Session.IntegrationService.Ready && Shown("Options")), "no main menu");
+        }
+        finally { Application.srcValue = page; }
+    }
+
+    void IDisposable.Dispose()
+    {
+        GlobalSetup.Developer = GlobalSetup.ShowLog = false;
+        Session.Save = Session.sessionPlayer = null;
+        Session.CurrentLevel = null;
+        Session.GameType = GameType.None;
+        base.Dispose();
+    }
+
+    [Fact]
+    public void TheDeveloperChordOpensTheTestsMenuWhoseSceneRuns()
+    {
+        MainMenu();
+        Ui.Press(KeyCode.F2);
+        Assert.True(Ui.Click("Options"));
+        PlayerLoop.RunFrames(20);
+        Assert.False(Shown("Tests"), "F2 alone turns developer mode on");
+        Ui.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.LeftAlt, KeyCode.F2);
+        Assert.True(RunUntil(() => Shown("Tests")), "no Tests in the options");
+        Assert.True(Ui.Click("Tests"));
+        PlayerLoop.RunFrames(20);
+        Assert.True(Ui.Click("BotWars"));
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(BotWars2Scenario)) != null), "no BotWars2");
+        int exceptions = 0;
+        Action<string, LogType> count = (text, type) => { if (type == LogType.Exception) exceptions++; };
+        Debug.Logged += count;
+        try { PlayerLoop.RunFrames(2000); }
+        finally { Debug.Logged -= count; }
+        Assert.Equal(0, exceptions);
+    }
+
+    // Profile -> Register (e-mail and password typed into the OnGUI fields), Logout, then Login: a wrong password is
+    // refused by the server, the right one logs in.
+    [Fact]
+    public void APlayerRegistersByEmailLogsOutAndLogsInAgain()
+    {
+        MainMenu();
+        string email = Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
+        Assert.True(Ui.Click("Profile"));
+        PlayerLoop.RunFrames(20);
+        Assert.True(Ui.Click("Register"));
+        Fill("EnterEmail", email);
+        Fill("Password", "secret");
+        Fill("RetypePassword", "secret");
+        Assert.True(Ui.Click("Register"));
+        Assert.True(RunUntil(() => Session.IntegrationService.IsLoggedIn() && Shown("Logout")), "not registered");
+
+        Assert.True(Ui.Click("Logout"));
+        PlayerLoop.RunFrames(100); // the device's own account signs in again
+        Assert.True(Ui.Click("Login"));
+        Fill("EnterEmail", email);
+        Fill("Password", "wrong");
+        Assert.True(Ui.Click("Login"));
+        PlayerLoop.RunFrames(100);
+        Assert.True(Ui.Clickables().Any(c => c.StartsWith("confirmButton")), "the wrong password is not refused");
+        while (Ui.Clickables().Any(c => c.StartsWith("confirmButton"))) Ui.Click("confirmButton"); // the message boxes
+        Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == "LoginCredentialsWrong")));
+        Fill("Password", "secret");
+        Assert.True(Ui.Click("Login"));
+        Assert.True(RunUntil(() => Session.IntegrationService.IsLoggedIn() && GUI.Controls.Any(c => c.text == email)), "not logged in");
+    }
+
+    [Fact]
+    public void AQualityLevelPickedInTheOptionsIsKept()
+    {
+        MainMenu();
+        Assert.True(Ui.Click("Options"));
+        PlayerLoop.RunFrames(20);
+        Assert.True(Ui.Click("Quality"));
+        Assert.True(Ui.Click("Simple"));
+        Assert.True(Ui.Click("AcceptQuality"));
+        Assert.Equal((int)Quality.Simple, QualityDetection.LoadQualityLevel());
+    }
+
+    [Fact]
+    public void AKeyIsRebound()
+    {
+        MainMenu();
+        try
+        {
+            Assert.True(Ui.Click("Options"));
+            PlayerLoop.RunFrames(20);
+            Assert.True(Ui.Click("Key bindings"));
+            Assert.True(Ui.Click("Spell1 Alpha1"));
+            Ui.Press(KeyCode.Q);
+            Assert.Equal("Q", cInput.GetText("Spell1"));
+        }
+        finally
+        {
+            PlayerPrefs.DeleteKey("cInput.Spell1");
+            cInput.SetKey("Spell1", "Alpha1", "Space"); // as MainMenu.InitKeys binds it, for the tests after this one
+        }
+    }
+
+    [Fact]
+    public void TheSkirmishMenuStartsAGameWithTheChosenRacesAndMap()
+    {
+        MainMenu();
+        Assert.True(Ui.Click("Skirmish"));
+        PlayerLoop.RunFrames(20);
+        Assert.True(Ui.Click("YourRace Human"));
+        Assert.True(Ui.Click("ComputerRace Nature"));
+        Assert.True(Ui.Click("AppleOfDiscord"));
+        Assert.True(Ui.Click("Insane"));
+        Assert.True(Ui.Click("StartPlay"));
+        Assert.Equal(GameType.Skirmish, Session.GameType);
+        Assert.Equal(Race.Human, Session.serverRace);
+        Assert.Equal(Race.Nature, Session.clientRace);
+        Assert.Equal(DifficultyLevel.Insane, Session.SelectedDifficultyLevel);
+        Assert.Equal("AppleOfDiscord", Session.CurrentLevel.Scene);
+        Assert.True(RunUntil(() => Application.loadedLevelName == "Loading"));
+    }
+
+    [Fact]
+    public void TheMultiplayerMenuOpensItsGameList()
+    {
+        MainMenu();
+        Assert.True(Ui.Click("Multiplayer"));
+        Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == "GameList")));
+        Assert.True(Ui.Click("GameList"));
+        PlayerLoop.RunFrames(1);
+        Assert.Contains(GUI.Controls, c => c.kind == "label" && c.text == "GameList");
+    }
+
+    // Clicks a text field and types over what it holds (a Backspace is "\b" among the typed characters, as in Unity).
+    static void Fill(string field, string text)
+    {
+        Assert.True(Ui.Click(field));
+        Ui.Type(new string('\b', 40) + text);
+    }
+
+    static bool Shown(string label) => Ui.Clickables().Any(c => c.Contains("\"" + label + "\""));
+
+    static bool RunUntil(Func<bool> done, int frames = 3000)
+    {
+        for (int i = 0; i < frames && !done(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(i % 10 == 0 ? 1 : 0); }
+        return done();
+    }
+}
