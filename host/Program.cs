@@ -372,6 +372,7 @@ public static partial class Scenes
     public static void Register()
     {
         AddCampaignLevels();
+        AddMultiplayerMaps();
         foreach (var scene in All.Keys)
             if (All[scene].Any(root => root[0] == "GameGUI") && !Setup.ContainsKey(scene)) Setup[scene] = LevelScene;
         PlayerLoop.SceneNames = All.Keys.ToList();

@@ -179,6 +179,9 @@ public class GameLogic : Script
         speedHackExpected = 0;
         if (scenario != null && Session.GameType == GameType.Campaign && Session.CurrentLevel != null)
             scenario.OnStartLevel();
+        // A skirmish's computer is played by the skirmish AI (its hero by the SkirmishHeroAI that PlayerClass.AddHero gives it).
+        if (Session.GameType == GameType.Skirmish)
+            AddSkirmishAI(The.Players.Computer, new SkirmishConfig());
     }
 
     private Graph CreateGraph()

@@ -245,6 +245,10 @@ public class GuiBasePrefabs : MonoBehaviour
         {
             AddPath(cross.transform, "", typeof(BoxCollider));
         }
+        foreach (FriendSmallButton account in popup.GetComponentsInChildren<FriendSmallButton>(true))
+        {
+            AddPath(account.transform, "", typeof(BoxCollider));
+        }
 
         // a gift timer counts down on its own label
         foreach (GiftTimer timer in popup.GetComponentsInChildren<GiftTimer>(true))
