@@ -113,6 +113,10 @@ public class GameLogic : Script
 
         The.Set(this, networkLogic, prefabConfig, graph, allGraph, ui);
         The.CreatePlayers();
+        // A network game's peers name a building or unit by its prefab's id (NetworkLogic.Start maps the prefab configs):
+        // the plain prefabs, with their network views, of every building and of the units a network game allows join them.
+        if (networkLogic != null && NetworkLogic.IsNetworkGame())
+            prefabConfig.Add(NetworkPlainPrefabs());
 
         foreach (var pair in The.Players.players)
         {
@@ -658,6 +662,21 @@ public class GameLogic : Script
             prefab.gameObject.AddComponent(script);
         AddToLibrary(config => config.Spells.Add(prefab));
         return prefab;
+    }
+
+    private static PrefabConfig NetworkPlainPrefabs()
+    {
+        var config = NewPrefabConfig();
+        foreach (BuildingKind kind in Enum.GetValues(typeof(BuildingKind)))
+            if (kind != BuildingKind.None)
+                config.Buildings.Add(PrefabLibrary.GetBuildingPrefabConfig(kind));
+        foreach (var mobs in MultiplayerSetup.AllowedMobs.Values)
+            foreach (var kind in mobs.Keys)
+                config.Monsters.Add(PrefabLibrary.GetMonsterPrefabConfig(kind));
+        foreach (var prefab in config.Buildings.Cast<Component>().Concat(config.Monsters.Cast<Component>()))
+            if (prefab.GetComponent<NetworkView>() == null)
+                prefab.gameObject.AddComponent<NetworkView>();
+        return config;
     }
 
     private static void AddDisabled(GameObject prefab, params Type[] components)
