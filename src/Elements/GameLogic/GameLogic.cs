@@ -113,6 +113,10 @@ public class GameLogic : Script
 
         The.Set(this, networkLogic, prefabConfig, graph, allGraph, ui);
         The.CreatePlayers();
+        // A network game's peers name a building or unit by its prefab's id (NetworkLogic.Start maps the prefab configs):
+        // the plain prefabs, with their network views, of every building and of the units a network game allows join them.
+        if (networkLogic != null && NetworkLogic.IsNetworkGame())
+            prefabConfig.Add(NetworkPlainPrefabs());
 
         foreach (var pair in The.Players.players)
         {
@@ -179,6 +183,9 @@ public class GameLogic : Script
         speedHackExpected = 0;
         if (scenario != null && Session.GameType == GameType.Campaign && Session.CurrentLevel != null)
             scenario.OnStartLevel();
+        // A skirmish's computer is played by the skirmish AI (its hero by the SkirmishHeroAI that PlayerClass.AddHero gives it).
+        if (Session.GameType == GameType.Skirmish)
+            AddSkirmishAI(The.Players.Computer, new SkirmishConfig());
     }
 
     private Graph CreateGraph()
@@ -655,6 +662,21 @@ public class GameLogic : Script
             PlayerLoop.FillSerializedFields(prefab.gameObject.AddComponent(script)); // with the prefabs it holds (a JetPack its burning)
         AddToLibrary(config => config.Spells.Add(prefab));
         return prefab;
+    }
+
+    private static PrefabConfig NetworkPlainPrefabs()
+    {
+        var config = NewPrefabConfig();
+        foreach (BuildingKind kind in Enum.GetValues(typeof(BuildingKind)))
+            if (kind != BuildingKind.None)
+                config.Buildings.Add(PrefabLibrary.GetBuildingPrefabConfig(kind));
+        foreach (var mobs in MultiplayerSetup.AllowedMobs.Values)
+            foreach (var kind in mobs.Keys)
+                config.Monsters.Add(PrefabLibrary.GetMonsterPrefabConfig(kind));
+        foreach (var prefab in config.Buildings.Cast<Component>().Concat(config.Monsters.Cast<Component>()))
+            if (prefab.GetComponent<NetworkView>() == null)
+                prefab.gameObject.AddComponent<NetworkView>();
+        return config;
     }
 
     private static void AddDisabled(GameObject prefab, params Type[] components)
