@@ -944,13 +944,7 @@ public class SessionPlayer
 		{
 			level = GetNextUpgradeLevel(spellKind);
 		}
-		lfloat cost;
-		if (!GoldSetup.SpellUpgradeCost.TryGetValue(spellKind, out cost))
-		{
-			Debug.LogError("No GoldSetup.SpellUpgradeCost for " + spellKind);
-			return int.MaxValue;
-		}
-		return cost.GetIntValue(level);
+		return SpellsSetup.GetSpellConfig(spellKind).GetUpgradeCost(level);
 	}
 
 	public bool CanUnlockMonster(MonsterKind monsterKind)

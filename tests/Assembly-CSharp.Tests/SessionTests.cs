@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The session's jobs around a level as the host runs them, signed in through the main menu against the server stand-in:
+// upgrading a spell on the upgrade screen, leaving a level, a broken local save, the lives a level costs.
+public class SessionTests : GameTest
+{
+    public SessionTests()
+    {
+        Session.Save = Session.sessionPlayer = null;
+        Session.CurrentLevel = null;
+        Session.GameType = GameType.None;
+    }
+
+    // The main menu signs in a new player of the server stand-in (its partner's page hands the user id).
+    static void SignIn()
+    {
+        string page = Application.srcValue;
+        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=session-" + Guid.NewGuid().ToString("N");
+        try
+        {
+            GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
+            Scenes.Register();
+            PlayerLoop.LoadFirstScene("MainMenu");
+            Assert.True(RunUntil(() => Session.IntegrationServiceExists() && Session.IntegrationService.Ready), "no sign-in");
+        }
+        finally { Application.srcValue = page; }
+    }
+
+    static SessionPlayer NewProfile()
+    {
+        Session.GameType = GameType.Campaign;
+        return Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+    }
+
+    static bool RunUntil(Func<bool> done, int frames = 3000)
+    {
+        for (int i = 0; i < frames && !done(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(i % 10 == 0 ? 1 : 0); }
+        return done();
+    }
+
+    static T Shown<T>() where T : Component
+    {
+        return Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(p => p.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void ASpellUpgradedOnTheUpgradeScreenIsSaved()
+    {
+        SignIn();
+        NewProfile();
+        Session.LoadScene("UpgradeScreen");
+        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("equipmentButton"))), "no upgrade screen");
+        Assert.True(Ui.Click("equipmentButton"));
+        Assert.True(Ui.Click("SteamShot"));
+        Assert.True(Ui.Click("buttonUpgrade"));
+
+        Assert.Equal(2, (int)Session.sessionPlayer.HeroSpellLevel[SpellKind.SteamShot]);
+        PlayerPrefs.Reload();
+        Assert.Equal(2, (int)SessionPlayer.LoadProgress().HeroSpellLevel[SpellKind.SteamShot]);
+    }
+}
