@@ -63,4 +63,24 @@ public class SessionTests : GameTest
         PlayerPrefs.Reload();
         Assert.Equal(2, (int)SessionPlayer.LoadProgress().HeroSpellLevel[SpellKind.SteamShot]);
     }
+
+    [Fact]
+    public void QuittingALevelFromItsMenuLeadsToTheUpgradeScreen()
+    {
+        SignIn();
+        NewProfile();
+        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[1]);
+        Assert.True(RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted), "no level");
+        int exceptions = 0;
+        Action<string, LogType> count = (text, type) => { if (type == LogType.Exception) exceptions++; };
+        Debug.Logged += count;
+        try
+        {
+            Assert.True(Ui.Click("ConfigButton"));
+            Assert.True(Ui.Click("quitButton"));
+            Assert.True(RunUntil(() => Application.loadedLevelName == "UpgradeScreen"), "quitting leads to " + Application.loadedLevelName);
+        }
+        finally { Debug.Logged -= count; }
+        Assert.Equal(0, exceptions);
+    }
 }

@@ -32,6 +32,7 @@ public class IngameMenu : MonoBehaviour
             {
                 The.gameLogic.OnQuit();
             }
+            Session.LoadScene(Session.GameType == GameType.Campaign ? "UpgradeScreen" : SceneManager.MainMenu);
         };
         UIEventListener.Get(fullscreenButton.gameObject).onClick = delegate(GameObject go)
         {
