@@ -83,4 +83,27 @@ public class SessionTests : GameTest
         finally { Debug.Logged -= count; }
         Assert.Equal(0, exceptions);
     }
+
+    // A save edited outside the game is refused; the server has none, so the menu offers the backups instead of the main menu.
+    [Fact]
+    public void ABrokenSaveWithNoneOnTheServerOffersItsBackups()
+    {
+        SessionPlayer player = NewProfile();
+        player.AddGold(1234);
+        player.SaveProgress();
+        player.SaveProgress(backup: true);
+        string hash;
+        PlayerPrefs.SetString(SessionPlayer.SaveFileName(string.Empty, SessionPlayer.RWMode.Write), player.GetSaveTextAndHash(out hash).Replace("level01", "level24"));
+        Session.Save = Session.sessionPlayer = null;
+
+        SignIn();
+        Assert.False(Ui.Clickables().Any(c => c.Contains("\"Singleplayer\"")));
+        Assert.True(Ui.Click("confirmButton")); // the message that the save is broken
+        string backup = SessionPlayer.GetSaveBackups().Single();
+        Assert.True(Ui.Click(PlayerPrefs.GetString(SessionPlayer.SaveFileName(backup, SessionPlayer.RWMode.Read))));
+        Assert.True(Ui.Click("Singleplayer"));
+        PlayerLoop.RunFrames(100);
+        Assert.NotNull(Shown<CampaignSelectionScreen>());
+        Assert.Equal(player.CurrentGold, Session.LoadSave().CurrentGold);
+    }
 }

@@ -500,7 +500,20 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                     Ready = true;
                     StatisticCollector.SaveInfo(saveState.localSaveHash, saveState.remoteSaveHash,
                         string.Empty, localDescription, "no_remote_save");
-                    callback.OnAuthorizationSuccessSaveReady();
+                    if (localSaveBroken && SessionPlayer.GetSaveBackups().Count > 0)
+                    {
+                        Session.Log("Local save is broken and no remote save, lets try to load backup");
+                        callback.OnLoadFromBackup();
+                    }
+                    else
+                    {
+                        if (localSaveBroken)
+                        {
+                            Session.Log("Local save is broken, no backups and no remote save, start from scrach");
+                            SessionPlayer.DeleteLocalProgress();
+                        }
+                        callback.OnAuthorizationSuccessSaveReady();
+                    }
                 }
                 else
                 {
