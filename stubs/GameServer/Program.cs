@@ -1,5 +1,6 @@
 // Stand-in for the game's server: listens on 127.0.0.1 (--port N, default 8090), answers the lobby list, the signed JSON REST
-// paths the client calls and the stats/benchmark posts; with --stats-port N it also takes the statistics UDP packets.
+// paths the client calls and the stats/benchmark posts; with --stats-port N it also takes the statistics UDP packets;
+// --life-delay N sets the seconds a missing life takes to come back (default 1800, the game's RubySetup.LifeIncomeDelay).
 // Start it with `dotnet run --project stubs/GameServer -- --port 8090` and start the game with `server=http://127.0.0.1:8090/`.
 using System;
 using System.IO;
@@ -26,6 +27,7 @@ namespace GameServer
         {
             int port = IntArgument(args, "port", 8090);
             int statsPort = IntArgument(args, "stats-port", 0);
+            Server.LifeIncomeDelay = IntArgument(args, "life-delay", Server.LifeIncomeDelay);
             string baseUrl = "http://127.0.0.1:" + port + "/";
             var server = new Server(baseUrl);
             HttpListener listener = Start(port, server);

@@ -13,7 +13,7 @@ namespace GameServer
     {
         private const int MaxDevicesPerAccount = 5;
         private const int MaxLives = 3;
-        private const int LifeIncomeDelay = 1800;
+        internal static int LifeIncomeDelay = 1800; // seconds a missing life takes to come back (--life-delay N)
         private const int GiftsInterval = 86400;
         private const int OnlineSeconds = 60;
         private const int ChatLines = 50;
@@ -152,6 +152,7 @@ namespace GameServer
                 if (string.IsNullOrEmpty(loginToken) || !usersByToken.TryGetValue(loginToken, out user))
                     return Reply.Error(401, "AuthenticationException");
                 user.LastSeen = DateTime.UtcNow;
+                RefillLives(user);
 
                 if (method.StartsWith("game/game/"))
                     return GameStatus(user, method.Substring(10), data);
@@ -380,6 +381,16 @@ namespace GameServer
                 ["format"] = Num(data, "format")
             };
             return Reply.Json(user.Save.ToJsonString());
+        }
+
+        // The lives timer: while lives are missing, one comes back LifeIncomeDelay seconds after the last one did.
+        private static void RefillLives(User user)
+        {
+            while (user.Wealth["LIVES"] < MaxLives && (DateTime.UtcNow - user.LivesTimer).TotalSeconds >= LifeIncomeDelay)
+            {
+                user.Wealth["LIVES"]++;
+                user.LivesTimer = user.LivesTimer.AddSeconds(LifeIncomeDelay);
+            }
         }
 
         private static int SecondsTillNextLife(User user)

@@ -43,6 +43,11 @@ public class SessionTests : GameTest
         return done();
     }
 
+    static void Restarted(GameLogic before)
+    {
+        Assert.True(RunUntil(() => The.gameLogic != null && !ReferenceEquals(The.gameLogic, before) && The.gameLogic.GameStarted), "no restart");
+    }
+
     static T Shown<T>() where T : Component
     {
         return Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(p => p.gameObject.activeInHierarchy);
@@ -105,5 +110,48 @@ public class SessionTests : GameTest
         PlayerLoop.RunFrames(100);
         Assert.NotNull(Shown<CampaignSelectionScreen>());
         Assert.Equal(player.CurrentGold, Session.LoadSave().CurrentGold);
+    }
+
+    // A level costs a life, which a loss does not give back; the player restarts until none is left, then the level is
+    // not started: the life popup opens, and its refill for rubies is not paid.
+    [Fact]
+    public void ALostLevelKeepsItsLifeAndWithNoneLeftTheLevelDoesNotStart()
+    {
+        SignIn();
+        NewProfile();
+        IntegrationService service = Session.IntegrationService;
+        Assert.Equal(RubySetup.MaxLives, service.lives);
+        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[16]);
+        Assert.Equal(RubySetup.MaxLives - 1, service.lives);
+        PreloseScreen resurrect = null;
+        Assert.True(RunUntil(() => (resurrect = Shown<PreloseScreen>()) != null, 20000), "the hero does not die");
+        PlayerLoop.RunFrames(1);
+        UICamera.Click(resurrect.buttonMap);
+        Assert.True(RunUntil(() => Shown<StatisticsPopup>() != null), "no statistics");
+        Assert.Equal(FinishState.Lose, The.gameLogic.finishState);
+        Assert.Equal(RubySetup.MaxLives - 1, service.lives);
+
+        GameLogic lost = The.gameLogic;
+        UICamera.Click(Shown<StatisticsPopup>().ButtonRestart.gameObject);
+        Assert.Equal(RubySetup.MaxLives - 2, service.lives);
+        Restarted(lost);
+        for (int lives = RubySetup.MaxLives - 3; lives >= 0; lives--)
+        {
+            GameLogic started = The.gameLogic;
+            Assert.True(Ui.Click("ConfigButton"));
+            Assert.True(Ui.Click("restartButton"));
+            Assert.Equal(lives, service.lives);
+            Restarted(started);
+        }
+        var level = The.gameLogic;
+        Assert.True(Ui.Click("ConfigButton"));
+        Assert.True(Ui.Click("restartButton"));
+        PlayerLoop.RunFrames(100);
+        LifePopup life = Shown<LifePopup>();
+        Assert.NotNull(life);
+        Assert.True(level == The.gameLogic && Application.loadedLevelName == "level17");
+        UICamera.Click(life.buyButton.gameObject);
+        PlayerLoop.RunFrames(100);
+        Assert.Equal(0, service.lives);
     }
 }

@@ -22,7 +22,14 @@ public class IngameMenu : MonoBehaviour
             Unpause();
             if (Session.CurrentLevel != null)
             {
-                Session.LoadLevel(Session.CurrentLevel);
+                if (!Session.IntegrationServiceExists() || Session.IntegrationService.IsLivesOk())
+                {
+                    Session.LoadLevel(Session.CurrentLevel);
+                }
+                else
+                {
+                    GuiBase.ShowLifeAndVipPopup(null);
+                }
             }
         };
         UIEventListener.Get(quitButton.gameObject).onClick = delegate(GameObject go)

@@ -129,6 +129,11 @@ public static class Session
 		{
 			sessionPlayer.levelWon = false;
 		}
+		// A level costs a life (premium players keep theirs); a win gives it back (FinishLevel), the lives timer refills them.
+		if (IntegrationServiceExists() && !IntegrationService.IsPremiumAccount() && IntegrationService.Consume(WealthType.LIVES, 1, TransactionType.SpendLife))
+		{
+			Log("Life spent on " + level.Name + ", lives left: " + IntegrationService.lives);
+		}
 		LoadScene(level.Scene);
 	}
 
@@ -282,6 +287,11 @@ public static class Session
 			if (IntegrationServiceExists())
 			{
 				IntegrationService.UpdateLastLevel(CurrentLevel.Index, sessionPlayer.CurrentCampaign, win);
+				if (win)
+				{
+					IntegrationService.ReturnLife();
+					Log("Level won, lives: " + IntegrationService.lives);
+				}
 			}
 			sessionPlayer.ApplyBattleResults(CurrentLevel);
 			sessionPlayer.levelWon = false;
