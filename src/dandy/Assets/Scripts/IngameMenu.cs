@@ -22,7 +22,14 @@ public class IngameMenu : MonoBehaviour
             Unpause();
             if (Session.CurrentLevel != null)
             {
-                Session.LoadLevel(Session.CurrentLevel);
+                if (!Session.IntegrationServiceExists() || Session.IntegrationService.IsLivesOk())
+                {
+                    Session.LoadLevel(Session.CurrentLevel);
+                }
+                else
+                {
+                    GuiBase.ShowLifeAndVipPopup(null);
+                }
             }
         };
         UIEventListener.Get(quitButton.gameObject).onClick = delegate(GameObject go)
@@ -32,6 +39,7 @@ public class IngameMenu : MonoBehaviour
             {
                 The.gameLogic.OnQuit();
             }
+            Session.LoadScene(Session.GameType == GameType.Campaign ? "UpgradeScreen" : SceneManager.MainMenu);
         };
         UIEventListener.Get(fullscreenButton.gameObject).onClick = delegate(GameObject go)
         {
