@@ -380,7 +380,6 @@ public static partial class Scenes
     {
         AddCampaignLevels();
         AddIntroPages();
-        AddMultiplayerMaps();
         foreach (var scene in All.Keys)
             if (All[scene].Any(root => root[0] == "GameGUI") && !Setup.ContainsKey(scene)) Setup[scene] = LevelScene;
         PlayerLoop.SceneNames = All.Keys.ToList();
@@ -411,6 +410,7 @@ public static partial class Scenes
     public static void Load(string scene)
     {
         string[][] roots;
+        if (scene != First) AddMultiplayerMaps();
         if (!All.TryGetValue(scene, out roots)) { Debug.LogError("[host] no such scene: " + scene); return; }
         Console.WriteLine("[host] scene " + scene);
         var made = new List<GameObject>();

@@ -20,9 +20,12 @@ public static partial class Scenes
         { "Large", "R -60 R -54 R -48 R -42 T -28 T -14" },
     };
 
-    // The game's MultiplayerSetup (internal to the game's assembly) names the maps.
+    // The game's MultiplayerSetup (internal to the game's assembly) names the maps. Read once the first scene has
+    // started the game's localization: MultiplayerSetup's type initializer localizes its names, and a Localization
+    // asked for before the Logo's CustomLocalization wakes would be NGUI's plain one, kept in its place.
     static void AddMultiplayerMaps()
     {
+        if (All.ContainsKey("AllYouNeed")) return;
         var setup = Game.GetType("MultiplayerSetup");
         var sets = (Dictionary<MultiplayerKind, string[]>)setup.GetField("ScenesSets").GetValue(null);
         foreach (var map in sets.Values.SelectMany(x => x).Concat((string[])setup.GetField("RandomScenes").GetValue(null)).Distinct())
@@ -35,6 +38,7 @@ public static partial class Scenes
             if (!Maps.TryGetValue(map, out layout)) layout = Maps["AllYouNeed"];
             Setup[map] = root => MapScene(root, layout);
         }
+        PlayerLoop.SceneNames = All.Keys.ToList();
     }
 
     // The map's slots and castles, each with the network view that a network game's slots and nodes send through.
