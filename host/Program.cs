@@ -451,8 +451,8 @@ public static class ProjectAssets
         return config;
     }
 
-    // Points a scene component's references to project assets at them: the ProjectConfig prefab; no prefab configs (the
-    // game makes a plain prefab for each kind it is asked for); the prefabs (fields named
+    // Points a scene component's references to project assets at them: the ProjectConfig prefab; as prefab configs only the
+    // dialog faces (Scenes.Faces; the game makes a plain prefab for each kind it is asked for); the prefabs (fields named
     // ...Prefab, which the code instantiates) as assets, not as live scene objects, so that only their copies run; and the
     // localization's language files (one TextAsset per language of the config, named after it; their texts are not here).
     public static void Refer(Component component)
@@ -462,8 +462,8 @@ public static class ProjectAssets
             else if (field.FieldType == typeof(List<PrefabConfig>))
             {
                 foreach (var placeholder in (List<PrefabConfig>)field.GetValue(component) ?? new List<PrefabConfig>())
-                    if (placeholder != null) Object.DestroyImmediate(placeholder.gameObject);
-                field.SetValue(component, new List<PrefabConfig>());
+                    if (placeholder != null && placeholder != Scenes.Faces()) Object.DestroyImmediate(placeholder.gameObject);
+                field.SetValue(component, new List<PrefabConfig> { Scenes.Faces() });
             }
             else if (field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) && !field.FieldType.IsAbstract
                      && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))

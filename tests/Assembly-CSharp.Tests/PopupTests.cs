@@ -7,7 +7,7 @@ using Xunit;
 public class PopupTests : GameTest, IntegrationCallback
 {
     // The GUI base prefabs as the host's scenes put them: a "UI Root" holding UIRoot and GuiBasePrefabs.
-    static void UiRoot()
+    internal static void UiRoot()
     {
         var root = new GameObject("UI Root");
         root.SetActive(false);
@@ -17,7 +17,7 @@ public class PopupTests : GameTest, IntegrationCallback
         PlayerLoop.RunFrames(1);
     }
 
-    static T Shown<T>() where T : Component
+    internal static T Shown<T>() where T : Component
     {
         return Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(p => p.gameObject.activeInHierarchy);
     }

@@ -29,7 +29,8 @@ public class GuiBasePrefabs : MonoBehaviour
         { "WinScreenNewBuildings", new[] { new[] { "ButtonPanel", "PanelBackground", "UISprite" } } },
         { "WinScreenNewItemsAvailable", new[] { new[] { "ButtonPanel", "PanelBackground", "UISprite" } } },
         { "SmallUnitInfoPopup", new[] { new[] { "panelContents", "", "UIPanel" } } },
-        { "SmallBuildingInfoPopup", new[] { new[] { "panelContents", "", "UIPanel" } } }
+        { "SmallBuildingInfoPopup", new[] { new[] { "panelContents", "", "UIPanel" } } },
+        { "StatisticsPopup", new[] { new[] { "UnitsLostPanel|UnitsKilledPanel|BuildingsLostPanel|BuildingsKilledPanel", "Header", "UILabel" } } }
     };
 
     public UIRoot uiRoot2D;
@@ -284,6 +285,15 @@ public class GuiBasePrefabs : MonoBehaviour
         {
             DestroyImmediate(newItems.newItemPrefab.gameObject);
             newItems.newItemPrefab = NewItemButton();
+        }
+
+        // so is the statistics' unit and building button: the popup destroys the ones it made before it makes them anew
+        StatisticsPopup statistics = popup as StatisticsPopup;
+        if (statistics != null && statistics.kindButtonPrefab.transform.parent != null)
+        {
+            DestroyImmediate(statistics.kindButtonPrefab.gameObject);
+            statistics.kindButtonPrefab = Resources.Load(PopupPath + "KindButton", typeof(KindButton)) as KindButton;
+            AddPath(statistics.kindButtonPrefab.transform, "", typeof(BoxCollider));
         }
 
         string[][] extra;

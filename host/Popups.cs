@@ -1,0 +1,30 @@
+// The parts of the popups, dialogs and windows that their code looks up: the faces the scenes' prefab configs hold,
+// the save merge dialog, the chat window and the hero tab's equipment screen.
+using System;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Scenes
+{
+    // The dialog faces a scene's prefab config holds (PrefabLibrary.GetFace), blank, named as the code looks them up: a
+    // friend without a photo (FriendInfo), a monster speaking or standing in for a player (DialogCloudCinematic, FriendInfo),
+    // a hero skill (SkillUpgradeButton, SkillSmallButton: the skill, with the race where the skill is told by race).
+    public static PrefabConfig Faces()
+    {
+        var prefab = ((Transform)Resources.Load("Faces", typeof(Transform))).gameObject;
+        var config = prefab.GetComponent<PrefabConfig>();
+        if (config != null) return config;
+        config = prefab.AddComponent<PrefabConfig>();
+        foreach (var field in typeof(PrefabConfig).GetFields())
+            field.SetValue(config, Activator.CreateInstance(field.FieldType));
+        var names = new[] { "UnknownFace", "LockedSkill" }
+            .Concat(Enum.GetValues(typeof(MonsterKind)).Cast<MonsterKind>().Select(m => m.ToString().ToLower() + "-monster-icon300"))
+            .Concat(from SkillKind skill in Enum.GetValues(typeof(SkillKind))
+                    from race in new[] { "" }.Concat(Enum.GetNames(typeof(Race)))
+                    select skill + race);
+        foreach (var name in names.Distinct())
+            config.DialogFaces.Add(new Texture2D(2, 2) { name = name });
+        return config;
+    }
+}
