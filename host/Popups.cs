@@ -27,4 +27,18 @@ public static partial class Scenes
             config.DialogFaces.Add(new Texture2D(2, 2) { name = name });
         return config;
     }
+
+    // The save merge dialog (IntegrationService.ShowMergeDialog) is a prefab: the local save's button and the server's,
+    // each with the Label that tells the save.
+    static void MergeDialogParts(GameObject root)
+    {
+        foreach (var service in root.GetComponents<IntegrationService>())
+        {
+            if (service.MergeDialog != null && service.MergeDialog.transform.parent != null) Object.DestroyImmediate(service.MergeDialog);
+            var dialog = (Transform)Resources.Load("IntegrationService.MergeDialog", typeof(Transform));
+            foreach (var button in new[] { "Button1", "Button2" })
+                Path(Path(dialog, button, typeof(BoxCollider)), "Label", typeof(UILabel));
+            service.MergeDialog = dialog.gameObject;
+        }
+    }
 }

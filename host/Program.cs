@@ -69,7 +69,7 @@ public static partial class Scenes
         { "Loader", LoadingLabels },
         { "Loading", LoadingLabels },
         { "LoadingVersus", LoadingLabels },
-        { "MainMenu", MenuButtons },
+        { "MainMenu", root => { MenuButtons(root); MergeDialogParts(root); } },
         { "UpgradeScreen", UpgradeScreenPrefabs },
     };
 

@@ -1,10 +1,15 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
 // The parts of screens and popups that the host and the popup template give the prefabs, as the game's code uses them.
-public class PrefabTests : GameTest
+public class PrefabTests : GameTest, IntegrationCallback
 {
+    bool ready;
+
     public PrefabTests()
     {
         The.OnGameEnd(); // the level of an earlier test is over
@@ -38,4 +43,80 @@ public class PrefabTests : GameTest
         Session.CurrentLevel = null;
         Session.GameType = GameType.None;
     }
+
+    // Device A saves to the server, then changes its save and is closed before the change reaches the server; device B
+    // loads the server's save and saves a change of its own. A's next start finds two saves: the main menu's merge dialog
+    // offers both; the server's is taken and loaded, and the menu comes back.
+    [Fact]
+    public void TheMergeDialogOfTwoChangedSavesLoadsTheChosenServerSaveAndTheMenuComesBack()
+    {
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
+        string page = Application.srcValue, deviceA = PlayerPrefs.FilePath, deviceB = deviceA + ".b";
+        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=merger-" + Guid.NewGuid().ToString("N");
+        try
+        {
+            SignIn();
+            Session.Save = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+            SaveToServer();
+            Session.Save.AddBonusGold(7);
+            Session.SoftSave();
+
+            PlayerLoop.Reset();
+            PlayerPrefs.FilePath = deviceB;
+            PlayerPrefs.Reload();
+            Session.Save = Session.sessionPlayer = null;
+            SignIn();
+            Session.Save.AddBonusGold(100);
+            int serverGold = Session.Save.CurrentGold;
+            SaveToServer();
+
+            PlayerLoop.Reset();
+            PlayerPrefs.FilePath = deviceA;
+            PlayerPrefs.Reload();
+            Session.Save = Session.sessionPlayer = null;
+            Scenes.Register();
+            PlayerLoop.LoadFirstScene("MainMenu");
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("Button2"))), "no merge dialog");
+            Assert.DoesNotContain(Ui.Clickables(), c => c.Contains("Singleplayer"));
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("Button2 \"HumanCampaign"))), "the server's save is not told");
+            Assert.True(Ui.Click("Button2"));
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "the menu does not come back");
+            Assert.Equal(serverGold, Session.Save.CurrentGold);
+        }
+        finally
+        {
+            Application.srcValue = page;
+            if (File.Exists(deviceB)) File.Delete(deviceB);
+            Session.Save = Session.sessionPlayer = null;
+        }
+    }
+
+    void SignIn()
+    {
+        ready = false;
+        new GameObject("IntegrationService").AddComponent<IntegrationService>().StartSystem(this);
+        Assert.True(RunUntil(() => ready), "no sign-in");
+    }
+
+    static void SaveToServer()
+    {
+        string hash;
+        Session.Save.GetSaveTextAndHash(out hash);
+        Session.SaveToServer(false);
+        Assert.True(RunUntil(() => !SaveTransactions.Create().HasHash(hash)), "the save was not taken");
+    }
+
+    static bool RunUntil(Func<bool> done, int frames = 3000)
+    {
+        for (int i = 0; i < frames && !done(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(1); }
+        return done();
+    }
+
+    void IntegrationCallback.OnLoginFailed(string message) { }
+    void IntegrationCallback.OnConnectionFailed(string errorMessage) { }
+    void IntegrationCallback.OnAuthorizationSuccessSaveReady() { ready = true; }
+    void IntegrationCallback.OnRubiesChanged() { }
+    void IntegrationCallback.OnLoadFromBackup() { }
+    void IntegrationCallback.OnFriendsReceived() { }
+    void IntegrationCallback.OnPaymentSystemInit() { }
 }
