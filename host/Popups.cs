@@ -41,4 +41,18 @@ public static partial class Scenes
             service.MergeDialog = dialog.gameObject;
         }
     }
+
+    // The friend list's chat window: its text list writes into the chat log's label, as many lines as fit into the height
+    // of its collider (ChatWindow.Resize); its input (CustomChatInput, clicked to type into) shows the typed line in the
+    // window's InputText label and adds the lines it sends and receives to the window's text list.
+    static void ChatWindowParts(ChatWindow window)
+    {
+        window.textList.textLabel = Path(window.ChatLog, "", typeof(UILabel)).GetComponent<UILabel>();
+        Path(window.textList.transform, "", typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(600, 150, 0);
+        var input = window.chatInput;
+        input.label = Path(window.InputText, "", typeof(UILabel)).GetComponent<UILabel>();
+        Path(input.transform, "", typeof(BoxCollider));
+        input.textList = window.textList;
+        input.chatWindow = window;
+    }
 }

@@ -91,7 +91,7 @@ public static partial class Scenes
             if (menu.friendListPrefab != null)
             {
                 FillInside(menu.friendListPrefab);
-                Path(menu.friendListPrefab.chatWindowPrefab.ChatLog, "", typeof(UILabel));
+                ChatWindowParts(menu.friendListPrefab.chatWindowPrefab);
             }
         foreach (var menu in root.GetComponents<MainMenu>())
             if (menu.campaignSelectionScreenPrefab == null || menu.campaignSelectionScreenPrefab.GetComponent<CampaignSelectionScreen>() == null)
@@ -188,7 +188,7 @@ public static partial class Scenes
         if (map.HumanMap.transform.FindChild("LevelButtons") != null) return map;
         FillInside(map);
         Path(map.draggablePanel.transform, "", typeof(UIPanel));
-        Path(map.friendList.chatWindowPrefab.ChatLog, "", typeof(UILabel));
+        ChatWindowParts(map.friendList.chatWindowPrefab);
         Object.DestroyImmediate(map.HumanMap);
         Object.DestroyImmediate(map.NatureMap);
         map.HumanMap = CampaignMap(Campaign.HumanCampaign);

@@ -81,12 +81,42 @@ public class PrefabTests : GameTest, IntegrationCallback
             Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("Button2 \"HumanCampaign"))), "the server's save is not told");
             Assert.True(Ui.Click("Button2"));
             Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "the menu does not come back");
-            Assert.Equal(serverGold, Session.Save.CurrentGold);
+            Assert.True(RunUntil(() => Session.Save.CurrentGold == serverGold), "the server's save is not loaded");
         }
         finally
         {
             Application.srcValue = page;
             if (File.Exists(deviceB)) File.Delete(deviceB);
+            Session.Save = Session.sessionPlayer = null;
+        }
+    }
+
+    // The main menu's friend list opens its chat: the player joins the room, whose lines the server sends back into the
+    // chat log; a line typed into the chat input (NGUI hands typed text to OnInput) is sent and comes back with the room's.
+    [Fact]
+    public void TheChatWindowShowsTheRoomsLinesAndSendsATypedLine()
+    {
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
+        string page = Application.srcValue;
+        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=chatter-" + Guid.NewGuid().ToString("N");
+        try
+        {
+            Scenes.Register();
+            PlayerLoop.LoadFirstScene("MainMenu");
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "no main menu");
+            Assert.True(Ui.Click("ShowChatButton"));
+            var window = (ChatWindow)UnityEngine.Object.FindObjectOfType(typeof(ChatWindow));
+            var log = window.ChatLog.GetComponent<UILabel>();
+            Assert.True(RunUntil(() => log.text.Contains("PlayerJoined")), "the room's lines do not show");
+
+            Assert.True(Ui.Click("chatInput"));
+            window.chatInput.SendMessage("OnInput", "Hello, all\n");
+            Assert.True(RunUntil(() => log.text.Contains(Multiplayer.nickname + ": Hello, all")), "the typed line is not sent");
+            Assert.Equal("", window.chatInput.label.text);
+        }
+        finally
+        {
+            Application.srcValue = page;
             Session.Save = Session.sessionPlayer = null;
         }
     }
