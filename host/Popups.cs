@@ -1,5 +1,5 @@
 // The parts of the popups, dialogs and windows that their code looks up: the faces the scenes' prefab configs hold,
-// the save merge dialog, the chat window and the hero tab's equipment screen.
+// the save merge dialog, the chat window, the upgrade screen's hero tab and the hero's skill panel in a level.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -54,5 +54,50 @@ public static partial class Scenes
         Path(input.transform, "", typeof(BoxCollider));
         input.textList = window.textList;
         input.chatWindow = window;
+    }
+
+    // The upgrade screen's hero tab: the hero's button, which calls WindowPanelUnlock.MainHeroPopup (no code calls it; his
+    // unit popup upgrades him for gold), and the equipment screen (EquipScreenPrefab): the EquipmentScreen with its backpack,
+    // whose storage slots are made from its template, the hero's equipment slots (as many of each kind as
+    // ArtifactsSetup.SlotCount holds) and the small menu of the equip, sharpen, repair and sell buttons that work on the
+    // artifact picked next; each slot and button is clicked and shows its icon, durability, name and price.
+    static void HeroTabParts(WindowPanelUnlock panel)
+    {
+        var hero = Path(panel.PanelContentsHeroScreen.transform, "MainHero", typeof(BoxCollider), typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+        hero.target = panel.gameObject;
+        hero.functionName = "MainHeroPopup";
+        var prefab = panel.EquipScreenPrefab;
+        if (prefab.GetComponent<EquipmentScreen>() != null) return;
+        var screen = prefab.gameObject.AddComponent<EquipmentScreen>();
+        PlayerLoop.FillSerializedFields(screen);
+        Object.DestroyImmediate(screen.backpack.template);
+        var template = (StorageSlot)Resources.Load("Backpack.template", typeof(StorageSlot));
+        Path(template.transform, "", typeof(BoxCollider));
+        screen.backpack.template = template.gameObject;
+        foreach (var slot in ArtifactsSetup.SlotCount.Where(s => s.Key != ArtifactSlot.None))
+            for (int i = 0; i < slot.Value; i++)
+            {
+                var equipmentSlot = Path(prefab, "EquipmentSlot-" + slot.Key + i, typeof(EquipmentSlot), typeof(BoxCollider)).GetComponent<EquipmentSlot>();
+                equipmentSlot.slot = slot.Key;
+                PlayerLoop.FillSerializedFields(equipmentSlot);
+            }
+        Path(screen.smallMenu.transform, "", typeof(UIPanel));
+        foreach (var button in new[] { typeof(EquipButton), typeof(SharpenButton), typeof(RepairButton), typeof(SellButton) })
+            PlayerLoop.FillSerializedFields(Path(screen.smallMenu.transform, button.Name, button, typeof(BoxCollider)).GetComponent(button));
+    }
+
+    // The hero's skill panel (GameGUI.ShowLevelupWindow, from the HUD's hero face and at a level-up): a SkillUpgradeButton
+    // for each skill offered, made from its prefab, shows the skill's face, name, level and change and, clicked (its
+    // UIButtonMessage: Activate), spends a skill point on the skill; the level-up's particles scale once (the TweenScale
+    // that ShowLevelUpParticles waits for).
+    static void SkillPanelParts(SkillPickPanel panel)
+    {
+        if (panel.skillUpgradeButtonPrefab.GetComponent<SkillUpgradeButton>() != null) return;
+        Object.DestroyImmediate(panel.skillUpgradeButtonPrefab);
+        var button = (SkillUpgradeButton)Resources.Load("SkillPickPanel.skillUpgradeButtonPrefab", typeof(SkillUpgradeButton));
+        Path(button.transform, "", typeof(BoxCollider), typeof(UIButtonMessage)).GetComponent<UIButtonMessage>().functionName = "Activate";
+        panel.skillUpgradeButtonPrefab = button.gameObject;
+        Object.DestroyImmediate(panel.LevelUpParticlesMeshPrefab);
+        panel.LevelUpParticlesMeshPrefab = Path((Transform)Resources.Load("SkillPickPanel.LevelUpParticlesMeshPrefab", typeof(Transform)), "", typeof(TweenScale)).gameObject;
     }
 }

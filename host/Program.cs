@@ -164,6 +164,7 @@ public static partial class Scenes
             }
             var panel = screen.WindowPanelUnlockPrefab;
             FillInside(panel);
+            HeroTabParts(panel);
             Path(panel.MoneyPanel, "Bank", typeof(BoxCollider));
             Path(panel.transform, "WindowBg");
             foreach (var button in new DefaultUnlockButton[] { panel.UnitUnlockButtonPrefab, panel.SpellUnlockButtonPrefab, panel.BuildingUnlockButtonPrefab })
@@ -289,6 +290,7 @@ public static partial class Scenes
             Object.DestroyImmediate(panel.AbilityButtonPrefab.gameObject);
             panel.AbilityButtonPrefab = ability;
         }
+        SkillPanelParts(gui.SkillPickPanelPrefab);
         // The campaign victory screen: its stars are sprites, its reward and stats buttons clickable.
         var win = gui.WinScreenNewPrefab;
         FillInside(win);

@@ -121,6 +121,116 @@ public class PrefabTests : GameTest, IntegrationCallback
         }
     }
 
+    // The upgrade screen's hero tab after a won level in which an artifact dropped and was picked up (ArtifactObject:
+    // CollectArtifact) and worn: the hero is upgraded for gold (his unit popup); the artifact, clicked in the backpack,
+    // is equipped into its slot, sharpened for gold, repaired for rubies and sold for gold from its menu.
+    [Fact]
+    public void TheHeroTabUpgradesTheHeroForGoldAndEquipsSharpensRepairsAndSellsADroppedArtifact()
+    {
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
+        string page = Application.srcValue;
+        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=hero-" + Guid.NewGuid().ToString("N");
+        try
+        {
+            Scenes.Register();
+            PlayerLoop.LoadFirstScene("MainMenu");
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "no main menu");
+            var player = Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+            Session.GameType = GameType.Campaign;
+            Session.CurrentLevel = CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[0];
+            player.DifficultyLevel = DifficultyLevel.Insane;
+            Session.SessionWin();
+            var artifact = player.CreateArtifact(ArtifactKind.HydraulicServoAmplifier, 1);
+            player.CollectArtifact(artifact);
+            artifact.Durability = 0.5f;
+            player.LoadUpgradeScreenOrNextLevel();
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("heroButton"))), "no upgrade screen");
+            Assert.True(Ui.Click("heroButton"));
+
+            Assert.True(Ui.Click("MainHero"));
+            Assert.True(Ui.Click("buttonUpgrade"));
+            Assert.True(Ui.Click("okButton"));
+            int gold = player.CurrentGold;
+            Assert.True(Ui.Click("buttonUpgrade"));
+            Assert.Equal(2, player.MonsterLevel[player.HeroMonster].GetValue());
+            Assert.Equal(gold - player.GetNextMonsterUpgradeCost(player.HeroMonster, 2), player.CurrentGold);
+            PopupTests.Shown<SmallUnitPopup>().Close();
+
+            var slot = UnityEngine.Object.FindObjectsOfType(typeof(StorageSlot)).Cast<StorageSlot>().Single(s => s.artifact == artifact);
+            Assert.True(UICamera.Click(slot.gameObject));
+            PlayerLoop.RunFrames(30);
+            var menu = PopupTests.Shown<ArtifactMenuPopup>();
+            Assert.True(UICamera.Click(menu.equipButton.gameObject));
+            Assert.True(player.IsEquipped(artifact));
+            Assert.Equal(artifact, ((EquipmentSlot)artifact.CurrentSlot).artifact);
+
+            gold = player.CurrentGold;
+            Assert.True(UICamera.Click(menu.sharpenButton.gameObject));
+            PlayerLoop.RunFrames(30);
+            Assert.True(UICamera.Click(PopupTests.Shown<SharpenPopup>().sharpenButtonGold.gameObject));
+            PlayerLoop.RunFrames(200);
+            Assert.Equal(gold - 40, player.CurrentGold);
+            Assert.True(Told("SharpenDone") || Told("SharpenFailed"), "the sharpening does not end");
+
+            int rubies = Session.IntegrationService.Get(WealthType.RUBIES);
+            Assert.True(UICamera.Click(menu.repairButton.gameObject));
+            PlayerLoop.RunFrames(30);
+            Assert.True(UICamera.Click(PopupTests.Shown<RepairPopup>().repairButton.gameObject));
+            Assert.Equal(1f, artifact.Durability);
+            Assert.True(Session.IntegrationService.Get(WealthType.RUBIES) < rubies);
+
+            gold = player.CurrentGold;
+            int price = artifact.GetSellPrice();
+            Assert.True(UICamera.Click(menu.sellButton.gameObject));
+            PlayerLoop.RunFrames(30);
+            Assert.True(UICamera.Click(PopupTests.Shown<SellPopup>().sharpenButtonGold.gameObject));
+            PlayerLoop.RunFrames(100);
+            Assert.Equal(gold + price, player.CurrentGold);
+            Assert.Empty(player.Artifacts);
+            Assert.True(Told("SellDone"), "the sale does not end");
+        }
+        finally
+        {
+            Application.srcValue = page;
+            Session.Save = Session.sessionPlayer = null;
+            Session.CurrentLevel = null;
+            Session.GameType = GameType.None;
+        }
+    }
+
+    // In a level the hero's face on the HUD opens his skill panel (GameGUI.ShowLevelupWindow): the skill point of a level-up
+    // goes to the skill clicked.
+    [Fact]
+    public void TheHerosSkillPanelSpendsTheSkillPointOfALevelUpOnTheSkillClicked()
+    {
+        Scenes.Register();
+        Session.GameType = GameType.Campaign;
+        var player = Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        try
+        {
+            Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[0]);
+            Assert.True(RunUntil(() => The.gameLogic != null && The.Players.Human.Hero != null && Ui.Clickables().Any(c => c.StartsWith("facePanel"))), "no hero on the HUD");
+            player.AddExperience(player.GetExpForNextLevel() - player.CurrentExperience);
+            Assert.Equal(1, player.CurrentSkillPoints);
+            var before = player.CurrentHeroSkillLevel.Values.Sum(level => level.GetValue());
+
+            Assert.True(Ui.Click("facePanel"));
+            var skill = UnityEngine.Object.FindObjectsOfType(typeof(SkillUpgradeButton)).Cast<SkillUpgradeButton>().First(b => b.gameObject.activeInHierarchy);
+            Assert.True(UICamera.Click(skill.gameObject));
+            Assert.Equal(0, player.CurrentSkillPoints);
+            Assert.Equal(before + 1, player.CurrentHeroSkillLevel.Values.Sum(level => level.GetValue()));
+        }
+        finally
+        {
+            Session.Save = Session.sessionPlayer = null;
+            Session.CurrentLevel = null;
+            Session.GameType = GameType.None;
+        }
+    }
+
+    static bool Told(string header) =>
+        UnityEngine.Object.FindObjectsOfType(typeof(ArtifactPopup)).Cast<ArtifactPopup>().Any(p => p.gameObject.activeInHierarchy && p.Header.text == header);
+
     void SignIn()
     {
         ready = false;

@@ -30,7 +30,9 @@ public class GuiBasePrefabs : MonoBehaviour
         { "WinScreenNewItemsAvailable", new[] { new[] { "ButtonPanel", "PanelBackground", "UISprite" } } },
         { "SmallUnitInfoPopup", new[] { new[] { "panelContents", "", "UIPanel" } } },
         { "SmallBuildingInfoPopup", new[] { new[] { "panelContents", "", "UIPanel" } } },
-        { "StatisticsPopup", new[] { new[] { "UnitsLostPanel|UnitsKilledPanel|BuildingsLostPanel|BuildingsKilledPanel", "Header", "UILabel" } } }
+        { "StatisticsPopup", new[] { new[] { "UnitsLostPanel|UnitsKilledPanel|BuildingsLostPanel|BuildingsKilledPanel", "Header", "UILabel" } } },
+        { "SharpenPopup", new[] { new[] { "successIcon", "", "TweenAlpha" }, new[] { "successIcon", "", "TweenScale" } } },
+        { "SellPopup", new[] { new[] { "successIcon", "", "TweenAlpha" }, new[] { "successIcon", "", "TweenScale" } } }
     };
 
     public UIRoot uiRoot2D;
@@ -287,13 +289,20 @@ public class GuiBasePrefabs : MonoBehaviour
             newItems.newItemPrefab = NewItemButton();
         }
 
-        // so is the statistics' unit and building button: the popup destroys the ones it made before it makes them anew
+        // so are the statistics' unit and building button (the popup destroys the ones it made before it makes them anew)
+        // and the skill info's skill button
         StatisticsPopup statistics = popup as StatisticsPopup;
         if (statistics != null && statistics.kindButtonPrefab.transform.parent != null)
         {
             DestroyImmediate(statistics.kindButtonPrefab.gameObject);
             statistics.kindButtonPrefab = Resources.Load(PopupPath + "KindButton", typeof(KindButton)) as KindButton;
             AddPath(statistics.kindButtonPrefab.transform, "", typeof(BoxCollider));
+        }
+        SkillInfoPopup skillInfo = popup as SkillInfoPopup;
+        if (skillInfo != null && skillInfo.skillSmallButtonPrefab.transform.parent != null)
+        {
+            DestroyImmediate(skillInfo.skillSmallButtonPrefab.gameObject);
+            skillInfo.skillSmallButtonPrefab = Resources.Load(PopupPath + "SkillSmallButton", typeof(SkillSmallButton)) as SkillSmallButton;
         }
 
         string[][] extra;
