@@ -73,7 +73,7 @@ public static partial class Scenes
         { "Loader", root => { LoadingLabels(root); IntroComix(root); } },
         { "Loading", LoadingLabels },
         { "LoadingVersus", LoadingLabels },
-        { "MainMenu", MenuButtons },
+        { "MainMenu", root => { MenuButtons(root); MergeDialogParts(root); } },
         { "UpgradeScreen", UpgradeScreenPrefabs },
         { "StarringComixScene", StarringComixPrefab },
         { "FinalScreen", FinalScreenParts },
@@ -98,7 +98,7 @@ public static partial class Scenes
             if (menu.friendListPrefab != null)
             {
                 FillInside(menu.friendListPrefab);
-                Path(menu.friendListPrefab.chatWindowPrefab.ChatLog, "", typeof(UILabel));
+                ChatWindowParts(menu.friendListPrefab.chatWindowPrefab);
             }
         foreach (var menu in root.GetComponents<MainMenu>())
             if (menu.campaignSelectionScreenPrefab == null || menu.campaignSelectionScreenPrefab.GetComponent<CampaignSelectionScreen>() == null)
@@ -171,6 +171,7 @@ public static partial class Scenes
             }
             var panel = screen.WindowPanelUnlockPrefab;
             FillInside(panel);
+            HeroTabParts(panel);
             Path(panel.MoneyPanel, "Bank", typeof(BoxCollider));
             Path(panel.transform, "WindowBg");
             foreach (var button in new DefaultUnlockButton[] { panel.UnitUnlockButtonPrefab, panel.SpellUnlockButtonPrefab, panel.BuildingUnlockButtonPrefab })
@@ -195,7 +196,7 @@ public static partial class Scenes
         if (map.HumanMap.transform.FindChild("LevelButtons") != null) return map;
         FillInside(map);
         Path(map.draggablePanel.transform, "", typeof(UIPanel));
-        Path(map.friendList.chatWindowPrefab.ChatLog, "", typeof(UILabel));
+        ChatWindowParts(map.friendList.chatWindowPrefab);
         Object.DestroyImmediate(map.HumanMap);
         Object.DestroyImmediate(map.NatureMap);
         map.HumanMap = CampaignMap(Campaign.HumanCampaign);
@@ -296,6 +297,7 @@ public static partial class Scenes
             Object.DestroyImmediate(panel.AbilityButtonPrefab.gameObject);
             panel.AbilityButtonPrefab = ability;
         }
+        SkillPanelParts(gui.SkillPickPanelPrefab);
         // The campaign victory screen: its stars are sprites, its reward and stats buttons clickable.
         var win = gui.WinScreenNewPrefab;
         FillInside(win);
@@ -462,8 +464,8 @@ public static class ProjectAssets
         return config;
     }
 
-    // Points a scene component's references to project assets at them: the ProjectConfig prefab; no prefab configs (the
-    // game makes a plain prefab for each kind it is asked for); the prefabs (fields named
+    // Points a scene component's references to project assets at them: the ProjectConfig prefab; as prefab configs only the
+    // dialog faces (Scenes.Faces; the game makes a plain prefab for each kind it is asked for); the prefabs (fields named
     // ...Prefab, which the code instantiates) as assets, not as live scene objects, so that only their copies run; and the
     // localization's language files (one TextAsset per language of the config, named after it; their texts are not here).
     public static void Refer(Component component)
@@ -473,8 +475,8 @@ public static class ProjectAssets
             else if (field.FieldType == typeof(List<PrefabConfig>))
             {
                 foreach (var placeholder in (List<PrefabConfig>)field.GetValue(component) ?? new List<PrefabConfig>())
-                    if (placeholder != null) Object.DestroyImmediate(placeholder.gameObject);
-                field.SetValue(component, new List<PrefabConfig>());
+                    if (placeholder != null && placeholder != Scenes.Faces()) Object.DestroyImmediate(placeholder.gameObject);
+                field.SetValue(component, new List<PrefabConfig> { Scenes.Faces() });
             }
             else if (field.Name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) && !field.FieldType.IsAbstract
                      && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
