@@ -30,7 +30,8 @@
 // player loop. Game arguments (name=value) reach the game through the command line, as Unity's do.
 // Host arguments, run in order:  --frames N (run N frames; default: until Application.Quit)  --wait N
 // --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents)  --key KEYCODE
-// --hold KEYCODE N (held for N frames)  --list (the clickable objects now on screen)
+// --hold KEYCODE N (held for N frames)  --list (the clickable objects now on screen)  --send OBJECT METHOD VALUE and
+// --until TEXT N (host/Page.cs: the web page's SendMessage; frames at the game's pace until TEXT is on screen)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -484,6 +485,7 @@ static class Program
 {
     static int Main(string[] args)
     {
+        Page.SetSource(args);
         Scenes.Register();
         PlayerLoop.LoadFirstScene(Scenes.First);
         bool ranFrames = false;
@@ -496,6 +498,8 @@ static class Program
                 case "--click": Ui.Click(value); i++; break;
                 case "--key": Ui.Press((KeyCode)Enum.Parse(typeof(KeyCode), value, true)); i++; break;
                 case "--hold": Ui.Hold((KeyCode)Enum.Parse(typeof(KeyCode), value, true), int.Parse(args[i + 2])); i += 2; ranFrames = true; break;
+                case "--until": Ui.Until(value, int.Parse(args[i + 2])); i += 2; ranFrames = true; break;
+                case "--send": Page.Send(value, args[i + 2], args[i + 3]); i += 3; break;
                 case "--list": foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line); break;
             }
             if (PlayerLoop.QuitRequested) break;

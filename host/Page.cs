@@ -1,0 +1,42 @@
+// The web page's part, as a web player's page plays it: the page URL's uid= and data= (Application.srcValue, which
+// AbstractWebPlatform.ParseParams reads) come from the game arguments, and the page's JavaScript (a partner's callback,
+// SyncFriends, GameStolen ...) calls SendMessage on a game object: --send OBJECT METHOD VALUE. Nothing here answers the
+// game's Application.ExternalEval/ExternalCall; they stay printed.
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class Page
+{
+    public static void SetSource(string[] args)
+    {
+        var query = args.Where(a => a.StartsWith("uid=", StringComparison.Ordinal) || a.StartsWith("data=", StringComparison.Ordinal)).ToArray();
+        if (query.Length > 0) Application.srcValue = "SteamDefense.unity3d?" + string.Join("&", query);
+    }
+
+    public static void Send(string target, string method, string value)
+    {
+        var go = GameObject.Find(target);
+        if (go == null) { Console.WriteLine("[host] no object " + target + " for the page's " + method); return; }
+        Console.WriteLine("[host] page sends " + target + " " + method + " " + value);
+        go.SendMessage(method, value);
+        PlayerLoop.RunFrames(1);
+    }
+}
+
+public static partial class Ui
+{
+    // --until TEXT N: runs frames until something that --list shows holds TEXT (at most N frames), each frame taking its
+    // time, so that two hosts against one server stand-in keep step while one waits for the other.
+    public static bool Until(string text, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            if (Clickables().Any(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)) return true;
+            PlayerLoop.RunFrames(1);
+            System.Threading.Thread.Sleep((int)(Time.fixedDeltaTime * 1000));
+        }
+        Console.WriteLine("[host] no " + text + " after " + frames + " frames");
+        return false;
+    }
+}
