@@ -136,7 +136,7 @@ public class PopupTests : GameTest, IntegrationCallback
     }
 
     // The ruby shop as the main menu opens it, signed in through the partner's payment service (the server stand-in):
-    // one button per ruby pack, each going to the payment service, which answers unpaid.
+    // one button per ruby pack, each going to the payment service, which opens the server's (unpaid) payment link.
     [Fact]
     public void EachRubyPackButtonOfThePaymentWindowGoesToThePaymentServiceWhichLeavesItUnpaid()
     {
@@ -153,6 +153,9 @@ public class PopupTests : GameTest, IntegrationCallback
 
         ItemType[] packs = service.paymentService.ListAvailableRubiesPacks();
         Assert.NotEmpty(packs);
+        int links = 0;
+        System.Action<string, LogType> logged = (text, type) => { if (text.Contains("/payment/")) links++; };
+        Debug.Logged += logged;
         for (int k = 0; k < packs.Length; k++)
         {
             GuiBase.OpenPaymentWindow();
@@ -160,12 +163,12 @@ public class PopupTests : GameTest, IntegrationCallback
             var shop = Shown<BuyScreenNew>();
             Assert.Equal(packs.Length, shop.buyRubyButtonList.Count);
             Assert.True(UICamera.Click(shop.buyRubyButtonList[k].gameObject));
-            PlayerLoop.RunFrames(30);
-            var error = Shown<PaymentErrorPopup>();
-            Assert.NotNull(error);
-            error.Close();
+            for (int i = 0; i < 3000 && links <= k; i++) { PlayerLoop.RunFrames(1); Thread.Sleep(1); }
+            Assert.Equal(k + 1, links);
+            shop.Close();
             PlayerLoop.RunFrames(30);
         }
+        Debug.Logged -= logged;
         Assert.Equal(rubies, service.Get(WealthType.RUBIES));
         Session.Save = Session.sessionPlayer = null;
     }

@@ -105,6 +105,7 @@ public class ServerTests : GameTest, IntegrationCallback
         Assert.Equal("Signature is wrong", error.error);
     }
 
+    // The default partner asks the server for a payment and opens the payment link it answers; nothing pays it.
     [Fact]
     public void APurchaseIsNeverPaid()
     {
@@ -112,14 +113,16 @@ public class ServerTests : GameTest, IntegrationCallback
         Assert.True(RunUntil(() => service.Get(WealthType.RUBIES) > 0), "the wealth was not synchronised");
         int rubies = service.Get(WealthType.RUBIES);
 
-        var uiRoot = new GameObject("UI Root"); // the shop's screen lives under it
-        uiRoot.SetActive(false);
-        PlayerLoop.FillSerializedFields(uiRoot.AddComponent<UIRoot>());
-        PlayerLoop.FillSerializedFields(uiRoot.AddComponent<GuiBasePrefabs>());
-        uiRoot.SetActive(true);
-
-        service.PaymentService.Purchase(ItemType.purchase_25_rubies);
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PaymentErrorPopup)));
+        string opened = null;
+        Action<string, LogType> logged = (text, type) => { if (text.StartsWith("Application.OpenURL: ")) opened = text.Substring(21); };
+        Debug.Logged += logged;
+        try
+        {
+            service.PaymentService.Purchase(ItemType.purchase_25_rubies);
+            Assert.True(RunUntil(() => opened != null), "no payment link opened");
+        }
+        finally { Debug.Logged -= logged; }
+        Assert.Matches("^http://127\\.0\\.0\\.1:[0-9]+/payment/[0-9]+$", opened);
         RunUntil(() => false, 1500); // 30 s of game time: the wealth is synchronised again
         Assert.Equal(rubies, service.Get(WealthType.RUBIES));
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // The developers' partner (PartnerKind.Cheats): signs in by device id and keeps the wealth synchronized with the game's server
-// like the web partners, but takes no payments: every purchase ends unpaid.
+// like the web partners; a purchase asks the server for a payment and opens the payment link it answers, as they do.
 class CheatsPaymentService : AbstractWebPlatform
 {
     public override AuthRequest GetAuthRequest()
@@ -11,8 +11,19 @@ class CheatsPaymentService : AbstractWebPlatform
 
     public override void Purchase(ItemType type)
     {
-        Debug.LogWarning("Purchase of " + type + " is not paid: " + GetPartnerName() + " takes no payments");
-        GuiBase.ShowPaymentErrorPopup();
+        if (Session.IntegrationService.currentAuth == null)
+        {
+            GuiBase.ShowPaymentErrorPopup();
+            return;
+        }
+        InitPayment request = new InitPayment(GetPartnerName());
+        request.type = type.ToString();
+        Session.IntegrationService.WrapRequest(request);
+        ProcessPayment(request, link =>
+        {
+            if (link != null)
+                Application.OpenURL(link);
+        });
     }
 
     public override void InviteFriends()
