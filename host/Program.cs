@@ -5,7 +5,8 @@
 //   --click SkipButton     skips the intro comic: MainMenu (logged twice) and MainMenuAdditive.
 //   --wait 900 --list      the partner (PartnerSetup's default, DevelopersWidget, whose cheats payment service answers
 //                          unpaid) signs in against the server stand-in ("Authorized!"; a new player has no save: the
-//                          server's 404 NoSavesFound); the menu's buttons: Singleplayer, Skirmish, Profile, Multiplayer, Options.
+//                          server's 404 NoSavesFound); the menu's buttons: Singleplayer, Skirmish, Profile, Multiplayer, Options;
+//                          the day's bonus that the sign-in answer brings (DailyBonusPopup, left open).
 //   --click Singleplayer   the campaign choice popup; --click HumanCampaign (free for a new profile) picks campaign1:
 //                          "Loading scene level01comix", the Loading scene ("press any key").
 //   --key Space --wait 100 --list   level01comix: the Level01Comixx comic shows its pages, frames and bubbles one by one

@@ -62,6 +62,8 @@ namespace GameServer
             public readonly List<JsonObject> Gifts = new List<JsonObject>();
             public DateTime LastGiftSent = DateTime.MinValue;
             public readonly List<string> ReportedBonuses = new List<string>();
+            public DateTime BonusDate = DateTime.MinValue;
+            public int BonusDay;
             public readonly List<string> Referrers = new List<string>();
             public readonly List<JsonObject> Shares = new List<JsonObject>();
             public readonly Dictionary<string, int> Campaigns = new Dictionary<string, int>();
@@ -285,7 +287,7 @@ namespace GameServer
                 ["_t"] = "LoginToken",
                 ["loginToken"] = token,
                 ["data"] = Str(data, "data"),
-                ["bonuses"] = new JsonArray(),
+                ["bonuses"] = DayBonus(user),
                 ["giftAfter"] = giftAfter
             }.ToJsonString());
         }
@@ -681,6 +683,27 @@ namespace GameServer
             return Reply.Json(Ok());
         }
 
+        // The day's bonus, once a day, the first time the user signs in or pings on a new day: the daily chain's gold as the
+        // client's BonusSetup.ChainedRewards gives it (1000 to 5000), going on while the user comes every day.
+        private static JsonArray DayBonus(User user)
+        {
+            DateTime today = DateTime.UtcNow.Date;
+            if (user.BonusDate >= today)
+                return new JsonArray();
+            user.BonusDay = user.BonusDate == today.AddDays(-1) ? user.BonusDay + 1 : 0;
+            user.BonusDate = today;
+            return new JsonArray(new JsonObject
+            {
+                ["_t"] = "BonusResponse",
+                ["bonusType"] = "PER_DAY_CHAINED",
+                ["rewardType"] = "GOLD",
+                ["completed"] = true,
+                ["amount"] = (user.BonusDay % 5 + 1) * 1000,
+                ["name"] = "daily_chained",
+                ["day"] = user.BonusDay
+            });
+        }
+
         // bonus/report: a partner's bonus the page claims; the stand-in has no partner to check it with, so it is not completed.
         private static Reply BonusReport(User user, JsonObject data)
         {
@@ -708,7 +731,7 @@ namespace GameServer
                 ["_t"] = "PingResponse",
                 ["gifts"] = gifts,
                 ["sl"] = 0,
-                ["bonuses"] = new JsonArray()
+                ["bonuses"] = DayBonus(user)
             };
             if (user.Commands.Count > 0)
                 response["command"] = user.Commands.Dequeue();
