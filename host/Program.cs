@@ -93,6 +93,7 @@ public static partial class Scenes
             if (menu.friendListPrefab != null)
             {
                 FillInside(menu.friendListPrefab);
+                FriendListParts(menu.friendListPrefab);
                 Path(menu.friendListPrefab.chatWindowPrefab.ChatLog, "", typeof(UILabel));
             }
         foreach (var menu in root.GetComponents<MainMenu>())
@@ -189,6 +190,7 @@ public static partial class Scenes
         var map = (WorldMap)Resources.Load("WorldMap", typeof(WorldMap));
         if (map.HumanMap.transform.FindChild("LevelButtons") != null) return map;
         FillInside(map);
+        FriendListParts(map.friendList);
         Path(map.draggablePanel.transform, "", typeof(UIPanel));
         Path(map.friendList.chatWindowPrefab.ChatLog, "", typeof(UILabel));
         Object.DestroyImmediate(map.HumanMap);

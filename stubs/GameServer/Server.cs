@@ -564,7 +564,7 @@ namespace GameServer
             return Uids(uids.Select(n => n == null ? string.Empty : n.GetValue<string>()).Where(uid => FindByUid(uid) != null).ToList());
         }
 
-        // gift: one gift (a life) to each listed player, handed over by their next ping; one round a day.
+        // gift: one gift (a life, up to the most lives) to each listed player, handed over by their next ping; one round a day.
         private Reply Gift(User user, JsonObject data)
         {
             if ((DateTime.UtcNow - user.LastGiftSent).TotalSeconds < GiftsInterval)
@@ -574,6 +574,7 @@ namespace GameServer
             {
                 User friend = node == null ? null : FindByUid(node.GetValue<string>());
                 if (friend == null || friend == user) continue;
+                friend.Wealth["LIVES"] = Math.Min(MaxLives, friend.Wealth["LIVES"] + 1);
                 friend.Gifts.Add(new JsonObject
                 {
                     ["_t"] = "GiftResponse",
@@ -636,6 +637,7 @@ namespace GameServer
                 };
                 duels.Add(duel);
                 friend.Commands.Enqueue(DuelCommand(duel, false));
+                user.Commands.Enqueue(DuelCommand(duel, true));
             }
             return Reply.Json(new JsonObject { ["_t"] = "DuelCreateResponse", ["success"] = success }.ToJsonString());
         }

@@ -78,4 +78,63 @@ public class SocialTests : GameTest
             Session.Save = Session.sessionPlayer = null;
         }
     }
+
+    // Two players of the VK partner, each the other's friend on the page. Alice sends Bob a life and invites him to a duel;
+    // Bob, next in the game, receives the life and the invitation, accepts, chooses his race and joins Alice's game; Alice,
+    // back, is told of the accept, chooses hers and hosts the game (which the networking stand-in has no transport for).
+    [Fact]
+    public void AFriendReceivesAGiftOfLivesAndAcceptsADuelAndBothChooseTheirRaces()
+    {
+        string page = Application.srcValue;
+        PartnerKind partner = PartnerSetup.Partner;
+        PartnerSetup.Partner = PartnerKind.Vk;
+        PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[PartnerKind.Vk];
+        string alice = "alice-" + Guid.NewGuid().ToString("N"), bob = "bob-" + Guid.NewGuid().ToString("N");
+        Func<string, string, string> friend = (uid, name) => "[{\"_t\":\"SyncFriend\",\"uid\":\"" + uid + "\",\"name\":\"" + name + "\"}]";
+        try
+        {
+            Start(bob);
+            PlayerPrefs.DeleteAll();
+            Start(alice);
+            Close<DailyBonusPopup>();
+            Close<SendMassGiftPopup>();
+            Page.Send("IntegrationService", "SyncFriends", friend(bob, "Bob"));
+            FriendButton bobsButton = null;
+            Assert.True(RunUntil(() => (bobsButton = UnityEngine.Object.FindObjectsOfType(typeof(FriendButton)).Cast<FriendButton>()
+                .FirstOrDefault(b => b.friendInfo != null && b.friendInfo.uid == bob)) != null), "Bob is not in Alice's friend list");
+            PlayerLoop.RunFrames(1);
+            UICamera.Click(bobsButton.SendGiftButton.gameObject);
+            UICamera.Click(Popup<SendGiftPopup>("no gift to send").SendGiftButton.gameObject);
+            UICamera.Click(bobsButton.InviteToDuelButton.gameObject);
+            Popup<WaitingDuelPopup>("Alice does not wait for Bob");
+
+            PlayerPrefs.DeleteAll();
+            Start(bob);
+            Page.Send("IntegrationService", "SyncFriends", friend(alice, "Alice"));
+            var invitation = Popup<DuelRequestPopup>("Bob is not invited");
+            Assert.NotNull(Shown<ReceivedGiftPopup>());
+            Assert.Equal("Alice", invitation.FriendNameLabel.text);
+            UICamera.Click(invitation.AcceptDuelButton.gameObject);
+            Popup<DuelPickRacePopup>("Bob does not choose his race");
+            Assert.True(Ui.Click("NatureButton"));
+            var multiplayer = (Multiplayer)UnityEngine.Object.FindObjectOfType(typeof(Multiplayer));
+            Assert.StartsWith("duel", multiplayer.gameId);
+            Assert.False(Network.isServer);
+
+            PlayerPrefs.DeleteAll();
+            Start(alice);
+            Popup<DuelPickRacePopup>("Alice does not choose her race");
+            Assert.True(Ui.Click("HumanButton"));
+            multiplayer = (Multiplayer)UnityEngine.Object.FindObjectOfType(typeof(Multiplayer));
+            Assert.StartsWith("duel", multiplayer.gameId);
+            Assert.True(Network.isServer);
+        }
+        finally
+        {
+            Application.srcValue = page;
+            PartnerSetup.Partner = partner;
+            PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[partner];
+            Session.Save = Session.sessionPlayer = null;
+        }
+    }
 }

@@ -84,6 +84,32 @@ public class DuelCommand : PingCommand
 
     public override void DoCommand()
     {
+        switch (duelStatus)
+        {
+            case DuelStatus.UnseenInvite:
+            case DuelStatus.Waiting:
+                if (isHost)
+                    GuiBase.WaitingDuelPopup(friendUid);
+                else
+                    GuiBase.SetDuelInvitationFriendUid(friendUid);
+                break;
+            case DuelStatus.ReadyGame:
+                Multiplayer multiplayer = UnityEngine.Object.FindObjectOfType(typeof(Multiplayer)) as Multiplayer;
+                if (multiplayer == null)
+                    break;
+                multiplayer.Enable();
+                GuiBase.SetDuelFriendUid(null);
+                Session.IntegrationService.WaitDuel(multiplayer);
+                Session.IntegrationService.SetOpponentInfo(friendUid);
+                GuiBase.DuelPickRacePopup(friendUid, gameId, isHost);
+                break;
+            case DuelStatus.Denied:
+            case DuelStatus.Canceled:
+            case DuelStatus.Finished:
+                GuiBase.SetDuelFriendUid(null);
+                GuiBase.SetDuelInvitationFriendUid(null);
+                break;
+        }
     }
 }
 
