@@ -6,7 +6,8 @@
 //   --click SkipButton     skips the intro comic: MainMenu (logged twice) and MainMenuAdditive.
 //   --wait 900 --list      the partner (PartnerSetup's default, DevelopersWidget, whose cheats payment service answers
 //                          unpaid) signs in against the server stand-in ("Authorized!"; a new player has no save: the
-//                          server's 404 NoSavesFound); the menu's buttons: Singleplayer, Skirmish, Profile, Multiplayer, Options.
+//                          server's 404 NoSavesFound); the menu's buttons: Singleplayer, Skirmish, Profile, Multiplayer, Options;
+//                          the day's bonus that the sign-in answer brings (DailyBonusPopup, left open).
 //   --click Singleplayer   the campaign choice popup; --click HumanCampaign (free for a new profile) picks campaign1:
 //                          "Loading scene level01comix", the Loading scene ("press any key").
 //   --key Space --wait 100 --list   level01comix: the Level01Comixx comic shows its pages, frames and bubbles one by one
@@ -32,7 +33,8 @@
 // Host arguments, run in order:  --frames N (run N frames; default: until Application.Quit)  --wait N
 // --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents; an OnGUI control)
 // --key KEYCODE[+KEYCODE...]  --hold KEYCODE[+KEYCODE...] N (held for N frames)  --type TEXT (see host/Input.cs)
-// --list (the clickable objects now on screen, the OnGUI controls)
+// --list (the clickable objects now on screen, the OnGUI controls)  --send OBJECT METHOD VALUE and
+// --until TEXT N (host/Page.cs: the web page's SendMessage; frames at the game's pace until TEXT is on screen)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,6 +100,7 @@ public static partial class Scenes
             if (menu.friendListPrefab != null)
             {
                 FillInside(menu.friendListPrefab);
+                FriendListParts(menu.friendListPrefab);
                 ChatWindowParts(menu.friendListPrefab.chatWindowPrefab);
             }
         foreach (var menu in root.GetComponents<MainMenu>())
@@ -195,6 +198,7 @@ public static partial class Scenes
         var map = (WorldMap)Resources.Load("WorldMap", typeof(WorldMap));
         if (map.HumanMap.transform.FindChild("LevelButtons") != null) return map;
         FillInside(map);
+        FriendListParts(map.friendList);
         Path(map.draggablePanel.transform, "", typeof(UIPanel));
         ChatWindowParts(map.friendList.chatWindowPrefab);
         Object.DestroyImmediate(map.HumanMap);
@@ -497,6 +501,7 @@ static class Program
 {
     static int Main(string[] args)
     {
+        Page.SetSource(args);
         Scenes.Register();
         PlayerLoop.LoadFirstScene(Scenes.First);
         bool ranFrames = false;
@@ -509,6 +514,8 @@ static class Program
                 case "--click": Ui.Click(value); i++; break;
                 case "--key": Ui.Press(Ui.Keys(value)); i++; break;
                 case "--hold": Ui.Hold(Ui.Keys(value), int.Parse(args[i + 2])); i += 2; ranFrames = true; break;
+                case "--until": Ui.Until(value, int.Parse(args[i + 2])); i += 2; ranFrames = true; break;
+                case "--send": Page.Send(value, args[i + 2], args[i + 3]); i += 3; break;
                 case "--type": Ui.Type(value); i++; break;
                 case "--list":
                     foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line);

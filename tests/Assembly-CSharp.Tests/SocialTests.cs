@@ -1,0 +1,140 @@
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The server's social answers as web page users meet them: the day's bonus, friends given by the partner's page, their
+// gifts of lives and duels. Each player starts the game as the host does (Logo, the intro skipped, the main menu signs in
+// against the server stand-in), with the page's uid= (Page.SetSource) and its SyncFriends message (Page.Send).
+public class SocialTests : GameTest
+{
+    public SocialTests()
+    {
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
+    }
+
+    static bool RunUntil(Func<bool> done, int frames = 3000)
+    {
+        for (int i = 0; i < frames && !done(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(1); }
+        return done();
+    }
+
+    static T Shown<T>() where T : Component =>
+        UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(p => p.gameObject.activeInHierarchy);
+
+    // The popup once it is shown and started (its buttons listen from its Start on).
+    static T Popup<T>(string missing) where T : Component
+    {
+        Assert.True(RunUntil(() => Shown<T>() != null), missing);
+        PlayerLoop.RunFrames(1);
+        return Shown<T>();
+    }
+
+    // A popup that the sign-in opened by itself (the day's bonus, the gifts to send), closed.
+    static void Close<T>() where T : IngamePopup
+    {
+        var popup = Shown<T>();
+        if (popup != null) UICamera.Click(popup.GetComponentInChildren<CloseButton>().gameObject);
+        PlayerLoop.RunFrames(30);
+    }
+
+    static void Start(string uid)
+    {
+        PlayerLoop.Reset();
+        Session.Save = Session.sessionPlayer = null;
+        Page.SetSource(new[] { "uid=" + uid });
+        Scenes.Register();
+        PlayerLoop.LoadFirstScene(Scenes.First);
+        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("SkipButton"))), "no intro comic to skip");
+        Ui.Click("SkipButton");
+        Assert.True(RunUntil(() => Session.IntegrationService != null && Session.IntegrationService.Ready), "no sign-in");
+        PlayerLoop.RunFrames(10);
+    }
+
+    [Fact]
+    public void TheDaysBonusIsShownAndGrantedOnceADay()
+    {
+        string page = Application.srcValue;
+        try
+        {
+            SessionPlayer player = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+            player.SaveProgress(); // a profile on this device
+            int gold = player.CurrentGold;
+            string uid = "daily-" + Guid.NewGuid().ToString("N");
+            Start(uid);
+            var daily = Popup<DailyBonusPopup>("no day's bonus");
+            Assert.Equal("1000 [gold]", daily.RewardLabel.text);
+            Close<DailyBonusPopup>();
+            Assert.Equal(gold + 1000, Session.LoadSave().CurrentGold);
+
+            Start(uid); // the same day again
+            Assert.Null(Shown<DailyBonusPopup>());
+            Assert.Equal(gold + 1000, Session.LoadSave().CurrentGold);
+        }
+        finally
+        {
+            Application.srcValue = page;
+            Session.Save = Session.sessionPlayer = null;
+        }
+    }
+
+    // Two players of the VK partner, each the other's friend on the page. Alice sends Bob a life and invites him to a duel;
+    // Bob, next in the game, receives the life and the invitation, accepts, chooses his race and joins Alice's game; Alice,
+    // back, is told of the accept, chooses hers and hosts the game (which the networking stand-in has no transport for).
+    [Fact]
+    public void AFriendReceivesAGiftOfLivesAndAcceptsADuelAndBothChooseTheirRaces()
+    {
+        string page = Application.srcValue;
+        PartnerKind partner = PartnerSetup.Partner;
+        PartnerSetup.Partner = PartnerKind.Vk;
+        PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[PartnerKind.Vk];
+        string alice = "alice-" + Guid.NewGuid().ToString("N"), bob = "bob-" + Guid.NewGuid().ToString("N");
+        Func<string, string, string> friend = (uid, name) => "[{\"_t\":\"SyncFriend\",\"uid\":\"" + uid + "\",\"name\":\"" + name + "\"}]";
+        try
+        {
+            Start(bob);
+            PlayerPrefs.DeleteAll();
+            Start(alice);
+            Close<DailyBonusPopup>();
+            Close<SendMassGiftPopup>();
+            Page.Send("IntegrationService", "SyncFriends", friend(bob, "Bob"));
+            FriendButton bobsButton = null;
+            Assert.True(RunUntil(() => (bobsButton = UnityEngine.Object.FindObjectsOfType(typeof(FriendButton)).Cast<FriendButton>()
+                .FirstOrDefault(b => b.friendInfo != null && b.friendInfo.uid == bob)) != null), "Bob is not in Alice's friend list");
+            PlayerLoop.RunFrames(1);
+            UICamera.Click(bobsButton.SendGiftButton.gameObject);
+            UICamera.Click(Popup<SendGiftPopup>("no gift to send").SendGiftButton.gameObject);
+            UICamera.Click(bobsButton.InviteToDuelButton.gameObject);
+            Popup<WaitingDuelPopup>("Alice does not wait for Bob");
+
+            PlayerPrefs.DeleteAll();
+            Start(bob);
+            Page.Send("IntegrationService", "SyncFriends", friend(alice, "Alice"));
+            var invitation = Popup<DuelRequestPopup>("Bob is not invited");
+            Assert.NotNull(Shown<ReceivedGiftPopup>());
+            Assert.Equal("Alice", invitation.FriendNameLabel.text);
+            UICamera.Click(invitation.AcceptDuelButton.gameObject);
+            Popup<DuelPickRacePopup>("Bob does not choose his race");
+            Assert.True(Ui.Click("NatureButton"));
+            var multiplayer = (Multiplayer)UnityEngine.Object.FindObjectOfType(typeof(Multiplayer));
+            Assert.StartsWith("duel", multiplayer.gameId);
+            Assert.False(Network.isServer);
+
+            PlayerPrefs.DeleteAll();
+            Start(alice);
+            Popup<DuelPickRacePopup>("Alice does not choose her race");
+            Assert.True(Ui.Click("HumanButton"));
+            multiplayer = (Multiplayer)UnityEngine.Object.FindObjectOfType(typeof(Multiplayer));
+            Assert.StartsWith("duel", multiplayer.gameId);
+            Assert.True(Network.isServer);
+        }
+        finally
+        {
+            Application.srcValue = page;
+            PartnerSetup.Partner = partner;
+            PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[partner];
+            Session.Save = Session.sessionPlayer = null;
+        }
+    }
+}
