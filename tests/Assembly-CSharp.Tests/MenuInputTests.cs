@@ -20,6 +20,10 @@ public class MenuInputTests : GameTest, IDisposable
             Scenes.Register();
             PlayerLoop.LoadFirstScene("MainMenu");
             Assert.True(RunUntil(() => Session.IntegrationService != null && Session.IntegrationService.Ready && Shown("Options")), "no main menu");
+            // a new player's first sign-in of the day opens the day's bonus, which the player closes
+            var bonus = (DailyBonusPopup)UnityEngine.Object.FindObjectOfType(typeof(DailyBonusPopup));
+            if (bonus != null) UICamera.Click(bonus.GetComponentInChildren<CloseButton>().gameObject);
+            PlayerLoop.RunFrames(30);
         }
         finally { Application.srcValue = page; }
     }
