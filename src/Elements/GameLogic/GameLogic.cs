@@ -653,8 +653,19 @@ public class GameLogic : Script
         prefab.SpellKind = spellKind;
         if (prefab.GetComponent<Spell>() == null)
             prefab.gameObject.AddComponent(script);
+        AddPlainBuffPrefabs(prefab.GetComponent<Spell>());
         AddToLibrary(config => config.Spells.Add(prefab));
         return prefab;
+    }
+
+    // The buff a spell puts on its target (healing over time, burning, haste): a plain prefab of the spell's buff script.
+    private static void AddPlainBuffPrefabs(Spell spell)
+    {
+        foreach (var field in spell.GetType().GetFields())
+        {
+            if (typeof(Buff).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(spell) as Buff == null)
+                field.SetValue(spell, Resources.Load("Buffs/" + field.FieldType.Name, field.FieldType));
+        }
     }
 
     private static void AddDisabled(GameObject prefab, params Type[] components)
