@@ -653,18 +653,29 @@ public class GameLogic : Script
         prefab.SpellKind = spellKind;
         if (prefab.GetComponent<Spell>() == null)
             prefab.gameObject.AddComponent(script);
-        AddPlainBuffPrefabs(prefab.GetComponent<Spell>());
+        AddPlainPrefabs(prefab.GetComponent<Spell>(), spellKind);
         AddToLibrary(config => config.Spells.Add(prefab));
         return prefab;
     }
 
-    // The buff a spell puts on its target (healing over time, burning, haste): a plain prefab of the spell's buff script.
-    private static void AddPlainBuffPrefabs(Spell spell)
+    // The prefabs a spell's prefab refers to (the buff it puts on its target, its aim marker, its explosion): plain ones
+    // from Resources, as for the spell itself. A script's prefab carries the script, as does one named after a script (the
+    // Earthquake's EarthquakeScript; a grenade spell's grenade is its GrenadeScript or SmokeGrenadeScript).
+    private static void AddPlainPrefabs(Spell spell, SpellKind spellKind)
     {
         foreach (var field in spell.GetType().GetFields())
         {
-            if (typeof(Buff).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(spell) as Buff == null)
-                field.SetValue(spell, Resources.Load("Buffs/" + field.FieldType.Name, field.FieldType));
+            Type type = field.FieldType;
+            if (type.IsAbstract || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || field.GetValue(spell) as UnityEngine.Object != null)
+                continue;
+            string name = field.Name == "grenadePrefab" ? spell.GetType().Name.Replace("Spell", "Script") : field.Name;
+            if (typeof(MonoBehaviour).IsAssignableFrom(type))
+                field.SetValue(spell, Resources.Load("Spells/" + spellKind + "/" + name, type));
+            else
+            {
+                var prefab = (GameObject)Resources.Load("Spells/" + spellKind + "/" + name, typeof(GameObject));
+                field.SetValue(spell, type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type) ?? prefab.AddComponent(type));
+            }
         }
     }
 
