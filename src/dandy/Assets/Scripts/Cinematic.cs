@@ -60,14 +60,15 @@ public class Cinematic : Script
     }
 
     // A closed dialog destroys its panel (DialogCloudCinematic.Configure): each dialog gets a copy of the prefab's panel,
-    // which stays hidden as the template; an open one is reused.
+    // which stays hidden as the template; an open one is reused, not one whose dialog has ended (it is destroyed at the
+    // end of the frame, after a dialog that follows at once would have been put on it).
     public DialogCloudCinematic GetDialogPanel()
     {
         if (dialogPanel == null)
             dialogPanel = GetComponentInChildren<DialogCloudCinematic>();
         if (dialogPanel == null)
             return null;
-        if (currentPanel == null)
+        if (currentPanel == null || currentPanel.simpleDialog != null && currentPanel.simpleDialog.Result.HasValue)
         {
             NGUITools.SetActive(dialogPanel.gameObject, false);
             currentPanel = NGUITools.AddChild(gameObject, dialogPanel.gameObject).GetComponent<DialogCloudCinematic>();
