@@ -55,6 +55,14 @@ public static class CampaignSetup
             "Level13scenario", "Level14scenario", "Level15scenario", "Level16scenario", "Level17scenario", "Level18scenario",
             "Level19scenario", "Level20scenario", "Level21scenario", "Level22scenario", "Level23scenario", "Level24scenario",
         }, 1, 4, 5, 21);
+        // Level 2 teaches the lumbermill's upgrade (Tutorial8_UpgradeLumbermill): it gives the player its second level.
+        human.Levels[1].Players[Player.Human] = new InitialProgress
+        {
+            SessionProgress = new SessionProgress
+            {
+                BuildingLevel = new Dictionary<BuildingKind, pint> { { BuildingKind.Lumbermill, (pint)2 } },
+            }
+        };
         Campaigns.Add(human.Campaign, human);
 
         //! Prims (nature) against the Ganiads (steam)
