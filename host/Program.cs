@@ -23,7 +23,8 @@
 //   --wait 600 --list      the victory screen (rewardButton ...); --click rewardButton: the Loading scene, then
 //                          UpgradeScreen: the unlock panel's units tab over the campaign's world map; --click toMapButton
 //                          shows the map's level buttons (LevelButton2, ...); --click LevelButton2, --click normalButton
-//                          (the difficulty) loads level02, whose scenario starts its intro cinematic (nextDialog).
+//                          (the difficulty) loads level02, whose scenario plays its intro (the hero walks to his
+//                          lumbermill's slot) and asks for the lumbermill (its build button, Nica's dialog).
 //
 // The host that does Unity's part for the game's scripts: it registers the scenes (their root objects and the
 // game's components on them, since the scenes themselves are not written), loads the first scene and runs the
@@ -248,28 +249,10 @@ public static partial class Scenes
                     spawn.AllowedBuildings.AddRange(new[] { BuildingRole.WoodGenerator, BuildingRole.CrystalGenerator, BuildingRole.DefenseTower });
             }
         foreach (var scenario in root.GetComponents<NativeScenario>())
-        {
-            string layout;
-            if (!Layouts.TryGetValue(scenario.GetType().Name, out layout)) continue;
-            var items = layout.Split(' ');
-            for (int i = 0; i + 1 < items.Length; i += 2)
-            {
-                var value = scenario.GetType().GetField(items[i]).GetValue(scenario);
-                var points = value as System.Collections.IList ?? new[] { value };
-                for (int k = 0; k < points.Count; k++)
-                    ((Component)points[k]).transform.position = new Vector3(float.Parse(items[i + 1]) + 2 * k, 0, 0);
-            }
-        }
+            LevelObjects(scenario);
         foreach (var gui in root.GetComponents<GameGUI>())
             Hud(gui);
     }
-
-    // Where a level's scene puts the scenario's points on the way from the player's castle (left) to the computer's
-    // (right), as its tutorial walks them; a level not listed has its points spread along the way in field order.
-    static readonly Dictionary<string, string> Layouts = new Dictionary<string, string>
-    {
-        { "Level01Scenario", "HeroSpawn -42 LumbermillPoint -32 SecondLumbermillPoint -20 girlsStopPoint -14 ShootTraningPoint -6 AntMove -2 ShootTraningSpawnPoint 8 ShootTraningSpawnPoint2 10 IdleAnts 24 IdleArchers 32" },
-    };
 
     // The level HUD's prefabs, completed as GuiBasePrefabs completes the popups: the game's components inside filled
     // (three levels deep), and the children that the HUD code looks up by name, with the widgets it reads on them.

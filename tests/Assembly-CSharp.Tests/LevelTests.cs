@@ -19,8 +19,8 @@ public class LevelTests : GameTest
         var logic = (GameLogic)Object.FindObjectOfType(typeof(GameLogic));
         PreloseScreen resurrect = null;
         Monster hero = null;
-        int furthestEnemy = 50;
-        for (int i = 0; i < 300 && resurrect == null; i++)
+        int furthestEnemy = 75;
+        for (int i = 0; i < 500 && resurrect == null; i++)
         {
             PlayerLoop.RunFrames(10);
             hero = hero ?? The.Players.Human.Hero;
@@ -32,7 +32,7 @@ public class LevelTests : GameTest
         Assert.True(logic.GameStarted);
         Assert.NotNull(hero);
         Assert.False(Monster.IsAlive(hero));
-        Assert.True(furthestEnemy < 30, "the computer's units walk from their castle (x=50) towards the human's");
+        Assert.True(furthestEnemy < 30, "the computer's units walk from their castle (x=75) towards the human's");
         Assert.NotNull(resurrect);
         Assert.False(logic.GameEnded);
 
@@ -40,5 +40,38 @@ public class LevelTests : GameTest
         PlayerLoop.RunFrames(10);
         Assert.True(logic.GameEnded);
         Assert.Equal(FinishState.Lose, logic.finishState);
+    }
+
+    // The level scene's layout (the host's, as the scenes are not written): the scenario's own points (the hero's spawn,
+    // his slots, where only he builds) by the player's castle, the others out of the hero's reach towards the computer's
+    // castle in the order the scenario declares them. Level 2's intro walks the hero right to his lumbermill's slot.
+    [Fact]
+    public void SecondLevelsIntroWalksTheHeroToHisLumbermillSlotWithTheArchersFarAhead()
+    {
+        Scenes.Register();
+        Session.GameType = GameType.Campaign;
+        Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[1]);
+        for (int i = 0; i < 100 && Application.loadedLevelName != "level02"; i++)
+            PlayerLoop.RunFrames(10);
+
+        var scenario = (Level02scenario)Object.FindObjectOfType(typeof(Level02scenario));
+        bool introSeen = false;
+        for (int i = 0; i < 300 && !(introSeen && !The.ui.CinematicMode); i++)
+        {
+            PlayerLoop.RunFrames(10);
+            introSeen |= The.ui != null && The.ui.CinematicMode;
+        }
+
+        var hero = The.Players.Human.Hero;
+        float castle = The.Players.Computer.Main.transform.position.x;
+        Assert.True(introSeen && !The.ui.CinematicMode, "the intro does not end");
+        Assert.True(Vector3.Distance(hero.transform.position, scenario.LumbermillPoint.transform.position) <= 5);
+        Assert.True(The.Players.Human.Main.transform.position.x < scenario.HeroSpawn.transform.position.x);
+        Assert.True(scenario.HeroSpawn.transform.position.x < scenario.LumbermillPoint.transform.position.x);
+        Assert.True(scenario.LumbermillPoint.transform.position.x + 20 < scenario.MonsterSpawn.transform.position.x);
+        Assert.True(scenario.MonsterSpawn.transform.position.x < scenario.MonsterSpawn2.transform.position.x);
+        Assert.True(scenario.MonsterSpawn2.transform.position.x < castle);
+        Assert.False(scenario.LumbermillPoint.IsAllowedToBuid(The.Players.Computer));
     }
 }
