@@ -14,10 +14,11 @@ public static partial class Scenes
     const float OwnStart = -70f, OwnSpacing = 5f, Reach = 30f, CastleMargin = 5f;
 
     // The scenario's points (its Node, BuildingSpawn and Slot fields, lists too): the player's own beside its castle (the
-    // hero's spawn, then its slots, where only the player builds), the others spread evenly over the rest of the way to the computer's castle in the
-    // order the scenario declares them. A level whose script needs other places lists them in Layouts: its x for each
-    // point it names (a list's points 2 apart), and ComputerCastle where the scene has the way go on beyond the
-    // computer's castle (where the scenario's epilogue takes the hero): the castles then stand in the scene.
+    // hero's spawn, then its slots, where only the player builds), the others spread evenly over the rest of the way to
+    // the computer's castle in the order the scenario declares them. A level whose script needs other places lists them
+    // in Layouts: its x for each point it names (a list's points 2 apart), and ComputerCastle where the scene has the
+    // way go on beyond the computer's castle (where the scenario's epilogue takes the hero): the castles then stand in
+    // the scene.
     static void LayOut(NativeScenario scenario)
     {
         var points = new List<KeyValuePair<string, Component>>();
@@ -27,12 +28,7 @@ public static partial class Scenes
             foreach (var point in value as IList ?? new[] { value })
                 if (point is Node || point is Spawn || point is Slot) points.Add(new KeyValuePair<string, Component>(field.Name, (Component)point));
         }
-        string layout;
-        var listed = new Dictionary<string, float>();
-        var items = Layouts.TryGetValue(scenario.GetType().Name, out layout) ? layout.Split(' ') : new string[0];
-        for (int i = 0; i + 1 < items.Length; i += 2)
-            listed[items[i]] = float.Parse(items[i + 1]);
-
+        var listed = Listed(scenario);
         var placed = new HashSet<Transform>();
         var own = points.Where(p => p.Key == "HeroSpawn")
             .Concat(points.Where(p => p.Value is BuildingSpawn && IsOwn((BuildingSpawn)p.Value)))
@@ -59,6 +55,16 @@ public static partial class Scenes
             for (int k = 0; k < named.Count; k++)
                 named[k].Value.transform.position = new Vector3(pair.Value + 2 * k, 0, 0);
         }
+    }
+
+    static Dictionary<string, float> Listed(NativeScenario scenario)
+    {
+        string layout;
+        var listed = new Dictionary<string, float>();
+        var items = Layouts.TryGetValue(scenario.GetType().Name, out layout) ? layout.Split(' ') : new string[0];
+        for (int i = 0; i + 1 < items.Length; i += 2)
+            listed[items[i]] = float.Parse(items[i + 1]);
+        return listed;
     }
 
     // A player's castle: the main building on its slot, which no one builds on.
@@ -93,11 +99,13 @@ public static partial class Scenes
         { "Level05scenario", "GirlSpawn -62" },
         // The hero walks to the soldier and meets him at MonsterSpawn, in the intro.
         { "Level12scenario", "SoldierSpawn -30 MonsterSpawn -32" },
+        // The girl comes to the hero and follows him in the intro.
         { "Nature16Scenario", "GirlPoint -62" },
     };
 
-    // What a scenario finds in its scene: its points laid out, and beside them the objects it refers to. A Monster field is one the scenario spawns (the scene holds
-    // none); a building spawn named after a cage holds the neutral cage the scenario's prisoners sit in.
+    // What a scenario finds in its scene: its points laid out, and beside them the objects it refers to. A Monster field
+    // is one the scenario spawns (the scene holds none); a building spawn named after a cage holds the neutral cage the
+    // scenario's prisoners sit in.
     static void LevelObjects(NativeScenario scenario)
     {
         foreach (var field in scenario.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -123,8 +131,8 @@ public static partial class Scenes
     // A level's own objects: the buildings that stand from the start, the objects its scenario finds by name.
     static readonly Dictionary<string, System.Action<NativeScenario>> Objects = new Dictionary<string, System.Action<NativeScenario>>
     {
-        // The player's lumbermill stands from the start (its upgrade is hinted at), the slot beside it is empty.
-        // The camera's way ends at the computer's castle until the epilogue makes AdditionalCameraNode, beyond it, a camera node.
+        // The player's lumbermill stands from the start (its upgrade is hinted at), the slot beside it is empty. The
+        // camera's way ends at the computer's castle until the epilogue makes AdditionalCameraNode, beyond it, a camera node.
         { "Level03scenario", s =>
             {
                 Holds(Field<BuildingSpawn>(s, "BuildingSpawnFirst"), BuildingRole.WoodGenerator);
@@ -134,7 +142,7 @@ public static partial class Scenes
                 var right = Child(s.gameObject, "CameraRight").AddComponent<Node>();
                 left.NodeKind = right.NodeKind = NodeKind.Camera;
                 left.transform.position = new Vector3(OwnStart - CastleMargin, 0, 0);
-                right.transform.position = new Vector3(float.Parse(Layouts["Level03scenario"].Split(' ')[1]), 0, 0);
+                right.transform.position = new Vector3(Listed(s)["ComputerCastle"], 0, 0);
                 left.Next = right;
                 right.Next = end;
             } },
@@ -153,6 +161,7 @@ public static partial class Scenes
             } },
     };
 
+    // The player's building stands on the spawn from the start.
     static void Holds(BuildingSpawn spawn, BuildingRole building)
     {
         spawn.InitialBuilding = building;
