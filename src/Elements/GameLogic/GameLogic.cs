@@ -659,7 +659,8 @@ public class GameLogic : Script
         var prefab = (SpellPrefabConfig)Resources.Load("Spells/" + spellKind, typeof(SpellPrefabConfig));
         prefab.SpellKind = spellKind;
         if (prefab.GetComponent<Spell>() == null)
-            PlayerLoop.FillSerializedFields(prefab.gameObject.AddComponent(script)); // with the prefabs it holds (a JetPack its burning)
+            prefab.gameObject.AddComponent(script);
+        AddPlainPrefabs(prefab.GetComponent<Spell>(), spellKind);
         AddToLibrary(config => config.Spells.Add(prefab));
         return prefab;
     }
@@ -677,6 +678,27 @@ public class GameLogic : Script
             if (prefab.GetComponent<NetworkView>() == null)
                 prefab.gameObject.AddComponent<NetworkView>();
         return config;
+    }
+
+    // The prefabs a spell's prefab refers to (the buff it puts on its target, its aim marker, its explosion): plain ones
+    // from Resources, as for the spell itself. A script's prefab carries the script, as does one named after a script (the
+    // Earthquake's EarthquakeScript; a grenade spell's grenade is its GrenadeScript or SmokeGrenadeScript).
+    private static void AddPlainPrefabs(Spell spell, SpellKind spellKind)
+    {
+        foreach (var field in spell.GetType().GetFields())
+        {
+            Type type = field.FieldType;
+            if (type.IsAbstract || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || field.GetValue(spell) as UnityEngine.Object != null)
+                continue;
+            string name = field.Name == "grenadePrefab" ? spell.GetType().Name.Replace("Spell", "Script") : field.Name;
+            if (typeof(MonoBehaviour).IsAssignableFrom(type))
+                field.SetValue(spell, Resources.Load("Spells/" + spellKind + "/" + name, type));
+            else
+            {
+                var prefab = (GameObject)Resources.Load("Spells/" + spellKind + "/" + name, typeof(GameObject));
+                field.SetValue(spell, type == typeof(GameObject) ? (object)prefab : prefab.GetComponent(type) ?? prefab.AddComponent(type));
+            }
+        }
     }
 
     private static void AddDisabled(GameObject prefab, params Type[] components)
