@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
             prefabs.Clear(); // an earlier test's world's prefabs, destroyed with it (the engine's assets stay)
         PlayerPrefs.FilePath = prefs;
         PlayerPrefs.Reload();
+        GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu, where a test may start
     }
 
     public void Dispose()

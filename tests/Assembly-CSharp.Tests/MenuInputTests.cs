@@ -12,7 +12,6 @@ public class MenuInputTests : GameTest, IDisposable
     void MainMenu()
     {
         Session.Save = Session.sessionPlayer = null;
-        GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
         string page = Application.srcValue;
         Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=menu-" + Guid.NewGuid().ToString("N");
         try

@@ -140,7 +140,6 @@ public class PopupTests : GameTest, IntegrationCallback
     [Fact]
     public void EachRubyPackButtonOfThePaymentWindowGoesToThePaymentServiceWhichLeavesItUnpaid()
     {
-        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
         string page = Application.srcValue;
         Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=shopper-" + System.Guid.NewGuid().ToString("N");
         var service = new GameObject("IntegrationService").AddComponent<IntegrationService>();

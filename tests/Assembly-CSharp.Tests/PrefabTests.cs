@@ -50,7 +50,6 @@ public class PrefabTests : GameTest, IntegrationCallback
     [Fact]
     public void TheMergeDialogOfTwoChangedSavesLoadsTheChosenServerSaveAndTheMenuComesBack()
     {
-        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
         string page = Application.srcValue, deviceA = PlayerPrefs.FilePath, deviceB = deviceA + ".b";
         Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=merger-" + Guid.NewGuid().ToString("N");
         try
@@ -96,7 +95,6 @@ public class PrefabTests : GameTest, IntegrationCallback
     [Fact]
     public void TheChatWindowShowsTheRoomsLinesAndSendsATypedLine()
     {
-        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
         string page = Application.srcValue;
         Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=chatter-" + Guid.NewGuid().ToString("N");
         try
@@ -127,7 +125,6 @@ public class PrefabTests : GameTest, IntegrationCallback
     [Fact]
     public void TheHeroTabUpgradesTheHeroForGoldAndEquipsSharpensRepairsAndSellsADroppedArtifact()
     {
-        GlobalSetup.SetProjectConfig(ProjectAssets.Config);
         string page = Application.srcValue;
         Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=hero-" + Guid.NewGuid().ToString("N");
         try

@@ -34,7 +34,6 @@ public class ServerTests : GameTest, IntegrationCallback
 
     public ServerTests()
     {
-        GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
         Session.sessionPlayer = null;
         Session.Save = null;
     }

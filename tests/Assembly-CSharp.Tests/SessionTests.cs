@@ -23,7 +23,6 @@ public class SessionTests : GameTest
         Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=session-" + Guid.NewGuid().ToString("N");
         try
         {
-            GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
             Scenes.Register();
             PlayerLoop.LoadFirstScene("MainMenu");
             Assert.True(RunUntil(() => Session.IntegrationServiceExists() && Session.IntegrationService.Ready), "no sign-in");

@@ -9,11 +9,6 @@ using Xunit;
 // against the server stand-in), with the page's uid= (Page.SetSource) and its SyncFriends message (Page.Send).
 public class SocialTests : GameTest
 {
-    public SocialTests()
-    {
-        GlobalSetup.SetProjectConfig(ProjectAssets.Config); // as LoaderUI does before the main menu
-    }
-
     static bool RunUntil(Func<bool> done, int frames = 3000)
     {
         for (int i = 0; i < frames && !done(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(1); }
