@@ -121,23 +121,51 @@ public class MenuInputTests : GameTest, IDisposable
         }
     }
 
+    // A skirmish as the player starts it from the menu: the races, map and difficulty chosen there reach the game, the
+    // map loads with the NetworkScenario, the computer's skirmish AI builds on its slots and sends its units along the
+    // line, the idle human's castle falls and the game ends in a loss on the statistics screen, whose cross leads back to
+    // the main menu; nothing throws on the way.
     [Fact]
-    public void TheSkirmishMenuStartsAGameWithTheChosenRacesAndMap()
+    public void ASkirmishChosenInTheMenuIsPlayedToItsEnd()
     {
         MainMenu();
         Assert.True(Ui.Click("Skirmish"));
         PlayerLoop.RunFrames(20);
-        Assert.True(Ui.Click("YourRace Human"));
-        Assert.True(Ui.Click("ComputerRace Nature"));
-        Assert.True(Ui.Click("AppleOfDiscord"));
+        Assert.True(Ui.Click("YourRace Nature"));
+        Assert.True(Ui.Click("ComputerRace Human"));
+        Assert.True(Ui.Click("Small"));
         Assert.True(Ui.Click("Insane"));
-        Assert.True(Ui.Click("StartPlay"));
-        Assert.Equal(GameType.Skirmish, Session.GameType);
-        Assert.Equal(Race.Human, Session.serverRace);
-        Assert.Equal(Race.Nature, Session.clientRace);
-        Assert.Equal(DifficultyLevel.Insane, Session.SelectedDifficultyLevel);
-        Assert.Equal("AppleOfDiscord", Session.CurrentLevel.Scene);
-        Assert.True(RunUntil(() => Application.loadedLevelName == "Loading"));
+        int exceptions = 0;
+        Action<string, LogType> count = (text, type) => { if (type == LogType.Exception) exceptions++; };
+        Debug.Logged += count;
+        try
+        {
+            Assert.True(Ui.Click("StartPlay"));
+            Assert.Equal(GameType.Skirmish, Session.GameType);
+            Assert.Equal(Race.Nature, Session.serverRace);
+            Assert.Equal(Race.Human, Session.clientRace);
+            Assert.Equal(DifficultyLevel.Insane, Session.SelectedDifficultyLevel);
+            Assert.True(RunUntil(() => Application.loadedLevelName == "Small"), "the chosen map does not load");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(NetworkScenario)));
+
+            var logic = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
+            var computer = The.Players.Computer;
+            bool built = false, attacked = false;
+            for (int i = 0; i < 3000 && !logic.GameEnded; i++)
+            {
+                PlayerLoop.RunFrames(10);
+                built |= logic.buildingSpawns.Any(s => s.building != null && s.building.attackable.player == computer && s.InitialBuilding != BuildingRole.Main);
+                attacked |= The.Cells.GetAllUnitsForPlayer(computer).Any(u => u.monster != null && u.Position.x < 0);
+            }
+            Assert.True(built, "the computer builds nothing on its slots");
+            Assert.True(attacked, "the computer's units do not cross to the human's half");
+            Assert.Equal(FinishState.Defeat, logic.finishState);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(StatisticsPopup)) != null), "no statistics screen");
+            Assert.True(Ui.Click("crossButton"));
+            Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu" && Shown("Skirmish")), "no main menu after the game");
+        }
+        finally { Debug.Logged -= count; }
+        Assert.Equal(0, exceptions);
     }
 
     [Fact]
