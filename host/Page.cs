@@ -27,12 +27,14 @@ public static class Page
 public static partial class Ui
 {
     // --until TEXT N: runs frames until something that --list shows holds TEXT (at most N frames), each frame taking its
-    // time, so that two hosts against one server stand-in keep step while one waits for the other.
+    // time, so that two hosts against one server stand-in keep step while one waits for the other. What came is printed,
+    // and one frame more runs, in which it starts (Unity starts it before the next frame's input reaches it).
     public static bool Until(string text, int frames)
     {
         for (int i = 0; i < frames; i++)
         {
-            if (Clickables().Any(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)) return true;
+            var seen = Clickables().Concat(TextLists()).FirstOrDefault(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            if (seen != null) { Console.WriteLine("[host] until " + text + ": " + seen); PlayerLoop.RunFrames(1); return true; }
             PlayerLoop.RunFrames(1);
             System.Threading.Thread.Sleep((int)(Time.fixedDeltaTime * 1000));
         }

@@ -503,6 +503,7 @@ static class Program
                 case "--list":
                     foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line);
                     foreach (var line in Ui.GuiControls()) Console.WriteLine("[host] gui: " + line);
+                    foreach (var line in Ui.TextLists()) Console.WriteLine("[host] text list: " + line);
                     break;
             }
             if (PlayerLoop.QuitRequested) break;
