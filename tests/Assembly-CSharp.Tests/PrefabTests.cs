@@ -91,26 +91,39 @@ public class PrefabTests : GameTest, IntegrationCallback
     }
 
     // The main menu's friend list opens its chat: the player joins the room, whose lines the server sends back into the
-    // chat log; a line typed into the chat input (NGUI hands typed text to OnInput) is sent and comes back with the room's.
+    // chat log; a line typed into the chat input (as the host types it: NGUI hands it to OnInput, Return submits) is sent
+    // and comes back with the room's; another player, who opens his chat later on another device, reads it.
     [Fact]
-    public void TheChatWindowShowsTheRoomsLinesAndSendsATypedLine()
+    public void TheChatWindowShowsTheRoomsLinesAndSendsATypedLineThatAnotherPlayerReads()
     {
         string page = Application.srcValue;
-        Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=chatter-" + Guid.NewGuid().ToString("N");
-        try
+        Func<string, ChatWindow> openChat = uid =>
         {
+            Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=" + uid + Guid.NewGuid().ToString("N");
             Scenes.Register();
             PlayerLoop.LoadFirstScene("MainMenu");
             Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "no main menu");
             Assert.True(Ui.Click("ShowChatButton"));
-            var window = (ChatWindow)UnityEngine.Object.FindObjectOfType(typeof(ChatWindow));
+            return (ChatWindow)UnityEngine.Object.FindObjectOfType(typeof(ChatWindow));
+        };
+        try
+        {
+            var window = openChat("chatter-");
             var log = window.ChatLog.GetComponent<UILabel>();
             Assert.True(RunUntil(() => log.text.Contains("PlayerJoined")), "the room's lines do not show");
 
             Assert.True(Ui.Click("chatInput"));
-            window.chatInput.SendMessage("OnInput", "Hello, all\n");
-            Assert.True(RunUntil(() => log.text.Contains(Multiplayer.nickname + ": Hello, all")), "the typed line is not sent");
+            Ui.Type("Hello, all");
+            Ui.Press(KeyCode.Return);
+            string line = Multiplayer.nickname + ": Hello, all";
+            Assert.True(RunUntil(() => log.text.Contains(line)), "the typed line is not sent");
             Assert.Equal("", window.chatInput.label.text);
+
+            PlayerLoop.Reset();
+            PlayerPrefs.DeleteAll();
+            Session.Save = Session.sessionPlayer = null;
+            log = openChat("reader-").ChatLog.GetComponent<UILabel>();
+            Assert.True(RunUntil(() => log.text.Contains(line)), "the other player does not read the line");
         }
         finally
         {
