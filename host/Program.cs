@@ -34,7 +34,7 @@
 // Host arguments, run in order:  --frames N (run N frames; default: until Application.Quit)  --wait N
 // --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents; an OnGUI control)
 // --key KEYCODE[+KEYCODE...]  --hold KEYCODE[+KEYCODE...] N (held for N frames)  --type TEXT (see host/Input.cs)
-// --list (the clickable objects now on screen, the OnGUI controls)  --send OBJECT METHOD VALUE and
+// --list (the clickable objects now on screen, the OnGUI controls, the text lists)  --send OBJECT METHOD VALUE and
 // --until TEXT N (host/Page.cs: the web page's SendMessage; frames at the game's pace until TEXT is on screen)
 using System;
 using System.Collections.Generic;
