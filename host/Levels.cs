@@ -44,8 +44,8 @@ public static partial class Scenes
         if (listed.TryGetValue("ComputerCastle", out castle))
         {
             end = castle - CastleMargin;
-            Castle("HumanCastle", OwnStart - CastleMargin, Player.Human);
-            Castle("ComputerCastle", castle, Player.Computer);
+            GameLogic.MakeCastle("HumanCastle", new Vector3(OwnStart - CastleMargin, 0, 0), Player.Human);
+            GameLogic.MakeCastle("ComputerCastle", new Vector3(castle, 0, 0), Player.Computer);
         }
         for (int i = 0; i < rest.Count; i++)
             rest[i].Value.transform.position = new Vector3(rest.Count == 1 ? end : start + (end - start) * i / (rest.Count - 1), 0, 0);
@@ -65,20 +65,6 @@ public static partial class Scenes
         for (int i = 0; i + 1 < items.Length; i += 2)
             listed[items[i]] = float.Parse(items[i + 1]);
         return listed;
-    }
-
-    // A player's castle: the main building on its slot, which no one builds on.
-    static void Castle(string name, float x, Player player)
-    {
-        var go = new GameObject(name);
-        go.transform.position = new Vector3(x, 0, 0);
-        go.AddComponent<Slot>();
-        var spawn = go.AddComponent<BuildingSpawn>();
-        spawn.InitialPlayer = player;
-        spawn.InitialBuilding = BuildingRole.Main;
-        spawn.WhoCanBuild = WhoCanBuildEnum.None;
-        spawn.AllowedBuildings = new List<BuildingRole>();
-        spawn.BuildingLevelLimit = new List<BuildingLevelLimit>();
     }
 
     // A slot the player builds on, or one holding the player's building from the start.

@@ -9,12 +9,7 @@ public class LevelTests : GameTest
     [Fact]
     public void CampaignLevelRunsUntilTheIdleHeroDiesAndTheLevelIsLost()
     {
-        Scenes.Register();
-        Session.GameType = GameType.Campaign;
-        Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
-        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[16]);
-        for (int i = 0; i < 100 && Application.loadedLevelName != "level17"; i++)
-            PlayerLoop.RunFrames(10);
+        LoadCampaignLevel(16, "level17");
 
         var logic = (GameLogic)Object.FindObjectOfType(typeof(GameLogic));
         PreloseScreen resurrect = null;
@@ -48,12 +43,7 @@ public class LevelTests : GameTest
     [Fact]
     public void SecondLevelsIntroWalksTheHeroToHisLumbermillSlotWithTheArchersFarAhead()
     {
-        Scenes.Register();
-        Session.GameType = GameType.Campaign;
-        Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
-        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[1]);
-        for (int i = 0; i < 100 && Application.loadedLevelName != "level02"; i++)
-            PlayerLoop.RunFrames(10);
+        LoadCampaignLevel(1, "level02");
 
         var scenario = (Level02scenario)Object.FindObjectOfType(typeof(Level02scenario));
         bool introSeen = false;
@@ -73,5 +63,16 @@ public class LevelTests : GameTest
         Assert.True(scenario.MonsterSpawn.transform.position.x < scenario.MonsterSpawn2.transform.position.x);
         Assert.True(scenario.MonsterSpawn2.transform.position.x < castle);
         Assert.False(scenario.LumbermillPoint.IsAllowedToBuid(The.Players.Computer));
+    }
+
+    // A level of a new human campaign profile, loaded through Session.LoadLevel as a level button does.
+    static void LoadCampaignLevel(int index, string scene)
+    {
+        Scenes.Register();
+        Session.GameType = GameType.Campaign;
+        Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
+        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[index]);
+        for (int i = 0; i < 100 && Application.loadedLevelName != scene; i++)
+            PlayerLoop.RunFrames(10);
     }
 }

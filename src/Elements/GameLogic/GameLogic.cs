@@ -262,18 +262,25 @@ public class GameLogic : Script
 
     private Node CreateCastle(string nodeName, Vector3 position, Player player)
     {
-        var go = new GameObject(nodeName);
+        var spawn = MakeCastle(nodeName, position, player);
+        Slots.Add(spawn.GetComponent<Slot>());
+        buildingSpawns.Add(spawn);
+        return spawn.gameObject.AddComponent<Node>();
+    }
+
+    // A player's castle: the main building on its slot, which no one builds on.
+    internal static BuildingSpawn MakeCastle(string name, Vector3 position, Player player)
+    {
+        var go = new GameObject(name);
         go.transform.position = position;
-        var slot = go.AddComponent<Slot>();
+        go.AddComponent<Slot>();
         var spawn = go.AddComponent<BuildingSpawn>();
         spawn.InitialPlayer = player;
         spawn.InitialBuilding = BuildingRole.Main;
         spawn.WhoCanBuild = WhoCanBuildEnum.None;
         spawn.AllowedBuildings = new List<BuildingRole>();
         spawn.BuildingLevelLimit = new List<BuildingLevelLimit>();
-        Slots.Add(slot);
-        buildingSpawns.Add(spawn);
-        return go.AddComponent<Node>();
+        return spawn;
     }
 
     private static void LinkLine(List<Node> nodes)
