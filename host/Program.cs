@@ -76,7 +76,7 @@ public static partial class Scenes
         { "Loader", root => { LoadingLabels(root); IntroComix(root); } },
         { "Loading", LoadingLabels },
         { "LoadingVersus", LoadingLabels },
-        { "MainMenu", root => { MenuButtons(root); MergeDialogParts(root); } },
+        { "MainMenu", root => { MenuButtons(root); MergeDialogParts(root); MenuHeader(root); } },
         { "UpgradeScreen", UpgradeScreenPrefabs },
         { "StarringComixScene", StarringComixPrefab },
         { "FinalScreen", FinalScreenParts },
@@ -177,6 +177,7 @@ public static partial class Scenes
             FillInside(panel);
             HeroTabParts(panel);
             Path(panel.MoneyPanel, "Bank", typeof(BoxCollider));
+            WealthCounters(panel.MoneyPanel, UpgradeWealth);
             Path(panel.transform, "WindowBg");
             foreach (var button in new DefaultUnlockButton[] { panel.UnitUnlockButtonPrefab, panel.SpellUnlockButtonPrefab, panel.BuildingUnlockButtonPrefab })
             {
