@@ -13,6 +13,7 @@ namespace GameServer
     {
         private const int MaxDevicesPerAccount = 5;
         private const int MaxLives = 3;
+        private const int LifeToRubyRatio = 5; // rubies a life costs (RubySetup.LifeToRubyRatio)
         internal static int LifeIncomeDelay = 1800; // seconds a missing life takes to come back (--life-delay N)
         private const int GiftsInterval = 86400;
         private const int OnlineSeconds = 60;
@@ -445,6 +446,9 @@ namespace GameServer
                 if (type == "PREMIUM_ACCOUNT")
                     balance = Math.Min(1, balance);
                 user.Wealth[type] = balance;
+                // lives bought for rubies: the client reports the rubies and adds the lives only locally
+                if (type == "RUBIES" && txType == "PurchaseLives" && delta < 0)
+                    user.Wealth["LIVES"] = Math.Min(MaxLives, user.Wealth["LIVES"] - delta / LifeToRubyRatio);
             }
             return Reply.Json(Ok());
         }
