@@ -110,7 +110,7 @@ public class ResourcesListenerSmall : IResourcesListener
 
         if (labelSmall.GetComponent<TweenLabelText>() != null)
         {
-            UnityEngine.Object.Destroy(labelSmall.GetComponent<TweenLabelText>());
+            UnityEngine.Object.DestroyImmediate(labelSmall.GetComponent<TweenLabelText>());
         }
 
         if (string.IsNullOrEmpty(this.Format))
