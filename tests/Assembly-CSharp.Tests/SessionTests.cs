@@ -6,7 +6,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The session's jobs around a level as the host runs them, signed in through the main menu against the server stand-in:
-// upgrading a spell on the upgrade screen, leaving a level, a broken local save, the lives a level costs.
+// upgrading a spell on the upgrade screen, leaving a level, a broken local save, the lives a level costs, the lives counter.
 public class SessionTests : GameTest
 {
     public SessionTests()
@@ -152,5 +152,31 @@ public class SessionTests : GameTest
         UICamera.Click(life.buyButton.gameObject);
         PlayerLoop.RunFrames(100);
         Assert.Equal(0, service.lives);
+    }
+
+    // The menus' lives counter: with full lives it offers VIP, whose purchase stays unpaid; with a life spent on a level it
+    // sells the life back for rubies, and the counters follow.
+    [Fact]
+    public void TheLivesCounterOffersVipAndThenTheSpentLifeForRubies()
+    {
+        SignIn();
+        IntegrationService service = Session.IntegrationService;
+        Assert.True(Ui.Click("ResourceListenerLife"));
+        Assert.True(Ui.Click("VipButton"));
+        PlayerLoop.RunFrames(100);
+        Assert.False(service.IsPremiumAccount());
+
+        NewProfile();
+        Session.LoadLevel(CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[1]);
+        Assert.True(RunUntil(() => The.gameLogic != null && The.gameLogic.GameStarted), "no level");
+        Assert.True(Ui.Click("ConfigButton"));
+        Assert.True(Ui.Click("quitButton"));
+        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("ResourceListenerLife \"2 "))), "no lives counter");
+        Assert.True(Ui.Click("ResourceListenerLife"));
+        Assert.True(Ui.Click("buyButton"));
+        PlayerLoop.RunFrames(100);
+        Assert.Equal(RubySetup.MaxLives, service.lives);
+        Assert.Contains(Ui.Clickables(), c => c.StartsWith("ResourceListenerRuby \"5\""));
+        Assert.Contains(Ui.Clickables(), c => c.StartsWith("ResourceListenerLife \"MaxLives\""));
     }
 }
