@@ -7,6 +7,7 @@
 //   --wait 900 --list      the partner (PartnerSetup's default, DevelopersWidget, whose cheats payment service answers
 //                          unpaid) signs in against the server stand-in ("Authorized!"; a new player has no save: the
 //                          server's 404 NoSavesFound); the menu's buttons: Singleplayer, Skirmish, Profile, Multiplayer, Options;
+//                          the header's lives and rubies counters (host/Wealth.cs: ResourceListenerLife "MaxLives", ...Ruby "10");
 //                          the day's bonus that the sign-in answer brings (DailyBonusPopup, left open).
 //   --click Singleplayer   the campaign choice popup; --click HumanCampaign (free for a new profile) picks campaign1:
 //                          "Loading scene level01comix", the Loading scene ("press any key").
