@@ -65,6 +65,44 @@ public class LevelTests : GameTest
         Assert.False(scenario.LumbermillPoint.IsAllowedToBuid(The.Players.Computer));
     }
 
+    // The level's end wears the hero's equipped artifacts by the time played over their life time: one is worn down, one
+    // breaks and stops counting as worn; the broken one is listed in the level's statistics and the victory screen's
+    // reward button shows it.
+    [Fact]
+    public void ALevelWearsTheEquippedArtifactsAndTheVictoryScreenShowsTheOneThatBroke()
+    {
+        LoadCampaignLevel(16, "level17");
+        var player = Session.sessionPlayer;
+        System.Func<ArtifactKind, Artifact> equip = kind =>
+        {
+            var artifact = player.CreateArtifact(kind, 1);
+            player.CollectArtifactRaw(artifact);
+            Assert.True(player.EquipArtifact(artifact));
+            return artifact;
+        };
+        var worn = equip(ArtifactKind.HydraulicServoAmplifier);
+        var broken = equip(ArtifactKind.CeramicArmorPlates);
+        broken.Durability = 0.001f;
+        PlayerLoop.RunFrames(300);
+
+        Session.SessionWin();
+        Session.FinishLevel(FinishState.Win);
+        Assert.InRange(worn.Durability, 0.9f, 0.9999f);
+        Assert.Equal(0f, broken.Durability);
+        Assert.Equal(new[] { worn }, player.GetEquippedArtifacts(false));
+        Assert.Contains("BrokenArtifact", player.gameInfo.GenerateStats());
+        PlayerLoop.RunFrames(100);
+        Assert.True(Ui.Click("rewardButton"));
+        WinScreenNewBuildings shown = null;
+        for (int i = 0; i < 20 && (shown == null || shown.HeaderName1.text != "BrokenArtifactsAvailable1"); i++)
+        {
+            if (shown != null) UICamera.Click(shown.CloseButton.gameObject);
+            PlayerLoop.RunFrames(60);
+            shown = Object.FindObjectsOfType(typeof(WinScreenNewBuildings)).Cast<WinScreenNewBuildings>().LastOrDefault(p => p.gameObject.activeInHierarchy);
+        }
+        Assert.Equal(new[] { broken }, shown.artifactList);
+    }
+
     // A level of a new human campaign profile, loaded through Session.LoadLevel as a level button does.
     static void LoadCampaignLevel(int index, string scene)
     {

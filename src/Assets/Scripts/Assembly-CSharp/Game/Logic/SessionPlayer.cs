@@ -1127,6 +1127,17 @@ public class SessionPlayer
 		int battleExp = kills + gameInfo.AddExpByHeroSkill + gameInfo.AddExpByArtifact;
 		gameInfo.TotalAddedExp = battleExp + gameInfo.lastWinExpOnce;
 		AddExperience(battleExp);
+
+		// The equipped artifacts wear by the time played over their life time; a broken one stops counting as worn.
+		float played = The.gameLogic != null ? The.gameLogic.GetGameDuration() : 0f;
+		foreach (Artifact artifact in GetEquippedArtifacts(false))
+		{
+			artifact.Durability = Mathf.Max(0f, artifact.Durability - played / artifact.Config.DurabilityLifeTime);
+			if (artifact.Durability <= 0.0001f)
+			{
+				gameInfo.BrokenArtifacts.Add(artifact);
+			}
+		}
 		NotifyGoldAndRubies();
 	}
 
