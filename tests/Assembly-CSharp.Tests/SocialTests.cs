@@ -74,6 +74,52 @@ public class SocialTests : GameTest
         }
     }
 
+    // The Nature campaign's terms (IsCampaignAvailable: five friends in the game, rubies or VIP): a VK player with a profile
+    // who has no friends yet picks Nature on the campaign choice and is shown them (CampaignUnlockPopup); with five friends
+    // who have signed in given by the page, the same pick starts Nature's first level.
+    [Fact]
+    public void NatureAsksItsTermsOfAPlayerWithoutFriendsAndStartsWithFiveFriendsInTheGame()
+    {
+        string page = Application.srcValue;
+        PartnerKind partner = PartnerSetup.Partner;
+        PartnerSetup.Partner = PartnerKind.Vk;
+        PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[PartnerKind.Vk];
+        string id = Guid.NewGuid().ToString("N"), friends = "";
+        try
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Start("friend" + i + "-" + id);
+                friends += (i > 0 ? "," : "") + "{\"_t\":\"SyncFriend\",\"uid\":\"friend" + i + "-" + id + "\",\"name\":\"F" + i + "\"}";
+            }
+            PlayerPrefs.DeleteAll();
+            SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign).SaveProgress(); // a profile on this device
+            Start("nature-" + id);
+            Close<DailyBonusPopup>();
+            Assert.True(Ui.Click("Singleplayer"));
+            PlayerLoop.RunFrames(30);
+            Assert.True(Ui.Click("NatureCampaign"));
+            var terms = Popup<CampaignUnlockPopup>("no terms shown");
+            Assert.Equal("friendsPanelName", terms.friendsPanelName.text);
+            UICamera.Click(terms.GetComponentInChildren<CloseButton>().gameObject);
+            Assert.True(RunUntil(() => Shown<CampaignUnlockPopup>() == null), "the terms stay");
+
+            Page.Send("IntegrationService", "SyncFriends", "[" + friends + "]");
+            Assert.True(RunUntil(() => Session.IntegrationService.GetFriends().Count == 5), "the friends are not in the game");
+            Close<SendMassGiftPopup>();
+            Assert.True(Ui.Click("NatureCampaign"));
+            Assert.True(RunUntil(() => Application.loadedLevelName == "nature01comix"), "Nature's first level does not start");
+            Assert.Equal(Campaign.NatureCampaign, Session.sessionPlayer.CurrentCampaign);
+        }
+        finally
+        {
+            Application.srcValue = page;
+            PartnerSetup.Partner = partner;
+            PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[partner];
+            Session.Save = Session.sessionPlayer = null;
+        }
+    }
+
     // Two players of the VK partner, each the other's friend on the page. Alice sends Bob a life and invites him to a duel;
     // Bob, next in the game, receives the life and the invitation, accepts, chooses his race and joins Alice's game; Alice,
     // back, is told of the accept, chooses hers and hosts the game (which the networking stand-in has no transport for).

@@ -467,7 +467,8 @@ public class SessionPlayer
 		}
 		LevelConfig next = DetectNextUnlockedLevel();
 		bool livesOk = !Session.IntegrationServiceExists() || Session.IntegrationService.IsLivesOk();
-		if (next == null || !livesOk || !IsStarsEnoughtForLevel(next.Name, CurrentCampaign))
+		// A campaign whose terms are not met starts no level but the map, whose level buttons ask them (GuiBase.ShowDifficultySelector).
+		if (next == null || !livesOk || !IsStarsEnoughtForLevel(next.Name, CurrentCampaign) || !IsCampaignAvailable(CurrentCampaign))
 		{
 			Session.LoadScene("UpgradeScreen");
 			return;
@@ -524,25 +525,12 @@ public class SessionPlayer
 			|| (config.NeededRuby > 0 && service.Get(WealthType.RUBIES) >= config.NeededRuby);
 	}
 
+	// A released campaign can be chosen; Session.StartSingleplayerWithCampaign asks IsCampaignAvailable's terms
+	// (CampaignUnlockPopup) of one that is not available.
 	public bool IsCampaignUnlocked(Campaign campaign)
 	{
 		CampaignConfig config;
-		if (!CampaignSetup.Campaigns.TryGetValue(campaign, out config))
-		{
-			return false;
-		}
-		if (!IsCampaignAvailable(campaign))
-		{
-			return false;
-		}
-		foreach (LevelConfig level in config.Levels)
-		{
-			if (IsLevelUnlocked(level.Name) || IsLevelCompleted(level.Name))
-			{
-				return true;
-			}
-		}
-		return Gold.ContainsKey(campaign);
+		return CampaignSetup.Campaigns.TryGetValue(campaign, out config) && !config.ComingSoon;
 	}
 
 	public bool IsCampaignCompleted(Campaign campaign)
