@@ -532,9 +532,10 @@ public static partial class Ui
     static string Label(GameObject go) =>
         string.Join(" ", go.GetComponentsInChildren<UILabel>().Where(l => !string.IsNullOrEmpty(l.text)).Select(l => l.text));
 
-    // What is seen of it beside its text: its icons' sprite names, and where it stands (the objects it is under).
+    // What is seen of it beside its text: its icons' sprite names (a bar's fill when not full, e.g. an artifact's worn
+    // part), and where it stands (the objects it is under).
     static string Looks(GameObject go) =>
-        string.Join(" ", go.GetComponentsInChildren<UISprite>().Select(x => x.spriteName).Concat(go.GetComponentsInChildren<XmlSprite>().Select(x => x.spriteName))
+        string.Join(" ", go.GetComponentsInChildren<UISprite>().Select(x => x.fillAmount < 1f ? (x.spriteName + " fill " + x.fillAmount.ToString("0.####", System.Globalization.CultureInfo.InvariantCulture)).Trim() : x.spriteName).Concat(go.GetComponentsInChildren<XmlSprite>().Select(x => x.spriteName))
             .Where(x => !string.IsNullOrEmpty(x)).Distinct()) + " in " + string.Join("/", Ancestors(go));
 
     static IEnumerable<string> Ancestors(GameObject go)
