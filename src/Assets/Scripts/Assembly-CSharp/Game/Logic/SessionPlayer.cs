@@ -467,7 +467,8 @@ public class SessionPlayer
 		}
 		LevelConfig next = DetectNextUnlockedLevel();
 		bool livesOk = !Session.IntegrationServiceExists() || Session.IntegrationService.IsLivesOk();
-		if (next == null || !livesOk || !IsStarsEnoughtForLevel(next.Name, CurrentCampaign))
+		// A campaign whose terms are not met starts no level but the map, whose level buttons ask them (GuiBase.ShowDifficultySelector).
+		if (next == null || !livesOk || !IsStarsEnoughtForLevel(next.Name, CurrentCampaign) || !IsCampaignAvailable(CurrentCampaign))
 		{
 			Session.LoadScene("UpgradeScreen");
 			return;
@@ -524,25 +525,12 @@ public class SessionPlayer
 			|| (config.NeededRuby > 0 && service.Get(WealthType.RUBIES) >= config.NeededRuby);
 	}
 
+	// A released campaign can be chosen; Session.StartSingleplayerWithCampaign asks IsCampaignAvailable's terms
+	// (CampaignUnlockPopup) of one that is not available.
 	public bool IsCampaignUnlocked(Campaign campaign)
 	{
 		CampaignConfig config;
-		if (!CampaignSetup.Campaigns.TryGetValue(campaign, out config))
-		{
-			return false;
-		}
-		if (!IsCampaignAvailable(campaign))
-		{
-			return false;
-		}
-		foreach (LevelConfig level in config.Levels)
-		{
-			if (IsLevelUnlocked(level.Name) || IsLevelCompleted(level.Name))
-			{
-				return true;
-			}
-		}
-		return Gold.ContainsKey(campaign);
+		return CampaignSetup.Campaigns.TryGetValue(campaign, out config) && !config.ComingSoon;
 	}
 
 	public bool IsCampaignCompleted(Campaign campaign)
@@ -1127,6 +1115,17 @@ public class SessionPlayer
 		int battleExp = kills + gameInfo.AddExpByHeroSkill + gameInfo.AddExpByArtifact;
 		gameInfo.TotalAddedExp = battleExp + gameInfo.lastWinExpOnce;
 		AddExperience(battleExp);
+
+		// The equipped artifacts wear by the time played over their life time; a broken one stops counting as worn.
+		float played = The.gameLogic != null ? The.gameLogic.GetGameDuration() : 0f;
+		foreach (Artifact artifact in GetEquippedArtifacts(false))
+		{
+			artifact.Durability = Mathf.Max(0f, artifact.Durability - played / artifact.Config.DurabilityLifeTime);
+			if (artifact.Durability <= 0.0001f)
+			{
+				gameInfo.BrokenArtifacts.Add(artifact);
+			}
+		}
 		NotifyGoldAndRubies();
 	}
 
