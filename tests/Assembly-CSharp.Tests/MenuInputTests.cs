@@ -53,8 +53,22 @@ public class MenuInputTests : GameTest, IDisposable
         int exceptions = 0;
         Action<string, LogType> count = (text, type) => { if (type == LogType.Exception) exceptions++; };
         Debug.Logged += count;
-        try { PlayerLoop.RunFrames(2000); }
+        // both bots buy units with the money the scenario shares out, and the units fight
+        bool humanBought = false, computerBought = false, fought = false;
+        try
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                PlayerLoop.RunFrames(10);
+                var units = The.Cells.GetAllUnitsForPlayer(The.Players.Human).Concat(The.Cells.GetAllUnitsForPlayer(The.Players.Computer))
+                    .Where(u => u.monster != null && !u.monster.IsHero).ToList();
+                humanBought |= units.Any(u => u.player == The.Players.Human);
+                computerBought |= units.Any(u => u.player == The.Players.Computer);
+                fought |= units.Any(u => u.HpPercent < 1);
+            }
+        }
         finally { Debug.Logged -= count; }
+        Assert.True(humanBought && computerBought && fought, "the bots buy no units that fight");
         Assert.Equal(0, exceptions);
     }
 

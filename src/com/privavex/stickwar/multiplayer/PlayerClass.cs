@@ -158,6 +158,9 @@ public class PlayerClass
 
     private const float CrystalWeight = 1.5f;
 
+    // a hero costs nothing to buy; he weighs about five first units, as SkirmishAI.IsSafePlaceForBuilding counts him
+    private const float HeroPower = 300f;
+
     private static bool IsLeftSide(Player player)
     {
         return player == Player.Human || player == Player.Network1 || player == Player.HumanAlly;
@@ -308,9 +311,9 @@ public class PlayerClass
             float power = 0;
             foreach (var attackable in GetUnits())
             {
-                if (attackable.monster != null && !attackable.monster.IsHero && attackable.IsAlive())
+                if (attackable.monster != null && attackable.IsAlive())
                 {
-                    power += NormResource(attackable.monster.config.BuyCost) * attackable.HpPercent;
+                    power += (attackable.monster.IsHero ? HeroPower : NormResource(attackable.monster.config.BuyCost)) * attackable.HpPercent;
                 }
             }
             return power;
