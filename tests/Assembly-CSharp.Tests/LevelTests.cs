@@ -46,16 +46,11 @@ public class LevelTests : GameTest
         LoadCampaignLevel(1, "level02");
 
         var scenario = (Level02scenario)Object.FindObjectOfType(typeof(Level02scenario));
-        bool introSeen = false;
-        for (int i = 0; i < 300 && !(introSeen && !The.ui.CinematicMode); i++)
-        {
-            PlayerLoop.RunFrames(10);
-            introSeen |= The.ui != null && The.ui.CinematicMode;
-        }
+        bool introEnded = RunIntro();
 
         var hero = The.Players.Human.Hero;
         float castle = The.Players.Computer.Main.transform.position.x;
-        Assert.True(introSeen && !The.ui.CinematicMode, "the intro does not end");
+        Assert.True(introEnded, "the intro does not end");
         Assert.True(Vector3.Distance(hero.transform.position, scenario.LumbermillPoint.transform.position) <= 5);
         Assert.True(The.Players.Human.Main.transform.position.x < scenario.HeroSpawn.transform.position.x);
         Assert.True(scenario.HeroSpawn.transform.position.x < scenario.LumbermillPoint.transform.position.x);
@@ -63,6 +58,37 @@ public class LevelTests : GameTest
         Assert.True(scenario.MonsterSpawn.transform.position.x < scenario.MonsterSpawn2.transform.position.x);
         Assert.True(scenario.MonsterSpawn2.transform.position.x < castle);
         Assert.False(scenario.LumbermillPoint.IsAllowedToBuid(The.Players.Computer));
+    }
+
+    // Level 3's intro cinematic begins with the HUD in its normal state; once it ends, the arrow key walks the hero and
+    // the 1 key fires his steam shot, with no click on the HUD first.
+    [Fact]
+    public void AfterTheIntroTheArrowKeysMoveTheHeroAndTheAbilityKeysWork()
+    {
+        LoadCampaignLevel(2, "level03");
+        Assert.True(RunIntro(), "the intro does not end");
+
+        var hero = The.Players.Human.Hero;
+        float x = hero.transform.position.x;
+        Ui.Hold(KeyCode.RightArrow, 60);
+        Assert.True(hero.transform.position.x > x + 1, "the arrow key does not walk the hero");
+        var shot = hero.SpellContainer.Get(SpellKind.SteamShot);
+        int shots = shot.CastCount;
+        cInput.SetKey("Spell1", "Alpha1", "Space"); // as the main menu binds it
+        Ui.Hold(KeyCode.Alpha1, 30);
+        Assert.True(shot.CastCount > shots, "the 1 key does not fire the steam shot");
+    }
+
+    // Runs the level's intro cinematic to its end.
+    static bool RunIntro()
+    {
+        bool introSeen = false;
+        for (int i = 0; i < 300 && !(introSeen && !The.ui.CinematicMode); i++)
+        {
+            PlayerLoop.RunFrames(10);
+            introSeen |= The.ui != null && The.ui.CinematicMode;
+        }
+        return introSeen && !The.ui.CinematicMode;
     }
 
     // A level of a new human campaign profile, loaded through Session.LoadLevel as a level button does.

@@ -1024,6 +1024,11 @@ public class PlayerClass
             newHero.ai.AllowMove = false;
         }
         hero = newHero;
+        // the HUD's buttons take the spells researched before the hero stood (the intros of levels 1 and 2 ask so themselves)
+        if (this == The.Players.Local && The.gameLogic != null && The.gameLogic.gui != null && The.gameLogic.gui.bottomPanel != null)
+        {
+            The.gameLogic.gui.bottomPanel.UpdateSpellButtons();
+        }
         return newHero;
     }
 
