@@ -75,7 +75,7 @@ public static partial class Scenes
         { "Logo", LogoShown },
         { "Loader", root => { LoadingLabels(root); IntroComix(root); } },
         { "Loading", LoadingLabels },
-        { "LoadingVersus", LoadingLabels },
+        { "LoadingVersus", root => { LoadingLabels(root); VersusParts(root); } },
         { "MainMenu", root => { MenuButtons(root); MergeDialogParts(root); } },
         { "UpgradeScreen", UpgradeScreenPrefabs },
         { "StarringComixScene", StarringComixPrefab },

@@ -60,6 +60,17 @@ public static partial class Scenes
         }
         MapSlot(root, "HumanCastle", castle, WhoCanBuildEnum.None).InitialPlayer = Player.Human;
         MapSlot(root, "ComputerCastle", -castle, WhoCanBuildEnum.None).InitialPlayer = Player.Computer;
+        // The camera's way from castle to castle, its nodes numbered by the server as the others (Node.SyncronizeId).
+        var left = Child(root, "CameraLeft");
+        var right = Child(root, "CameraRight");
+        left.transform.position = new Vector3(castle, 0, 0);
+        right.transform.position = new Vector3(-castle, 0, 0);
+        foreach (var end in new[] { left, right })
+        {
+            end.AddComponent<NetworkView>();
+            end.AddComponent<Node>().NodeKind = NodeKind.Camera;
+        }
+        left.GetComponent<Node>().Next = right.GetComponent<Node>();
     }
 
     // A slot: a castle where no role is given, else a slot where its side may build those roles.
@@ -75,5 +86,16 @@ public static partial class Scenes
         spawn.AllowedBuildings.AddRange(roles);
         if (roles.Length == 0) spawn.InitialBuilding = BuildingRole.Main;
         return spawn;
+    }
+
+    // The versus screen that LoadingVersus shows: its two players' buttons, each with its rating label sized to its text.
+    static void VersusParts(GameObject root)
+    {
+        foreach (var loading in root.GetComponents<LoadingVersus>())
+        {
+            FillInside(loading.versusScreen);
+            foreach (var player in new[] { loading.versusScreen.LeftPlayer, loading.versusScreen.RightPlayer })
+                Path(player.RatingLabel.transform, "", typeof(LabelSizeListener));
+        }
     }
 }

@@ -114,7 +114,8 @@ public class GameLogic : Script
         The.Set(this, networkLogic, prefabConfig, graph, allGraph, ui);
         The.CreatePlayers();
         // A network game's peers name a building or unit by its prefab's id (NetworkLogic.Start maps the prefab configs):
-        // the plain prefabs, with their network views, of every building and of the units a network game allows join them.
+        // the plain prefabs, with their network views, of every building, of the units a network game allows and of the
+        // races' heroes join them.
         if (networkLogic != null && NetworkLogic.IsNetworkGame())
             prefabConfig.Add(NetworkPlainPrefabs());
 
@@ -150,17 +151,8 @@ public class GameLogic : Script
             The.ui.OnGuiStarted();
         }
 
-        foreach (var slot in Slots)
-        {
-            try
-            {
-                slot.ManualStart2();
-            }
-            catch (Exception e)
-            {
-                Debug.LogError("Cannot start slot " + slot.name + ": " + e);
-            }
-        }
+        if (!NetworkLogic.IsNetworkGame())
+            StartSlots();
 
         if (scenario != null)
             scenario.OnGuiStart();
@@ -176,6 +168,10 @@ public class GameLogic : Script
         if (GameStarted)
             return;
         GameStarted = true;
+        // A network game's peers build their initial buildings once the server has numbered the graph's nodes
+        // (NetworkLogic.ServerStarted), since a building's configuring RPC names its node by that number.
+        if (NetworkLogic.IsNetworkGame())
+            StartSlots();
         gameStartTime = Time.time;
         gameEndTime = null;
         speedHackRealStart = speedHackRealLast = Time.realtimeSinceStartup;
@@ -186,6 +182,21 @@ public class GameLogic : Script
         // A skirmish's computer is played by the skirmish AI (its hero by the SkirmishHeroAI that PlayerClass.AddHero gives it).
         if (Session.GameType == GameType.Skirmish)
             AddSkirmishAI(The.Players.Computer, new SkirmishConfig());
+    }
+
+    private void StartSlots()
+    {
+        foreach (var slot in Slots)
+        {
+            try
+            {
+                slot.ManualStart2();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Cannot start slot " + slot.name + ": " + e);
+            }
+        }
     }
 
     private Graph CreateGraph()
@@ -681,6 +692,9 @@ public class GameLogic : Script
         foreach (var mobs in MultiplayerSetup.AllowedMobs.Values)
             foreach (var kind in mobs.Keys)
                 config.Monsters.Add(PrefabLibrary.GetMonsterPrefabConfig(kind));
+        foreach (var campaign in CampaignSetup.Campaigns.Values)
+            if (campaign.InitialHumanPlayer != null)
+                config.Monsters.Add(PrefabLibrary.GetMonsterPrefabConfig(campaign.InitialHumanPlayer.HeroMonster));
         foreach (var prefab in config.Buildings.Cast<Component>().Concat(config.Monsters.Cast<Component>()))
             if (prefab.GetComponent<NetworkView>() == null)
                 prefab.gameObject.AddComponent<NetworkView>();

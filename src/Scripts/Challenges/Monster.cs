@@ -586,8 +586,8 @@ public class Monster : Script
         InternalPrefabConfig = prefabConfig;
         IsHero = hero;
         this.level = level;
-        attackable.moveScale = 1;
         DetectComponents();
+        attackable.moveScale = 1;
         attackable.ManualAwake();
         graphTraveler.ManualAwake();
 

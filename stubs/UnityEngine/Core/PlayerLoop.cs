@@ -406,6 +406,7 @@ namespace UnityEngine
             }
             Safe(() => SceneLoader?.Invoke(name), "SceneLoader");
             if (survivors == null) return;
+            Network.NumberSceneViews(SceneObjects().Except(survivors));
             int index = SceneNames.IndexOf(name);
             foreach (GameObject g in survivors)
                 if (!g.destroyed && g.activeInHierarchy)

@@ -975,10 +975,14 @@ public class PlayerClass
         }
         int level = sessionPlayer.HeroLevel.ContainsKey(heroKind) ? Math.Max(1, sessionPlayer.HeroLevel[heroKind].GetValue()) : 1;
         MonsterLevelConfig config = UseCampaignProgress ? sessionPlayer.GetHeroConfigRaw() : MonstersSetup.GetMonsterLevelConfig(heroKind, level);
-        Transform instance = UnityEngine.Object.Instantiate(prefab.transform) as Transform;
+        Transform instance = NetworkLogic.NetworkInstantiate(prefab.transform);
         Monster newHero = instance.GetComponent<Monster>();
         newHero.attackable = newHero.GetComponent<Attackable>();
         newHero.ConfigureComponents(this, heroKind, config, SpellNamePrefix + " " + heroKind, level, true, spawn ?? DefaultSpawn);
+        if (NetworkLogic.IsNetworkGame())
+        {
+            newHero.networkView.RPC("ConfigureMonsterRPC", RPCMode.Others, NetworkPlayer, (int)heroKind, level, newHero.name, newHero.graphTraveler.offset, true);
+        }
         newHero.SpellContainer = heroSpellContainer;
         heroSpellContainer.SetCaster(newHero.attackable, newHero.animator);
         foreach (var pair in new List<KeyValuePair<SpellKind, pint>>(HeroSpellLevel))
