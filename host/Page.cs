@@ -27,18 +27,39 @@ public static class Page
 public static partial class Ui
 {
     // --until TEXT N: runs frames until something that --list shows holds TEXT (at most N frames), each frame taking its
-    // time, so that two hosts against one server stand-in keep step while one waits for the other. What came is printed,
+    // time (Pace), so that two hosts against one server stand-in keep step while one waits for the other. What came is printed,
     // and one frame more runs, in which it starts (Unity starts it before the next frame's input reaches it).
     public static bool Until(string text, int frames)
     {
-        for (int i = 0; i < frames; i++)
+        pacing = true;
+        try
         {
-            var seen = Clickables().Concat(TextLists()).FirstOrDefault(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
-            if (seen != null) { Console.WriteLine("[host] until " + text + ": " + seen); PlayerLoop.RunFrames(1); return true; }
-            PlayerLoop.RunFrames(1);
-            System.Threading.Thread.Sleep((int)(Time.fixedDeltaTime * 1000));
+            for (int i = 0; i < frames; i++)
+            {
+                var seen = Clickables().Concat(TextLists()).FirstOrDefault(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+                if (seen != null) { Console.WriteLine("[host] until " + text + ": " + seen); PlayerLoop.RunFrames(1); return true; }
+                PlayerLoop.RunFrames(1);
+                TakeTime();
+            }
         }
+        finally { pacing = false; }
         Console.WriteLine("[host] no " + text + " after " + frames + " frames");
         return false;
+    }
+
+    // A frame of --until, and every frame while the game is connected to another (Network), takes its time (a fixed
+    // step), so that two games keep step.
+    static bool pacing;
+    static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+    static double due;
+    public static void Pace()
+    {
+        if (!pacing && Network.peerType != NetworkPeerType.Disconnected) TakeTime();
+    }
+    static void TakeTime()
+    {
+        double now = clock.Elapsed.TotalSeconds;
+        if (now < due) System.Threading.Thread.Sleep((int)((due - now) * 1000));
+        due = Math.Max(now, due) + Time.fixedDeltaTime;
     }
 }

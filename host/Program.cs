@@ -485,6 +485,7 @@ static class Program
     static int Main(string[] args)
     {
         Page.SetSource(args);
+        PlayerLoop.AfterFrame += Ui.Pace;
         Scenes.Register();
         PlayerLoop.LoadFirstScene(Scenes.First);
         bool ranFrames = false;

@@ -493,6 +493,7 @@ public class GameLogic : Script
         monster.attackable = monster.GetComponent<Attackable>();
         string monsterName = prefab.name + " " + player.Name;
         monster.ConfigureComponents(player, monsterKind, config, monsterName, monsterLevel, false, spawn, idle);
+        monster.attackable.IsNetworkOwner = true; // in a network game the game that makes a unit plays it, the other follows
         if (NetworkLogic.IsNetworkGame())
         {
             monster.networkView.RPC("ConfigureMonsterRPC", RPCMode.Others, player.NetworkPlayer, (int)monsterKind, monsterLevel, monsterName, monster.graphTraveler.offset, false);
