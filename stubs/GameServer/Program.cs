@@ -1,6 +1,7 @@
 // Stand-in for the game's server: listens on 127.0.0.1 (--port N, default 8090), answers the lobby list, the signed JSON REST
 // paths the client calls and the stats/benchmark posts; with --stats-port N it also takes the statistics UDP packets;
-// --life-delay N sets the seconds a missing life takes to come back (default 1800, the game's RubySetup.LifeIncomeDelay).
+// --life-delay N sets the seconds a missing life takes to come back (default 1800, the game's RubySetup.LifeIncomeDelay);
+// it keeps the master server's host list on --master-port N (default 23466, the game's MasterServer.port; 0 for none).
 // Start it with `dotnet run --project stubs/GameServer -- --port 8090` and start the game with `server=http://127.0.0.1:8090/`.
 using System;
 using System.IO;
@@ -35,6 +36,17 @@ namespace GameServer
 
             if (statsPort > 0)
                 StartStatsListener(server, statsPort);
+            int masterPort = IntArgument(args, "master-port", 23466);
+            if (masterPort > 0)
+                try
+                {
+                    StartMaster(masterPort);
+                    Console.WriteLine("GameServer keeping the master server's list on 127.0.0.1:" + masterPort);
+                }
+                catch (SocketException e)
+                {
+                    Console.Error.WriteLine("GameServer: no master server on port " + masterPort + ": " + e.Message);
+                }
 
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
@@ -48,6 +60,12 @@ namespace GameServer
         public static HttpListener Start(int port)
         {
             return Start(port, new Server("http://127.0.0.1:" + port + "/"));
+        }
+
+        // Starts the master server's list on 127.0.0.1:port inside the calling process (tests host it so, on a free port).
+        public static void StartMaster(int port)
+        {
+            MasterServer.Start(port);
         }
 
         private static HttpListener Start(int port, Server server)

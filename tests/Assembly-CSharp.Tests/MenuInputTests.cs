@@ -174,6 +174,7 @@ public class MenuInputTests : GameTest, IDisposable
         MainMenu();
         Assert.True(Ui.Click("Multiplayer"));
         Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == "GameList")));
+        MasterServer.port = GameServerSetting.MasterPort;
         Assert.True(Ui.Click("GameList"));
         PlayerLoop.RunFrames(1);
         Assert.Contains(GUI.Controls, c => c.kind == "label" && c.text == "GameList");

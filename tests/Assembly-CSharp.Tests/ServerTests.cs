@@ -12,14 +12,25 @@ using Xunit;
 // (Utils.GetArgument) when its type initialises: that is done before any test, so no test reaches a host the code names.
 static class GameServerSetting
 {
-    [ModuleInitializer]
-    internal static void Start()
+    // The master server's list, on a free port of its own; a test points MasterServer.port at it once Multiplayer.Awake has
+    // set the game's 23466, which another program on this machine may hold.
+    internal static int MasterPort;
+
+    static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
+        return port;
+    }
+
+    [ModuleInitializer]
+    internal static void Start()
+    {
+        int port = FreePort();
         GameServer.Program.Start(port);
+        GameServer.Program.StartMaster(MasterPort = FreePort());
         string page = Application.absoluteURL;
         Application.absoluteURL = "http://127.0.0.1/steamdefense.html?server=http://127.0.0.1:" + port + "/";
         RuntimeHelpers.RunClassConstructor(typeof(GlobalSetup).TypeHandle);

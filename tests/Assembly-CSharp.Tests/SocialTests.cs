@@ -44,6 +44,7 @@ public class SocialTests : GameTest
         Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("SkipButton"))), "no intro comic to skip");
         Ui.Click("SkipButton");
         Assert.True(RunUntil(() => Session.IntegrationService != null && Session.IntegrationService.Ready), "no sign-in");
+        MasterServer.port = GameServerSetting.MasterPort;
         PlayerLoop.RunFrames(10);
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: legacy networking with no transport (a lone local server, failing connects, local-only RPCs, a one-host master server).
+// Stand-in for the Unity engine: legacy networking with no transport (a lone local server, failing connects, local-only RPCs; the master server in MasterServer.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -196,7 +196,12 @@ namespace UnityEngine
         public static bool HavePublicAddress() => false;
 
         public static NetworkConnectionError Connect(string IP, int remotePort) => StartConnecting(IP);
-        public static NetworkConnectionError Connect(string GUID) => StartConnecting(GUID);
+        // The host with that guid at the master server (there is no NAT facilitator), at its address and port.
+        public static NetworkConnectionError Connect(string GUID)
+        {
+            HostData host = string.IsNullOrEmpty(GUID) ? null : MasterServer.FindHost(GUID);
+            return host == null ? NetworkConnectionError.ConnectionFailed : Connect(host.ip[0], host.port);
+        }
         public static NetworkConnectionError Connect(HostData hostData) =>
             StartConnecting(hostData?.ip != null && hostData.ip.Length > 0 ? hostData.ip[0] : null);
 
@@ -249,10 +254,8 @@ namespace UnityEngine
             gameType = gameType ?? "",
             gameName = gameName ?? "",
             comment = comment ?? "",
-            ip = new[] { player.ipAddress },
             port = listenPort,
             useNat = serverUsesNat,
-            guid = "local-" + listenPort,
         };
 
         internal static void ResetState()
@@ -263,48 +266,6 @@ namespace UnityEngine
             pending.Clear();
             natFacilitatorIP = "";
             natFacilitatorPort = 0;
-        }
-    }
-
-    public static class MasterServer
-    {
-        static HostData registered;
-        static readonly List<HostData> received = new List<HostData>();
-
-        public static string ipAddress { get; set; } = "";
-        public static int port { get; set; }
-
-        public static void RegisterHost(string gameTypeName, string gameName) => RegisterHost(gameTypeName, gameName, "");
-        public static void RegisterHost(string gameTypeName, string gameName, string comment)
-        {
-            if (!Network.isServer)
-            {
-                Network.Post("OnMasterServerEvent", MasterServerEvent.RegistrationFailedNoServer);
-                return;
-            }
-            registered = Network.OwnHost(gameTypeName, gameName, comment);
-            Network.Post("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded);
-        }
-
-        public static void UnregisterHost() => registered = null;
-
-        // The only host the master server knows is the one registered from here.
-        public static void RequestHostList(string gameTypeName)
-        {
-            received.Clear();
-            if (registered != null && registered.gameType == (gameTypeName ?? "")) received.Add(registered);
-            Network.Post("OnMasterServerEvent", MasterServerEvent.HostListReceived);
-        }
-
-        public static HostData[] PollHostList() => received.ToArray();
-        public static void ClearHostList() => received.Clear();
-
-        internal static void ResetState()
-        {
-            registered = null;
-            received.Clear();
-            ipAddress = "";
-            port = 0;
         }
     }
 }
