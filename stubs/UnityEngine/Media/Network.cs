@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: legacy networking as a plain transport between games on this machine (TCP on 127.0.0.1,
-// length-prefixed messages): connections, players, RPCs and buffered RPCs, view IDs alike in both games; a one-host master server.
+// length-prefixed messages): connections, players, RPCs and buffered RPCs, view IDs alike in both games; the master server in MasterServer.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -323,7 +323,12 @@ namespace UnityEngine
             DeliverEachFrame();
             return NetworkConnectionError.NoError;
         }
-        public static NetworkConnectionError Connect(string GUID) => StartConnecting(GUID);
+        // The host with that guid at the master server (there is no NAT facilitator), at its address and port.
+        public static NetworkConnectionError Connect(string GUID)
+        {
+            HostData host = string.IsNullOrEmpty(GUID) ? null : MasterServer.FindHost(GUID);
+            return host == null ? NetworkConnectionError.ConnectionFailed : Connect(host.ip[0], host.port);
+        }
         public static NetworkConnectionError Connect(HostData hostData) =>
             hostData?.ip != null && hostData.ip.Length > 0 ? Connect(hostData.ip[0], hostData.port) : NetworkConnectionError.EmptyConnectTarget;
 
@@ -332,16 +337,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(target)) return NetworkConnectionError.EmptyConnectTarget;
             if (peer == NetworkPeerType.Server || peer == NetworkPeerType.Client) return NetworkConnectionError.AlreadyConnectedToAnotherServer;
             if (peer == NetworkPeerType.Connecting) return NetworkConnectionError.AlreadyConnectedToServer;
-            return NetworkConnectionError.NoError;
-        }
-
-        // A guid names no address here: the attempt starts and then fails.
-        static NetworkConnectionError StartConnecting(string target)
-        {
-            NetworkConnectionError error = CanConnect(target);
-            if (error != NetworkConnectionError.NoError) return error;
-            peer = NetworkPeerType.Connecting;
-            Later(Failed);
             return NetworkConnectionError.NoError;
         }
 
@@ -549,10 +544,8 @@ namespace UnityEngine
             gameType = gameType ?? "",
             gameName = gameName ?? "",
             comment = comment ?? "",
-            ip = new[] { player.ipAddress },
             port = listenPort,
             useNat = serverUsesNat,
-            guid = "local-" + listenPort,
         };
 
         internal static void ResetState()
@@ -563,48 +556,6 @@ namespace UnityEngine
             pending.Clear();
             natFacilitatorIP = "";
             natFacilitatorPort = 0;
-        }
-    }
-
-    public static class MasterServer
-    {
-        static HostData registered;
-        static readonly List<HostData> received = new List<HostData>();
-
-        public static string ipAddress { get; set; } = "";
-        public static int port { get; set; }
-
-        public static void RegisterHost(string gameTypeName, string gameName) => RegisterHost(gameTypeName, gameName, "");
-        public static void RegisterHost(string gameTypeName, string gameName, string comment)
-        {
-            if (!Network.isServer)
-            {
-                Network.Post("OnMasterServerEvent", MasterServerEvent.RegistrationFailedNoServer);
-                return;
-            }
-            registered = Network.OwnHost(gameTypeName, gameName, comment);
-            Network.Post("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded);
-        }
-
-        public static void UnregisterHost() => registered = null;
-
-        // The only host the master server knows is the one registered from here.
-        public static void RequestHostList(string gameTypeName)
-        {
-            received.Clear();
-            if (registered != null && registered.gameType == (gameTypeName ?? "")) received.Add(registered);
-            Network.Post("OnMasterServerEvent", MasterServerEvent.HostListReceived);
-        }
-
-        public static HostData[] PollHostList() => received.ToArray();
-        public static void ClearHostList() => received.Clear();
-
-        internal static void ResetState()
-        {
-            registered = null;
-            received.Clear();
-            ipAddress = "";
-            port = 0;
         }
     }
 }
