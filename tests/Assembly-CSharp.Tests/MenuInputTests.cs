@@ -1,4 +1,7 @@
 using System;
+using Process = System.Diagnostics.Process;
+using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -178,6 +181,52 @@ public class MenuInputTests : GameTest, IDisposable
         Assert.True(Ui.Click("GameList"));
         PlayerLoop.RunFrames(1);
         Assert.Contains(GUI.Controls, c => c.kind == "label" && c.text == "GameList");
+    }
+
+    // The Multiplayer menu's network game: this game creates it on a free port (typed into the ConnectToIP menu, whose port
+    // CreateGame uses too), a second game, the built host in a process of its own, connects to it by ConnectToIP, and both
+    // play the same map: the client's castle, which its game makes once the server has started the game, stands in this one.
+    [Fact]
+    public void ASecondGameConnectsToTheCreatedGameAndBothPlayTheMap()
+    {
+        int port = GameServerSetting.FreePort();
+        MainMenu();
+        Assert.True(Ui.Click("Multiplayer"));
+        Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == "ConnectToIP")));
+        MasterServer.port = GameServerSetting.MasterPort;
+        foreach (var step in new[] { "ConnectToIP", "ServerPort", "Cancel", "CreateGame", "CreateGame" })
+        {
+            Assert.True(Ui.Click(step), step);
+            if (step == "ServerPort") Ui.Type(new string('\b', 10) + port);
+            PlayerLoop.RunFrames(2);
+        }
+        Assert.True(Network.isServer);
+        string folder = Path.Combine(Path.GetTempPath(), "steamdefense-client-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        var start = new ProcessStartInfo(Environment.ProcessPath.EndsWith("dotnet") ? Environment.ProcessPath : "dotnet") { WorkingDirectory = folder, RedirectStandardOutput = true };
+        foreach (var arg in new[] { typeof(Scenes).Assembly.Location, "server=http://127.0.0.1:" + GameServerSetting.Port + "/", "uid=client-" + Guid.NewGuid().ToString("N"),
+            "--wait", "300", "--click", "SkipButton",
+            "--until", "DailyBonusPopup", "3000", "--click", "CloseButton DailyBonusPopup", "--click", "Multiplayer", "--wait", "50", "--click", "ConnectToIP",
+            "--wait", "2", "--click", "ServerIP", "--type", "127.0.0.1", "--wait", "2", "--click", "ServerPort", "--type", new string('\b', 10) + port,
+            "--wait", "2", "--click", "Connect", "--until", "ExpBar", "3000", "--wait", "3000" })
+            start.ArgumentList.Add(arg);
+        var client = Process.Start(start);
+        client.OutputDataReceived += (sender, line) => { };
+        client.BeginOutputReadLine();
+        try
+        {
+            Func<bool> joined = () => The.gameLogic != null && The.gameLogic.GameStarted && The.Players.Network2 != null && The.Players.Network2.Main != null;
+            for (int i = 0; i < 6000 && !joined(); i++) { PlayerLoop.RunFrames(1); Thread.Sleep(20); }
+            Assert.True(joined(), "the client's castle is not in the server's game");
+            Assert.True(NetworkLogic.IsServer());
+            Assert.Equal(Session.CurrentLevel.Scene, Application.loadedLevelName);
+        }
+        finally
+        {
+            if (!client.HasExited) client.Kill();
+            client.Dispose();
+            Directory.Delete(folder, true);
+        }
     }
 
     // Clicks a text field and types over what it holds (a Backspace is "\b" among the typed characters, as in Unity).

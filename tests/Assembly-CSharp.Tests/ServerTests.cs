@@ -14,9 +14,9 @@ static class GameServerSetting
 {
     // The master server's list, on a free port of its own; a test points MasterServer.port at it once Multiplayer.Awake has
     // set the game's 23466, which another program on this machine may hold.
-    internal static int MasterPort;
+    internal static int MasterPort, Port;
 
-    static int FreePort()
+    internal static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -28,7 +28,7 @@ static class GameServerSetting
     [ModuleInitializer]
     internal static void Start()
     {
-        int port = FreePort();
+        int port = Port = FreePort();
         GameServer.Program.Start(port);
         GameServer.Program.StartMaster(MasterPort = FreePort());
         string page = Application.absoluteURL;
