@@ -919,6 +919,9 @@ public class GameLogic : Script
         pauseBlocksGui.Clear();
         guiBlockingPauses = 0;
         Utils.ResetTimeScale();
+        // A network game's player who quits loses it: NetworkLogic.OnQuit tells the server, which names the winner.
+        if (!GameEnded && NetworkLogic.IsNetworkGame() && The.networkLogic != null)
+            The.networkLogic.OnQuit();
         if (!GameEnded)
             EndGame(FinishState.None);
         if (The.gameLogic == this)
