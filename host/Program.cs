@@ -76,7 +76,7 @@ public static partial class Scenes
         { "Logo", LogoShown },
         { "Loader", root => { LoadingLabels(root); IntroComix(root); } },
         { "Loading", LoadingLabels },
-        { "LoadingVersus", LoadingLabels },
+        { "LoadingVersus", root => { LoadingLabels(root); VersusParts(root); } },
         { "MainMenu", root => { MenuButtons(root); MergeDialogParts(root); MenuHeader(root); } },
         { "UpgradeScreen", UpgradeScreenPrefabs },
         { "StarringComixScene", StarringComixPrefab },
@@ -487,6 +487,7 @@ static class Program
     static int Main(string[] args)
     {
         Page.SetSource(args);
+        PlayerLoop.AfterFrame += Ui.Pace;
         Scenes.Register();
         PlayerLoop.LoadFirstScene(Scenes.First);
         bool ranFrames = false;
