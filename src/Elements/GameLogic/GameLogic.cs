@@ -493,9 +493,9 @@ public class GameLogic : Script
         monster.attackable = monster.GetComponent<Attackable>();
         string monsterName = prefab.name + " " + player.Name;
         monster.ConfigureComponents(player, monsterKind, config, monsterName, monsterLevel, false, spawn, idle);
-        monster.attackable.IsNetworkOwner = true; // in a network game the game that makes a unit plays it, the other follows
         if (NetworkLogic.IsNetworkGame())
         {
+            monster.attackable.IsNetworkOwner = true; // the game that makes a unit plays it, the other follows
             monster.networkView.RPC("ConfigureMonsterRPC", RPCMode.Others, player.NetworkPlayer, (int)monsterKind, monsterLevel, monsterName, monster.graphTraveler.offset, false);
         }
 

@@ -982,9 +982,9 @@ public class PlayerClass
         Monster newHero = instance.GetComponent<Monster>();
         newHero.attackable = newHero.GetComponent<Attackable>();
         newHero.ConfigureComponents(this, heroKind, config, SpellNamePrefix + " " + heroKind, level, true, spawn ?? DefaultSpawn);
-        newHero.attackable.IsNetworkOwner = true;
         if (NetworkLogic.IsNetworkGame())
         {
+            newHero.attackable.IsNetworkOwner = true;
             newHero.networkView.RPC("ConfigureMonsterRPC", RPCMode.Others, NetworkPlayer, (int)heroKind, level, newHero.name, newHero.graphTraveler.offset, true);
         }
         newHero.SpellContainer = heroSpellContainer;
