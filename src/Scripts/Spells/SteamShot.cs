@@ -168,7 +168,7 @@ public class SteamShot : HeroDefaultSpell
         StopCoroutine("StopShootingCoroutine");
         StartCoroutine("StopShootingCoroutine");
         target = caster.monster.currentTarget;
-        if (target != null)
+        if (target != null && CanBeTargeted(target)) // the AI's target may be a friend its healing looks at
         {
             Effect(caster.transform.position, target.transform.position, target);
         }
