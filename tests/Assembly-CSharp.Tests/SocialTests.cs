@@ -81,10 +81,7 @@ public class SocialTests : GameTest
     [Fact]
     public void NatureAsksItsTermsOfAPlayerWithoutFriendsAndStartsWithFiveFriendsInTheGame()
     {
-        string page = Application.srcValue;
-        PartnerKind partner = PartnerSetup.Partner;
-        PartnerSetup.Partner = PartnerKind.Vk;
-        PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[PartnerKind.Vk];
+        Action restore = AsVkPlayers();
         string id = Guid.NewGuid().ToString("N"), friends = "";
         try
         {
@@ -112,25 +109,16 @@ public class SocialTests : GameTest
             Assert.True(RunUntil(() => Application.loadedLevelName == "nature01comix"), "Nature's first level does not start");
             Assert.Equal(Campaign.NatureCampaign, Session.sessionPlayer.CurrentCampaign);
         }
-        finally
-        {
-            Application.srcValue = page;
-            PartnerSetup.Partner = partner;
-            PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[partner];
-            Session.Save = Session.sessionPlayer = null;
-        }
+        finally { restore(); }
     }
 
     // Two players of the VK partner, each the other's friend on the page. Alice sends Bob a life and invites him to a duel;
     // Bob, next in the game, receives the life and the invitation, accepts, chooses his race and joins Alice's game; Alice,
-    // back, is told of the accept, chooses hers and hosts the game (which the networking stand-in has no transport for).
+    // back, is told of the accept, chooses hers and hosts the game.
     [Fact]
     public void AFriendReceivesAGiftOfLivesAndAcceptsADuelAndBothChooseTheirRaces()
     {
-        string page = Application.srcValue;
-        PartnerKind partner = PartnerSetup.Partner;
-        PartnerSetup.Partner = PartnerKind.Vk;
-        PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[PartnerKind.Vk];
+        Action restore = AsVkPlayers();
         string alice = "alice-" + Guid.NewGuid().ToString("N"), bob = "bob-" + Guid.NewGuid().ToString("N");
         Func<string, string, string> friend = (uid, name) => "[{\"_t\":\"SyncFriend\",\"uid\":\"" + uid + "\",\"name\":\"" + name + "\"}]";
         try
@@ -171,12 +159,22 @@ public class SocialTests : GameTest
             Assert.StartsWith("duel", multiplayer.gameId);
             Assert.True(Network.isServer);
         }
-        finally
+        finally { restore(); }
+    }
+
+    // The game as the VK partner's page runs it; the returned action puts back the page, the partner and the session.
+    static Action AsVkPlayers()
+    {
+        string page = Application.srcValue;
+        PartnerKind partner = PartnerSetup.Partner;
+        PartnerSetup.Partner = PartnerKind.Vk;
+        PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[PartnerKind.Vk];
+        return () =>
         {
             Application.srcValue = page;
             PartnerSetup.Partner = partner;
             PartnerSetup.CurrentPartnerConfig = PartnerSetup.Partners[partner];
             Session.Save = Session.sessionPlayer = null;
-        }
+        };
     }
 }
