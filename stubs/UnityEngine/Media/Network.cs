@@ -371,7 +371,7 @@ namespace UnityEngine
                         here = mode == -1 ? target == 0 : true;
                         foreach (Link other in links)
                             if (other != link && (mode == -1 ? other.player.index == target : mode != (int)RPCMode.Server)) other.Send(message);
-                        if (mode == (int)RPCMode.OthersBuffered || mode == (int)RPCMode.AllBuffered) buffered.Add((sender, view, message));
+                        Buffer(mode, sender, view, message);
                     }
                     if (!here) return;
                     NetworkView found = NetworkView.Find(view);
@@ -420,7 +420,13 @@ namespace UnityEngine
             catch (ArgumentException e) { Debug.LogError("RPC " + name + ": " + e.Message); return; }
             foreach (Link link in links.ToList())
                 if (!isServer || mode != -1 || link.player.index == target) link.Send(message);
-            if (isServer && (mode == (int)RPCMode.OthersBuffered || mode == (int)RPCMode.AllBuffered)) buffered.Add((me, view, message));
+            if (isServer) Buffer(mode, me, view, message);
+        }
+
+        // The server keeps a buffered RPC for the games that connect later.
+        static void Buffer(int mode, NetworkPlayer sender, NetworkViewID view, byte[] message)
+        {
+            if (mode == (int)RPCMode.OthersBuffered || mode == (int)RPCMode.AllBuffered) buffered.Add((sender, view, message));
         }
 
         static byte[] Message(byte kind, Action<BinaryWriter> write)
