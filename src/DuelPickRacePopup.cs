@@ -31,6 +31,7 @@ public class DuelPickRacePopup : IngamePopup
 	public void StartGameHuman()
 	{
         Debug.LogWarning("A");
+        (multiplayer = FindObjectOfType(typeof(Multiplayer)) as Multiplayer).SetRace(Race.Human);
         if (isHost)
         {
             Session.CurrentLevel.Scene = MultiplayerSetup.RandomScenes[Random.Range(0, MultiplayerSetup.RandomScenes.Length)];
@@ -44,6 +45,7 @@ public class DuelPickRacePopup : IngamePopup
 	public void StartGameNature()
 	{
         Debug.LogWarning("A");
+        (multiplayer = FindObjectOfType(typeof(Multiplayer)) as Multiplayer).SetRace(Race.Nature);
         if (isHost)
         {
             Session.CurrentLevel.Scene = MultiplayerSetup.RandomScenes[Random.Range(0, MultiplayerSetup.RandomScenes.Length)];

@@ -150,6 +150,8 @@ public class SocialTests : GameTest
             var multiplayer = (Multiplayer)UnityEngine.Object.FindObjectOfType(typeof(Multiplayer));
             Assert.StartsWith("duel", multiplayer.gameId);
             Assert.False(Network.isServer);
+            Assert.Equal(Race.Nature, multiplayer.race);
+            Assert.Equal(Race.Nature, Session.clientRace); // the client's side in the game (Players)
 
             PlayerPrefs.DeleteAll();
             Start(alice);
@@ -158,6 +160,8 @@ public class SocialTests : GameTest
             multiplayer = (Multiplayer)UnityEngine.Object.FindObjectOfType(typeof(Multiplayer));
             Assert.StartsWith("duel", multiplayer.gameId);
             Assert.True(Network.isServer);
+            Assert.Equal(Race.Human, multiplayer.race);
+            Assert.Equal(Race.Human, Session.serverRace);
         }
         finally { restore(); }
     }
