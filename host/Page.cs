@@ -4,6 +4,7 @@
 // game's Application.ExternalEval/ExternalCall; they stay printed.
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class Page
@@ -26,7 +27,8 @@ public static class Page
 
 public static partial class Ui
 {
-    // --until TEXT N: runs frames until something that --list shows holds TEXT (at most N frames), each frame taking its
+    // --until TEXT N: runs frames until a clickable object or text list that --list shows holds TEXT, or its text if TEXT
+    // is a localization key (at most N frames), each frame taking its
     // time (Pace), so that two hosts against one server stand-in keep step while one waits for the other. What came is printed,
     // and one frame more runs, in which it starts (Unity starts it before the next frame's input reaches it).
     public static bool Until(string text, int frames)
@@ -36,7 +38,9 @@ public static partial class Ui
         {
             for (int i = 0; i < frames; i++)
             {
-                var seen = Clickables().Concat(TextLists()).FirstOrDefault(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+                var shown = Shown(text);
+                var seen = Clickables().Concat(TextLists()).FirstOrDefault(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0
+                    || shown != null && Regex.IsMatch(c, string.Join(".*", Regex.Split(shown, @"\{\d+[^}]*\}").Select(Regex.Escape)), RegexOptions.IgnoreCase));
                 if (seen != null) { Console.WriteLine("[host] until " + text + ": " + seen); PlayerLoop.RunFrames(1); return true; }
                 PlayerLoop.RunFrames(1);
                 TakeTime();
@@ -45,6 +49,14 @@ public static partial class Ui
         finally { pacing = false; }
         Console.WriteLine("[host] no " + text + " after " + frames + " frames");
         return false;
+    }
+
+    // The text of a localization key in the game's language (a template's {0} ... stand for anything), or null.
+    static string Shown(string key)
+    {
+        if (UnityEngine.Object.FindObjectOfType(typeof(Localization)) == null) return null; // asking would make NGUI's plain one
+        string text = Localization.Localize(key);
+        return text == key ? null : text;
     }
 
     // A frame of --until, and every frame while the game is connected to another (Network), takes its time (a fixed

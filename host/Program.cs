@@ -7,7 +7,7 @@
 //   --wait 900 --list      the partner (PartnerSetup's default, DevelopersWidget, whose cheats payment service answers
 //                          unpaid) signs in against the server stand-in ("Authorized!"; a new player has no save: the
 //                          server's 404 NoSavesFound); the menu's buttons: Singleplayer, Skirmish, Profile, Multiplayer, Options;
-//                          the header's lives and rubies counters (host/Wealth.cs: ResourceListenerLife "MaxLives", ...Ruby "10");
+//                          the header's lives and rubies counters (host/Wealth.cs: ResourceListenerLife "Max", ...Ruby "10");
 //                          the day's bonus that the sign-in answer brings (DailyBonusPopup, left open).
 //   --click Singleplayer   the campaign choice popup; --click HumanCampaign (free for a new profile) picks campaign1:
 //                          "Loading scene level01comix", the Loading scene ("press any key").
@@ -33,9 +33,10 @@
 // game's components on them, since the scenes themselves are not written), loads the first scene and runs the
 // player loop. Game arguments (name=value) reach the game through the command line, as Unity's do.
 // Host arguments, run in order:  --frames N (run N frames; default: until Application.Quit)  --wait N
-// --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents; an OnGUI control)
+// --click TEXT (a UI object by its name, label text, or words in its name, text, icons and parents; an OnGUI control;
+// a localization key stands for its text too)
 // --key KEYCODE[+KEYCODE...]  --hold KEYCODE[+KEYCODE...] N (held for N frames)  --type TEXT (see host/Input.cs)
-// --list (the clickable objects now on screen, the OnGUI controls, the text lists)  --send OBJECT METHOD VALUE and
+// --list (the clickable objects now on screen, the OnGUI controls, the text lists, the other labels)  --send OBJECT METHOD VALUE and
 // --until TEXT N (host/Page.cs: the web page's SendMessage; frames at the game's pace until TEXT is on screen)
 using System;
 using System.Collections.Generic;
@@ -83,7 +84,8 @@ public static partial class Scenes
         { "FinalScreen", FinalScreenParts },
     };
 
-    // The main menu's button prefabs: an NGUI image button with its sprite, collider and label (MainMenu.AddButton uses them).
+    // The main menu's button prefabs: an NGUI image button with its sprite, collider and label (MainMenu.AddButton uses them),
+    // whose UILocalize (Utils.Localize sets its key) shows it again in the language the selector switches to.
     static void MenuButtons(GameObject root)
     {
         MenuParts(root);
@@ -95,7 +97,7 @@ public static partial class Scenes
                         var go = button.gameObject;
                         go.AddComponent<BoxCollider>().size = new Vector3(300, 60, 0);
                         go.AddComponent<UIImageButton>().target = Child(go, "Background").AddComponent<UISprite>();
-                        Child(go, "Label").AddComponent<UILabel>();
+                        Child(go, "Label").AddComponent<UILabel>().gameObject.AddComponent<UILocalize>();
                     }
         // The friend list's own prefabs (its friend buttons, its chat window) stay prefabs; the chat log is a label.
         foreach (var menu in root.GetComponents<MainMenu>())
@@ -369,6 +371,7 @@ public static partial class Scenes
     // Registers the scenes with the Unity stand-in's player loop.
     public static void Register()
     {
+        Resources.Root = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"); // the game's text assets (languages)
         AddCampaignLevels();
         AddIntroPages();
         foreach (var scene in All.Keys)
@@ -445,7 +448,7 @@ public static class ProjectAssets
         config.LastBuildMachine = "host";
         config.LastBuildUser = "host";
         config.BuildDate = "";
-        config.Languages = new List<Language> { Language.English, Language.Russian, Language.Chinese, Language.Latvian };
+        config.Languages = new List<Language> { Language.English, Language.Russian }; // the languages with a text file
         config.Flags = BuildFlags.None;
         config.MaxQuality = Quality.Fantastic;
         config.TargetPlatform = BuildTargetGroupDaldeRio.Standalone;
@@ -456,7 +459,7 @@ public static class ProjectAssets
     // Points a scene component's references to project assets at them: the ProjectConfig prefab; as prefab configs only the
     // dialog faces (Scenes.Faces; the game makes a plain prefab for each kind it is asked for); the prefabs (fields named
     // ...Prefab, which the code instantiates) as assets, not as live scene objects, so that only their copies run; and the
-    // localization's language files (one TextAsset per language of the config, named after it; their texts are not here).
+    // localization's language files (the config's languages, English.txt ... of the game's Resources folder).
     public static void Refer(Component component)
     {
         foreach (var field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -478,7 +481,7 @@ public static class ProjectAssets
             }
         var localization = component as Localization;
         if (localization != null)
-            localization.languages = Config.Languages.Select(l => new TextAsset("") { name = l.ToString() }).ToArray();
+            localization.languages = Config.Languages.Select(l => (TextAsset)Resources.Load(l.ToString(), typeof(TextAsset))).ToArray();
     }
 }
 
@@ -507,6 +510,7 @@ static class Program
                     foreach (var line in Ui.Clickables()) Console.WriteLine("[host] clickable: " + line);
                     foreach (var line in Ui.GuiControls()) Console.WriteLine("[host] gui: " + line);
                     foreach (var line in Ui.TextLists()) Console.WriteLine("[host] text list: " + line);
+                    foreach (var line in Ui.Labels()) Console.WriteLine("[host] label: " + line);
                     break;
             }
             if (PlayerLoop.QuitRequested) break;
@@ -552,19 +556,25 @@ public static partial class Ui
         select g.name + (label.Length > 0 ? " \"" + label + "\"" : "") + " [" + Looks(g) + "]";
 
     // By its exact name (case first), else by its label text (whole, then a part), else by words all found in its name,
-    // text, icons and the objects it is under; the OnGUI controls (drawn over the rest) before the NGUI objects.
+    // text, icons and the objects it is under; the OnGUI controls (drawn over the rest) before the NGUI objects. A text
+    // or word that is a localization key also stands for its text in the game's language (Shown), so steps read alike
+    // in every language.
     public static bool Click(string text)
     {
         var words = text.Split(' ');
+        string shown = Shown(text) ?? text;
         var targets = GuiTargets().Concat(Active().Where(Receives).Select(g => new Target(g.name, () => Label(g), () => Looks(g), () => ClickObject(g)))).ToList();
         var hit = targets.FirstOrDefault(t => t.Name == text)
                ?? targets.FirstOrDefault(t => string.Equals(t.Name, text, StringComparison.OrdinalIgnoreCase))
                ?? targets.FirstOrDefault(t => string.Equals(t.Label, text, StringComparison.OrdinalIgnoreCase))
+               ?? targets.FirstOrDefault(t => string.Equals(t.Label, shown, StringComparison.OrdinalIgnoreCase))
                ?? targets.FirstOrDefault(t => t.Label.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+               ?? targets.FirstOrDefault(t => t.Label.IndexOf(shown, StringComparison.OrdinalIgnoreCase) >= 0)
                ?? targets.FirstOrDefault(t =>
                   {
                       string seen = t.Name + " " + t.Label + " " + t.Looks;
-                      return words.All(w => seen.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0);
+                      return words.All(w => seen.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0
+                                         || seen.IndexOf(Shown(w) ?? w, StringComparison.OrdinalIgnoreCase) >= 0);
                   });
         if (hit == null) { Console.WriteLine("[host] nothing to click named \"" + text + "\""); return false; }
         Console.WriteLine("[host] click " + hit.Name + (hit.Label.Length > 0 && hit.Label != hit.Name ? " \"" + hit.Label + "\"" : ""));

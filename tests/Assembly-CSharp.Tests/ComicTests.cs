@@ -79,7 +79,7 @@ public class ComicTests : GameTest
         PlayerLoop.LoadFirstScene(Scenes.First);
         Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("SkipButton"))), "no intro comic to skip");
         Assert.True(Ui.Click("SkipButton"));
-        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("\"Options\""))), "no main menu");
+        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("\"" + Localization.Localize("Options") + "\""))), "no main menu");
         Assert.True(Ui.Click("Options"));
         Assert.True(Ui.Click("Starring"));
         Assert.True(RunUntil(() => Find<StarringComix>() != null), "no Starring comic");
@@ -104,7 +104,7 @@ public class ComicTests : GameTest
         Assert.True(RunUntil(() => Find<FinalScreen>().winScreen != null, 500), "the final screen does not follow the comic");
         Assert.True(comix == null);
         var stats = Find<FinalScreen>().winScreen.FindChild("StatsWindow/Label").GetComponent<UILabel>();
-        Assert.Contains("CampaignCompleted", stats.text);
+        Assert.Contains(string.Format(Localization.Localize("CampaignCompleted"), Localization.Localize("HumanCampaign")), stats.text);
         Assert.True(Ui.Click("MainMenu"));
         Assert.True(RunUntil(() => Application.loadedLevelName == SceneManager.MainMenu), "no main menu");
         Session.Save = Session.sessionPlayer = null;

@@ -85,11 +85,11 @@ public class LevelTests : GameTest
         Assert.InRange(worn.Durability, 0.9f, 0.9999f);
         Assert.Equal(0f, broken.Durability);
         Assert.Equal(new[] { worn }, player.GetEquippedArtifacts(false));
-        Assert.Contains("BrokenArtifact", player.gameInfo.GenerateStats());
+        Assert.Contains(string.Format(Localization.Localize("BrokenArtifact"), Localization.Localize(broken.ArtifactKind.ToString())), player.gameInfo.GenerateStats());
         PlayerLoop.RunFrames(100);
         Assert.True(Ui.Click("rewardButton"));
         WinScreenNewBuildings shown = null;
-        for (int i = 0; i < 20 && (shown == null || shown.HeaderName1.text != "BrokenArtifactsAvailable1"); i++)
+        for (int i = 0; i < 20 && (shown == null || shown.HeaderName1.text != Localization.Localize("BrokenArtifactsAvailable1")); i++)
         {
             if (shown != null) UICamera.Click(shown.CloseButton.gameObject);
             PlayerLoop.RunFrames(60);

@@ -4,10 +4,10 @@ using Xunit;
 public class LocalizationTests : GameTest
 {
     // The Logo scene's CustomLocalization as the host starts it, with the page's language= argument: the chosen
-    // language is loaded and stored, a later start without the argument keeps it, and a language outside
-    // GlobalSetup.AllowedLaunguages falls back to English.
+    // language is loaded with its texts (src/Assets/Resources) and stored, a later start without the argument keeps it,
+    // and a language outside GlobalSetup.AllowedLaunguages falls back to English, whose templates take their numbers.
     [Fact]
-    public void LanguageArgumentIsChosenAndStoredAndAnUnknownOneFallsBackToEnglish()
+    public void LanguageArgumentIsChosenAndStoredWithItsTextsAndAnUnknownOneFallsBackToEnglish()
     {
         string page = Application.absoluteURL;
         try
@@ -15,9 +15,12 @@ public class LocalizationTests : GameTest
             Assert.Equal("Russian", Start("?language=Russian"));
             Assert.Equal("Russian", PlayerPrefs.GetString("Language"));
             Assert.Equal(Language.Russian, Session.CurrentLanguage);
+            Assert.Equal("Одиночная игра", Localization.Localize("Singleplayer"));
             Assert.Equal("Russian", Start(""));
             Assert.Equal("English", Start("?language=Klingon"));
             Assert.Equal("English", PlayerPrefs.GetString("Language"));
+            Assert.Equal("Single player", Localization.Localize("Singleplayer"));
+            Assert.Equal("Battle time: 3:07", Utils.LocalizeFormat("LevelTime", 3, 7));
         }
         finally { Application.absoluteURL = page; }
     }

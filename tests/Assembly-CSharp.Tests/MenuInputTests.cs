@@ -190,11 +190,11 @@ public class MenuInputTests : GameTest, IDisposable
     {
         MainMenu();
         Assert.True(Ui.Click("Multiplayer"));
-        Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == "GameList")));
+        Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == Localization.Localize("GameList"))));
         MasterServer.port = GameServerSetting.MasterPort;
         Assert.True(Ui.Click("GameList"));
         PlayerLoop.RunFrames(1);
-        Assert.Contains(GUI.Controls, c => c.kind == "label" && c.text == "GameList");
+        Assert.Contains(GUI.Controls, c => c.kind == "label" && c.text == Localization.Localize("GameList"));
     }
 
     // The Multiplayer menu's network game: this game creates it on a free port (typed into the ConnectToIP menu, whose port
@@ -206,7 +206,7 @@ public class MenuInputTests : GameTest, IDisposable
         int port = GameServerSetting.FreePort();
         MainMenu();
         Assert.True(Ui.Click("Multiplayer"));
-        Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == "ConnectToIP")));
+        Assert.True(RunUntil(() => GUI.Controls.Any(c => c.text == Localization.Localize("ConnectToIP"))));
         MasterServer.port = GameServerSetting.MasterPort;
         foreach (var step in new[] { "ConnectToIP", "ServerPort", "Cancel", "CreateGame", "CreateGame" })
         {
@@ -250,7 +250,7 @@ public class MenuInputTests : GameTest, IDisposable
         Ui.Type(new string('\b', 40) + text);
     }
 
-    static bool Shown(string label) => Ui.Clickables().Any(c => c.Contains("\"" + label + "\""));
+    static bool Shown(string label) => Ui.Clickables().Any(c => c.Contains("\"" + Localization.Localize(label) + "\""));
 
     static bool RunUntil(Func<bool> done, int frames = 3000)
     {

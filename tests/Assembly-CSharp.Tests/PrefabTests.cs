@@ -76,10 +76,10 @@ public class PrefabTests : GameTest, IntegrationCallback
             Scenes.Register();
             PlayerLoop.LoadFirstScene("MainMenu");
             Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("Button2"))), "no merge dialog");
-            Assert.DoesNotContain(Ui.Clickables(), c => c.Contains("Singleplayer"));
-            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("Button2 \"HumanCampaign"))), "the server's save is not told");
+            Assert.DoesNotContain(Ui.Clickables(), c => c.Contains(Localization.Localize("Singleplayer")));
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("Button2 \"" + Localization.Localize("HumanCampaign")))), "the server's save is not told");
             Assert.True(Ui.Click("Button2"));
-            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "the menu does not come back");
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains(Localization.Localize("Singleplayer")))), "the menu does not come back");
             Assert.True(RunUntil(() => Session.Save.CurrentGold == serverGold), "the server's save is not loaded");
         }
         finally
@@ -102,7 +102,7 @@ public class PrefabTests : GameTest, IntegrationCallback
             Application.srcValue = "http://127.0.0.1/steamdefense.unity3d?uid=" + uid + Guid.NewGuid().ToString("N");
             Scenes.Register();
             PlayerLoop.LoadFirstScene("MainMenu");
-            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "no main menu");
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains(Localization.Localize("Singleplayer")))), "no main menu");
             Assert.True(Ui.Click("ShowChatButton"));
             return (ChatWindow)UnityEngine.Object.FindObjectOfType(typeof(ChatWindow));
         };
@@ -110,7 +110,7 @@ public class PrefabTests : GameTest, IntegrationCallback
         {
             var window = openChat("chatter-");
             var log = window.ChatLog.GetComponent<UILabel>();
-            Assert.True(RunUntil(() => log.text.Contains("PlayerJoined")), "the room's lines do not show");
+            Assert.True(RunUntil(() => log.text.Contains(Utils.LocalizeFormat("PlayerJoined", "").Trim())), "the room's lines do not show");
 
             Assert.True(Ui.Click("chatInput"));
             Ui.Type("Hello, all");
@@ -144,7 +144,7 @@ public class PrefabTests : GameTest, IntegrationCallback
         {
             Scenes.Register();
             PlayerLoop.LoadFirstScene("MainMenu");
-            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "no main menu");
+            Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains(Localization.Localize("Singleplayer")))), "no main menu");
             var player = Session.Save = Session.sessionPlayer = SessionPlayer.CreateDefaultSave(Campaign.HumanCampaign);
             Session.GameType = GameType.Campaign;
             Session.CurrentLevel = CampaignSetup.Campaigns[Campaign.HumanCampaign].Levels[0];
@@ -239,7 +239,7 @@ public class PrefabTests : GameTest, IntegrationCallback
     }
 
     static bool Told(string header) =>
-        UnityEngine.Object.FindObjectsOfType(typeof(ArtifactPopup)).Cast<ArtifactPopup>().Any(p => p.gameObject.activeInHierarchy && p.Header.text == header);
+        UnityEngine.Object.FindObjectsOfType(typeof(ArtifactPopup)).Cast<ArtifactPopup>().Any(p => p.gameObject.activeInHierarchy && p.Header.text == Localization.Localize(header));
 
     void SignIn()
     {

@@ -101,7 +101,7 @@ public class SessionTests : GameTest
         Session.Save = Session.sessionPlayer = null;
 
         SignIn();
-        Assert.False(Ui.Clickables().Any(c => c.Contains("\"Singleplayer\"")));
+        Assert.False(Ui.Clickables().Any(c => c.Contains("\"" + Localization.Localize("Singleplayer") + "\"")));
         Assert.True(Ui.Click("confirmButton")); // the message that the save is broken
         string backup = SessionPlayer.GetSaveBackups().Single();
         Assert.True(Ui.Click(PlayerPrefs.GetString(SessionPlayer.SaveFileName(backup, SessionPlayer.RWMode.Read))));
@@ -177,6 +177,6 @@ public class SessionTests : GameTest
         PlayerLoop.RunFrames(100);
         Assert.Equal(RubySetup.MaxLives, service.lives);
         Assert.Contains(Ui.Clickables(), c => c.StartsWith("ResourceListenerRuby \"5\""));
-        Assert.Contains(Ui.Clickables(), c => c.StartsWith("ResourceListenerLife \"MaxLives\""));
+        Assert.Contains(Ui.Clickables(), c => c.StartsWith("ResourceListenerLife \"" + Localization.Localize("MaxLives") + "\""));
     }
 }

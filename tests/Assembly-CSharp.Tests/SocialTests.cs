@@ -98,7 +98,7 @@ public class SocialTests : GameTest
             PlayerLoop.RunFrames(30);
             Assert.True(Ui.Click("NatureCampaign"));
             var terms = Popup<CampaignUnlockPopup>("no terms shown");
-            Assert.Equal("friendsPanelName", terms.friendsPanelName.text);
+            Assert.Equal(string.Format(Localization.Localize("friendsPanelName"), 0, 5), terms.friendsPanelName.text);
             UICamera.Click(terms.GetComponentInChildren<CloseButton>().gameObject);
             Assert.True(RunUntil(() => Shown<CampaignUnlockPopup>() == null), "the terms stay");
 

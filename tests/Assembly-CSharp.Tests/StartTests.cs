@@ -34,7 +34,7 @@ public class StartTests : GameTest
         PlayerLoop.LoadFirstScene(Scenes.First);
         Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.StartsWith("SkipButton"))), "no intro comic to skip");
         Assert.True(Ui.Click("SkipButton"));
-        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains("Singleplayer"))), "no main menu");
+        Assert.True(RunUntil(() => Ui.Clickables().Any(c => c.Contains(Localization.Localize("Singleplayer")))), "no main menu");
         RunUntil(() => false, 900); // the sign-in, as long as the host waits for it
         Assert.True(Ui.Click("Singleplayer"));
         PlayerLoop.RunFrames(100);
