@@ -39,8 +39,9 @@ public static partial class Ui
             for (int i = 0; i < frames; i++)
             {
                 var shown = Shown(text);
+                var pattern = shown == null ? null : new Regex(string.Join(".*", Regex.Split(shown, @"\{\d+[^}]*\}").Select(Regex.Escape)), RegexOptions.IgnoreCase);
                 var seen = Clickables().Concat(TextLists()).FirstOrDefault(c => c.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0
-                    || shown != null && Regex.IsMatch(c, string.Join(".*", Regex.Split(shown, @"\{\d+[^}]*\}").Select(Regex.Escape)), RegexOptions.IgnoreCase));
+                    || pattern != null && pattern.IsMatch(c));
                 if (seen != null) { Console.WriteLine("[host] until " + text + ": " + seen); PlayerLoop.RunFrames(1); return true; }
                 PlayerLoop.RunFrames(1);
                 TakeTime();

@@ -545,9 +545,12 @@ public static partial class Ui
         string.Join(" ", go.GetComponentsInChildren<UISprite>().Select(x => x.fillAmount < 1f ? (x.spriteName + " fill " + x.fillAmount.ToString("0.####", System.Globalization.CultureInfo.InvariantCulture)).Trim() : x.spriteName).Concat(go.GetComponentsInChildren<XmlSprite>().Select(x => x.spriteName))
             .Where(x => !string.IsNullOrEmpty(x)).Distinct()) + " in " + string.Join("/", Ancestors(go));
 
-    static IEnumerable<string> Ancestors(GameObject go)
+    static IEnumerable<string> Ancestors(GameObject go) => Ancestry(go).Skip(1).Select(g => g.name);
+
+    // The object and the objects it is under.
+    static IEnumerable<GameObject> Ancestry(GameObject go)
     {
-        for (var t = go.transform.parent; t != null; t = t.parent) yield return t.name;
+        for (var t = go.transform; t != null; t = t.parent) yield return t.gameObject;
     }
 
     public static IEnumerable<string> Clickables() =>
@@ -562,6 +565,7 @@ public static partial class Ui
     public static bool Click(string text)
     {
         var words = text.Split(' ');
+        var shownWords = words.Select(w => Shown(w) ?? w).ToArray();
         string shown = Shown(text) ?? text;
         var targets = GuiTargets().Concat(Active().Where(Receives).Select(g => new Target(g.name, () => Label(g), () => Looks(g), () => ClickObject(g)))).ToList();
         var hit = targets.FirstOrDefault(t => t.Name == text)
@@ -573,8 +577,8 @@ public static partial class Ui
                ?? targets.FirstOrDefault(t =>
                   {
                       string seen = t.Name + " " + t.Label + " " + t.Looks;
-                      return words.All(w => seen.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0
-                                         || seen.IndexOf(Shown(w) ?? w, StringComparison.OrdinalIgnoreCase) >= 0);
+                      return words.Select((w, i) => seen.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0
+                                                 || seen.IndexOf(shownWords[i], StringComparison.OrdinalIgnoreCase) >= 0).All(found => found);
                   });
         if (hit == null) { Console.WriteLine("[host] nothing to click named \"" + text + "\""); return false; }
         Console.WriteLine("[host] click " + hit.Name + (hit.Label.Length > 0 && hit.Label != hit.Name ? " \"" + hit.Label + "\"" : ""));

@@ -16,9 +16,4 @@ public static partial class Ui
         from label in Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>()
         where label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text) && !Ancestry(label.gameObject).Any(Receives)
         select label.name + " \"" + label.text.Replace("\n", " | ") + "\" [in " + string.Join("/", Ancestors(label.gameObject)) + "]";
-
-    static IEnumerable<UnityEngine.GameObject> Ancestry(UnityEngine.GameObject go)
-    {
-        for (var t = go.transform; t != null; t = t.parent) yield return t.gameObject;
-    }
 }
