@@ -117,6 +117,30 @@ public class LevelTests : GameTest
         Assert.True(shot.CastCount > shots, "the 1 key does not fire the steam shot");
     }
 
+    // Level 3's girl, hit below a quarter of her life, retreats untouchable until she has healed; the hero who walks back
+    // to her does not make her a target again.
+    [Fact]
+    public void TheRetreatingGirlStaysUntouchableWithTheHeroBesideHer()
+    {
+        LoadCampaignLevel(2, "level03");
+        Assert.True(RunIntro(), "the intro does not end");
+        var hero = The.Players.Human.Hero;
+        var girl = The.gameLogic.FindAnyMonster(Player.Human, MonsterKind.RevoGirl);
+        girl.attackable.Hit(girl.attackable.MaxHP * 0.95f, DamageEffect.None);
+        for (int i = 0; i < 100 && !girl.attackable.HasCategory(UnitCategory.Invul); i++)
+            PlayerLoop.RunFrames(10);
+        Assert.True(girl.attackable.HasCategory(UnitCategory.Invul), "the girl does not retreat");
+
+        float start = Time.time;
+        PlayerLoop.RunFrames(100);
+        for (int i = 0; i < 1000 && Vector3.Distance(hero.transform.position, girl.transform.position) > 3; i++)
+            Ui.Hold(KeyCode.LeftArrow, 1);
+        while (Time.time < start + 12)
+            PlayerLoop.RunFrames(10);
+        Assert.True(girl.attackable.HpPercent < 0.5f, "the girl has healed");
+        Assert.True(girl.attackable.HasCategory(UnitCategory.Invul), "the girl is a target again");
+    }
+
     // Runs the level's intro cinematic to its end.
     static bool RunIntro()
     {

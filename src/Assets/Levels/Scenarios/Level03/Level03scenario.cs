@@ -25,6 +25,7 @@ class Level03scenario : Tutorial {
     public BuildingSpawn BuildingSpawnFirst;
     public BuildingSpawn BuildingSpawn;
     Monster Charlie, girl, Masta1, Disen, Tarelka;
+    bool girlScripted;
 
     protected override void StartScenario() {
         SpawnHero(Player.Human, HeroSpawn);
@@ -135,7 +136,7 @@ class Level03scenario : Tutorial {
     }
 
     IEnumerator GirlFollow() {
-        if (hero != null && Vector3.Distance(hero.transform.position, girl.transform.position) > 10f ) {
+        if (!girlScripted && hero != null && Vector3.Distance(hero.transform.position, girl.transform.position) > 10f ) {
             girl.ai.Disable();
             girl.attackable.SetInvul();
             if (UnityEngine.Random.Range(0, 2) == 1) {
@@ -149,7 +150,7 @@ class Level03scenario : Tutorial {
             else
                 yield return new WaitForSeconds(2f);
             yield return null;
-        } else {
+        } else if (!girlScripted) {
             girl.ai.Enable();
             girl.attackable.ClearInvul();
         }
@@ -233,6 +234,7 @@ class Level03scenario : Tutorial {
         yield return ShowDialog(new DialogConfig(girl, "gir_hp_dia_02", 2));
         yield return StartCoroutine(WaitForUnitHpLessPercent(girl.attackable, 0.25f));
 
+        girlScripted = true;
         girl.ai.Disable();
         girl.attackable.SetInvul();
         girl.StartMove(GraphDirection.Left);
@@ -246,6 +248,7 @@ class Level03scenario : Tutorial {
         yield return ShowDialog(new DialogConfig(girl, "gir_hp_dia_04", 2));
         yield return StartCoroutine(WaitForUnitHpMorePercent(girl.attackable, 0.65f));
         girl.attackable.RestoreCategory();
+        girlScripted = false;
 
         StartCoroutine(GirlHP());
     }
@@ -298,6 +301,7 @@ class Level03scenario : Tutorial {
         yield return new WaitForSeconds(2f);
         yield return ShowDialog(new DialogConfig(girl, "hum_mis_03_ou_06_nica", 1.5f));
         ShowDialog(new DialogConfig(hero, "hum_mis_03_ou_07_vince", 3f));
+        girlScripted = true;
         girl.ai.Disable();
         girl.SpellContainer.AllowNextSpell = false;
 
