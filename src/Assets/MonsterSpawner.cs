@@ -19,7 +19,7 @@ public class MonsterSpawner : MonoBehaviour {
 		}
 		if(period != 0 || initialDelay != 0)
 		{
-			nextSpawnTime = Time.time + initialDelay;
+			nextSpawnTime = Time.time + (initialDelay == 0 ? period : initialDelay);
 		}
 	}
 	
