@@ -747,7 +747,9 @@ public class MainMenu : Script, IntegrationCallback
 		if (qualityLevelsInversed.TryGetValue(loadedLevelId, out fixedId)) {
 			selectedQualityButton = fixedId;
 		}else{
-			selectedQualityButton = (int)QualityDetection.DetectQuality();
+			if (!qualityLevelsInversed.TryGetValue((int)QualityDetection.DetectQuality(), out selectedQualityButton)) {
+				selectedQualityButton = 0;
+			}
 		}
 	}
 
