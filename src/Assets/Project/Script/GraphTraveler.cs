@@ -202,7 +202,7 @@ public class GraphTraveler : Script {
 		GraphPosition gp = direction == graphPosition.GetDirection() ? graphPosition : graphPosition.GetInversed();
 		GraphPosition position = graph.GetShiftedPosition(gp, direction, Mathf.Abs(distance), null, true, null, out outReachedEnd);
 		if (outReachedEnd) {
-			return WorldPosition + (gp.GetRealDirection() * distance);
+			return WorldPosition + (gp.GetRealDirection() * Mathf.Abs(distance));
 		} else {
 			return position.GetGraphPosition();
 		}
@@ -648,7 +648,7 @@ public class GraphTraveler : Script {
 
 	public void FlyAndDelegate(int flyTime, int liftSpeed, Action action) {
 		if (attackable != null && attackable.IsNetworkOwner) {
-			networkView.RPC("FlyRPC", RPCMode.Others, flyTime, liftSpeed);
+			networkView.RPC("FlyRPC", RPCMode.Others, (float)flyTime, (float)liftSpeed);
 		}
 		StartCoroutine(StartFlyAndDelegateCoroutine(flyTime, liftSpeed, action));
 	}
