@@ -65,7 +65,6 @@ internal class Level05oldScenario : Tutorial
         unitCamera.StopMove();
         unitCamera.attackable.SetInvul();
         unitCamera.attackable.HideForced();
-        Win();
         Building humanMain = The.gameLogic.FindAnyBuilding(Player.Human, BuildingRole.Main);
         The.ui.CameraFollow(humanMain.transform, 30f, 0f);
         The.ui.LockCamera();
@@ -99,7 +98,6 @@ internal class Level05oldScenario : Tutorial
         yield return ShowDialog(new DialogConfig(NativeScenario.hero, "We need to defend this camp no matter what!", 2f, null, null, false), false);
         yield return ShowDialog(new DialogConfig(NativeScenario.hero, "Battle horns..? Are you serious??", 2f, null, null, false), false);
         yield return ShowDialog(new DialogConfig(NativeScenario.hero, "Lets see if our strategy will hold them!", 2f, null, null, false), false);
-        StartCoroutine(LoseCondition());
         StartCoroutine(WinCondition());
     }
 
@@ -159,5 +157,6 @@ internal class Level05oldScenario : Tutorial
         yield return ShowDialog(new DialogConfig(NativeScenario.hero, "I think that was the last wave.", 1.5f, null, null, false), false);
         yield return new WaitForSeconds(1f);
         NativeScenario.hero.attackable.SetInvul();
+        Win();
     }
 }
