@@ -739,6 +739,9 @@ public abstract class NativeScenario : MonoBehaviour {
                     }
                     yield return new WaitForSeconds(1.5f);
                 }
+                if (!Monster.IsAlive(monster)) {
+                    yield break;
+                }
                 if (monster.ai.IsIdle() == false) {
                     monster.ClearTargetNode();
                     yield break;
