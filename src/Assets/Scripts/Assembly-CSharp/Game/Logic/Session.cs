@@ -207,7 +207,7 @@ public static class Session
 	public static void StartSingleplayerWithCampaign(Campaign campaign)
 	{
 		GameType = GameType.Campaign;
-		SessionPlayer player = LoadSave();
+		SessionPlayer player = Save;
 		if (player == null)
 		{
 			player = SessionPlayer.CreateDefaultSave(campaign);
