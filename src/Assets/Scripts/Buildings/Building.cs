@@ -323,7 +323,7 @@ public class Building : Script
         BuildingPrefabConfig prefabConfig = PrefabLibrary.GetBuildingPrefabConfig((BuildingKind)newBuildingKind);
         BuildingConfig buildingConfig = BuildingsSetup.GetBuildingConfig((BuildingKind)newBuildingKind);
         BuildingLevelConfig levelConfig = BuildingsSetup.GetBuildingLevelConfig((BuildingKind)newBuildingKind, startLevel);
-        ConfigureBuilding(The.Players.GetPlayer(player), newName, prefabConfig, buildingConfig, levelConfig, offset, The.Graph.GetNode(nodeId), immediate, 1);
+        ConfigureBuilding(The.Players.GetPlayer(player), newName, prefabConfig, buildingConfig, levelConfig, offset, The.Graph.GetNode(nodeId), immediate, startLevel);
     }
 
     public void ConfigureBuilding(PlayerClass player, string newName, BuildingPrefabConfig buildingPrefabConfig, BuildingConfig buildingConfig, BuildingLevelConfig buildingLevelConfig, Vector3 offset, Node node, bool immediate, int startLevel = 1)
