@@ -54,7 +54,9 @@ public class FriendInfo
         }
         else
         {
-            GetFriendInfoCallback(null);
+            additionalDataCallback = additionalCallback;
+            if (additionalDataCallback != null)
+                additionalDataCallback(null);
         }
     }
 
