@@ -127,7 +127,15 @@ public abstract class AbstractPaymentService : SingletonScript, IPaymentService
             }
             else
             {
-                loginToken = WWWRequestEncoder.DecodeResponse<LoginToken>(wwwRequest);
+                try
+                {
+                    loginToken = WWWRequestEncoder.DecodeResponse<LoginToken>(wwwRequest);
+                }
+                catch(Exception e)
+                {
+                    Debug.Log(Time.time + ": onFail(decode)" + e);
+                    loginToken = null;
+                }
                 if(loginToken != null)
                 {
                     Session.IntegrationService.CurrentAuth = new AuthData(loginToken.loginToken);
