@@ -312,6 +312,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
             if (request1.exception != null)
             {
                 Debug.Log("Failed to process request to " + request.url + " error:" + request1.exception);
+                callback(www);
             }
             else
             {
@@ -1210,6 +1211,16 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
         }
         StartCoroutine(SendPostRequestBytes(loadSaveRequest, responseData =>
         {
+            if (responseData.www.exception != null)
+            {
+                Debug.LogError("Keeping local progress, since server progress was not downloaded");
+                LoadLocalSave();
+                if (localSaveBroken)
+                    callback.OnLoadFromBackup();
+                else
+                    callback.OnAuthorizationSuccessSaveReady();
+                return;
+            }
             //We have received new game
             Debug.Log("we don't have local changes but server has new save - download a save");
             try
@@ -1249,6 +1260,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                     Session.SaveToServer(true);
                     callback.OnAuthorizationSuccessSaveReady();
                 }
+                Ready = true;
                 
                 
             }
@@ -2315,6 +2327,7 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                     PlayerPrefs.DeleteKey("password");
                     break;
             }
+            onFail(error.error);
         }
         catch (Exception e)
         {
@@ -2390,6 +2403,11 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                 {
                     Debug.Log("No saves on server: " + e);
                     Session.ShowMessageBox(e.ToString());
+                    onFail(e.ToString());
+                }
+                else
+                {
+                    onSuccess();
                 }
             }
             catch (Exception e)
