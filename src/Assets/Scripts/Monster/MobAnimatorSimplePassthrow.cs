@@ -163,10 +163,27 @@ public class MobAnimatorSimplePassthrow : MobAnimator
             var mAnim = tr.GetComponentsInChildren<MobAnimator>(true);
             foreach (var ma in mAnim)
             {
+                if (!IsOwnedByThis(ma))
+                {
+                    continue;
+                }
                 ma.ManualStart(monster, attackable, this);
+                childAnimators.Add(ma);
             }
-            childAnimators.AddRange(mAnim);
         }
+    }
+
+    private bool IsOwnedByThis(MobAnimator ma)
+    {
+        for (var t = ma.transform.parent; t != null; t = t.parent)
+        {
+            var p = t.GetComponent<MobAnimatorSimplePassthrow>();
+            if (p != null)
+            {
+                return p == this;
+            }
+        }
+        return false;
     }
 
     public override void AimAt(Vector3? target)
