@@ -131,6 +131,9 @@ public class SmallPopup : IngamePopup
         description.text = newText;
         description.width = 630;
         description.transform.localPosition = new Vector2(-315, 47);
+        description1.text = string.Empty;
+        description2.text = string.Empty;
+        description3.text = string.Empty;
 
         if (Lines.Count > 0)
         {
@@ -291,7 +294,10 @@ public class SmallPopupButton
 
     public void Terminate()
     {
-        NGUITools.DestroyImmediate(smallPopupButton.gameObject);
+        if (smallPopupButton != null)
+        {
+            NGUITools.DestroyImmediate(smallPopupButton.gameObject);
+        }
     }
 
     #region Properties
