@@ -41,7 +41,7 @@ public class Ping :  SingletonScript {
 	IEnumerator SendRequests(Action<PlayerClass> onTimeout){
 		while(true){
 			currentSerial++;
-			networkView.RPC ("ReveivePingRPC", RPCMode.Server, Network.player, currentSerial);
+			networkView.RPC ("ReveivePingRPC", RPCMode.Others, Network.player, currentSerial);
 			yield return new WaitForSeconds(15);
 			foreach(KeyValuePair<Player,PlayerClass> player in The.Players.players){
 				if(player.Value.Control == PlayerControl.Network){
