@@ -39,7 +39,6 @@ public class PreloseScreen : MonoBehaviour {
 
         UIEventListener.Get(buttonClose.gameObject).onClick = (a) => {
             Lose(DefeatMode.HeroDeath);
-            Close();
         };
 
         UIEventListener.Get(buttonResurrect.gameObject).onClick = (a) => {
@@ -85,6 +84,7 @@ public class PreloseScreen : MonoBehaviour {
     internal void StartAnimation() {
         if (!The.gameLogic.AllowRessurect) {
             Close();
+            return;
         }
 
         
