@@ -75,7 +75,8 @@ public class FollowSpell : Spell
         {
             if (monster != null)
             {
-                monster.animator.Running = false;
+                if (monster.animator != null)
+                    monster.animator.Running = false;
                 monster.Unfollow();
             }
         }
