@@ -34,7 +34,7 @@ class CallTheBomb : AttackSpell
 
     protected override IEnumerator SpellAction(Attackable target)
     {
-        if (aimPoint == null && target == null)
+        if (aimPosition == null && target == null)
         {
             Debug.LogError("Aimpoint is null when calling callTheBomb. Are you Tester-A?");
             yield break;
