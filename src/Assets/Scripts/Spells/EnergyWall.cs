@@ -57,6 +57,7 @@ public class EnergyWall : AttackSpell
         }
 
         wall.graphTraveler.SetGraphPosition(startPosition.Value);
+        startPosition = null;
 
         if (aimPoint != null)
         {
