@@ -388,6 +388,9 @@ public class StatisticsPopup : IngamePopup {
     }
 
     internal void AddUnitsAndBuildingIcons() {
+        if (gameInfo == null) {
+            return;
+        }
         Dictionary<MonsterKind, int> builtUnits = gameInfo.monstersBuilt;
         Dictionary<MonsterKind, int> lostUnits = gameInfo.monstersLost;
         Dictionary<BuildingKind, int> builtBuildings = gameInfo.buildingsBuilt;
