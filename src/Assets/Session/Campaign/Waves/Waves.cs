@@ -93,7 +93,7 @@ class Waves : Script
                 yield return new WaitForSeconds(waveDuration / 2);
             }
 
-            if (w.DelayBetweenWaves > 0)
+            if (delayBetweenWaves > 0)
                 yield return new WaitForSeconds(delayBetweenWaves);
         }
     }
@@ -246,7 +246,7 @@ class Waves : Script
             {
                 if (curve.FromWaveIndex <= i && i <= curve.ToWaveIndex)
                 {
-                    var addLevel = -(curve.FromWaveIndex - i + 1);
+                    var addLevel = (i - curve.FromWaveIndex + 1);
                     needHp -= curve.DeltaHP * addLevel;
                     waveDuration += curve.WaveDuration * addLevel;
                     monsterCoountInWave += curve.MonsterCoountInWave * addLevel;
@@ -272,7 +272,7 @@ class Waves : Script
             {
                 if (curve.FromCastIndex <= i && i <= curve.ToCastIndex)
                 {
-                    var addLevel = -(curve.FromCastIndex - i + 1);
+                    var addLevel = (i - curve.FromCastIndex + 1);
                     needHp -= curve.DeltaHP * addLevel;
                 }
             }
