@@ -116,7 +116,10 @@ public class BuildingSpawn : Spawn
 				return;
 			}
 			
-			AddBuildingRaw(InitialBuildingExact, GetInitialPlayer(), false, true);
+			if (GetInitialPlayer().IsOwner)
+			{
+				AddBuildingRaw(InitialBuildingExact, GetInitialPlayer(), false, true);
+			}
 		}
 		else if (InitialBuilding != BuildingRole.Unknown)
 		{
@@ -130,7 +133,7 @@ public class BuildingSpawn : Spawn
 			
 			if (player.IsOwner)
 			{
-				ImmediateBuild(InitialBuilding, player);
+				AddBuildingRaw(player.GetBuildingKind(InitialBuilding), player, false, true);
 				if (Session.GameType == GameType.Campaign && this.player.player == Player.Computer && this.building.buildingRole == BuildingRole.Main)
 				{
 					building.attackable.SetMaxHpCinematic(Session.CurrentCampaignConfig.ComputerMainHP.GetValue(Session.CurrentLevel.Index));
