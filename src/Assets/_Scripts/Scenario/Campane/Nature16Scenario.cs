@@ -168,7 +168,8 @@ internal class Nature16Scenario : NativeScenario
 			The.Players.Local.MoveHero(GraphDirection.Right);
 			yield return null;
 		}
-		while (Vector3.Distance(MeetingPoint2.transform.position, hero.transform.position) > 8)
+		while (Vector3.Distance(MeetingPoint2.transform.position, hero.transform.position) > 8
+			&& hero.transform.position.x < MeetingPoint2.transform.position.x)
 		{
 			The.Players.Local.MoveHero(GraphDirection.Right);
 			yield return null;
