@@ -50,7 +50,7 @@ public class ChainLightning : AttackSpell
         {
             Attackable closestMonster = null;
             float distance = float.PositiveInfinity;
-            var enemies = The.Cells.GetAttackablesInRange(caster.player.Enemies, from.Position, config.SplashAttackRadius);
+            var enemies = The.Cells.GetAttackablesInRange((caster != null ? caster.player : player).Enemies, from.Position, config.SplashAttackRadius);
             foreach (var otherUnit in enemies)
             {
                 if (visitedMons.Contains(otherUnit))
