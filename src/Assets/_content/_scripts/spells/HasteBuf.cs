@@ -13,7 +13,8 @@ public class HasteBuf : Buff
             if(already != null)
 	        {
 	            already.expireTime = Time.time + duration;
-				already.modifier.endTime = Time.time + duration;
+				if (already.modifier != null)
+					already.modifier.endTime = Time.time + duration;
 	        }
 	        return already;
         }
