@@ -149,7 +149,7 @@ public class SteamShot : HeroDefaultSpell
 
     protected override IEnumerator SpellAction(Attackable target)
     {
-        if (spellState != SpellState.Casting && caster != null)
+        if (spellState != SpellState.Casting || caster == null)
         {
             StopShooting();
             yield break;

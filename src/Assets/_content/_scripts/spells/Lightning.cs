@@ -30,7 +30,7 @@ public class Lightning : HeroDefaultSpell
         StopCoroutine("StopShootingCoroutine");
         StartCoroutine("StopShootingCoroutine");
 
-        if (spellState != SpellState.Casting && caster != null)
+        if (spellState != SpellState.Casting || caster == null)
         {
             StopShooting();
             yield break;
