@@ -155,7 +155,7 @@ public class CampaignSelectionScreen : IngamePopup
 		if (this.Campaigns.ContainsKey(c1))
 		{
 			this.Campaigns[c1].collider.enabled = true;
-			NGUITools.SetActive(this.campaign1.transform.FindChild("Texture").FindChild("Button").gameObject, true);
+			NGUITools.SetActive(this.Campaigns[c1].transform.FindChild("Texture").FindChild("Button").gameObject, true);
 			this.Campaigns[c1].transform.GetComponent<UIImageButton>().enabled = false;
 			this.Campaigns[c1].transform.GetComponent<UIImageButton>().enabled = true;
 			this.Campaigns[c1].transform.FindChild("Texture").GetComponent<UITexture>().uvRect = this.CampaignsRect[c1];
