@@ -67,6 +67,10 @@ public class ChatWindow : MonoBehaviour
 
 	internal void Resize()
 	{
+		if (this.friendList == null)
+		{
+			return;
+		}
 		int num = (int)(GuiBase.screenWidth / GuiBase.resizeKoef);
 		if (this.friendList != null && this.friendList.worldMap != null)
 		{
