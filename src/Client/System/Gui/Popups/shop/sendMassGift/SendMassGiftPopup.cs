@@ -70,6 +70,7 @@ public class SendMassGiftPopup : IngamePopup
     internal void UpdateFriendList()
     {
         ResetRandomFriends();
+        checkedFriends.Clear();
         if (friendButtonsList!=null && friendButtonsList.Count>0)
         {
             Debug.Log("friend list not empty!");
@@ -77,6 +78,8 @@ public class SendMassGiftPopup : IngamePopup
             {
                 friendButton.SetFriendInfo(GetRandomFriend());
 				friendButton.Reset();
+				CheckboxCallback(friendButton.friendInfo, true);
+				friendButton.CheckboxCheck(checkedFriends);
             }
         }
         else if (existingFriendsPanel.transform.childCount > 0)
@@ -89,7 +92,10 @@ public class SendMassGiftPopup : IngamePopup
             	SetPosition(button, x); //recalculate position
                 friendButtonsList.Add(button);
                 button.Reset();
+                button.CheckboxCallback(CheckboxCallback);
                 button.SetFriendInfo(GetRandomFriend());
+                CheckboxCallback(button.friendInfo, true);
+                button.CheckboxCheck(checkedFriends);
                 x++;
             }
         }
