@@ -15,7 +15,7 @@ public class DialogCloudCinematic : Script
     public void SetSpeaker(Monster monster, Texture2D face)
     {
         speaker = monster;
-        if (face == null)
+        if (face == null && speaker != null)
         {
             face = PrefabLibrary.GetFace(speaker.MonsterKind.ToString().ToLower() + "-monster-icon300");
         }
