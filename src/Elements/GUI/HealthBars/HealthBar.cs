@@ -97,6 +97,8 @@ internal void ManualStart()
                Destroy(leftPlane);
            if (rightPlane != null)
                Destroy(rightPlane);
+           leftPlane = null;
+           rightPlane = null;
 
            healthBar = healthBarName;
        }
