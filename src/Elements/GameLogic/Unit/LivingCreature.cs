@@ -81,7 +81,7 @@ public abstract class LivingCreature : Script
 			{
 				return graphTraveler.WorldPosition;
 			}
-			return transform.position - graphTraveler.offset;
+			return graphTraveler == null ? transform.position : transform.position - graphTraveler.offset;
 		}
 	}
 
