@@ -534,7 +534,7 @@ public class SkirmishAI : Script
 				case Goal.RallyPoint:
 					if (GetFriendBuildingCount(BuildingRole.RallyPoint) == 0)
 					{
-						result = ImproveResources(goal, BuildingRole.RallyPoint, towerSpawns);
+						result = ImproveResources(goal, BuildingRole.RallyPoint, rallySpawns);
 					}
 					else
 					{
@@ -542,7 +542,7 @@ public class SkirmishAI : Script
 					}
 					break;
 				case Goal.DefenceTower:
-					result = ImproveResources(goal, BuildingRole.DefenseTower, rallySpawns);
+					result = ImproveResources(goal, BuildingRole.DefenseTower, towerSpawns);
 					break;
 				case Goal.Units:
 					result = BuildUnits(goal);
@@ -678,7 +678,7 @@ public class SkirmishAI : Script
 
 		var middleList = new List<BuildingSpawn>(The.gameLogic.buildingSpawns);
 
-		middleList.Sort((x, y) => Mathf.RoundToInt(NearBase(x) - NearBase(y)));
+		middleList.Sort((x, y) => NearBase(x).CompareTo(NearBase(y)));
 
 		foreach (var spawn in middleList)
 		{
@@ -788,7 +788,7 @@ public class SkirmishAI : Script
 	{
 		var middleList = new List<BuildingSpawn>(The.gameLogic.buildingSpawns);
 
-		middleList.Sort((x, y) => Mathf.RoundToInt(NearBase(x) - NearBase(y)));
+		middleList.Sort((x, y) => NearBase(x).CompareTo(NearBase(y)));
 		resourceSpawns = new List<BuildingSpawn>(middleList);
 		var woodSpawns = new List<BuildingSpawn>();
 		var crystallSpawns = new List<BuildingSpawn>();
@@ -1036,6 +1036,7 @@ public class SkirmishAI : Script
 
 	public void ReserveForSpells(GameResources reserved)
 	{
+		reserverForSpells = new GameResources(reserved);
 		reserverForSpells[ResourceType.Energy] = 0;
 		SetGoalPriority(Goal.Spells, 15);
 	}
