@@ -25,7 +25,7 @@ public class FacebookLoginAdapter : Script
             string userId = strings[0];
 
             Dictionary<string, string> parameters = new Dictionary<string, string>();
-            parameters.Add("accessToken", strings[0]);
+            parameters.Add("accessToken", strings[1]);
             parameters.Add("auth", "FACEBOOK");
             parameters.Add("name", strings[2]);
 
