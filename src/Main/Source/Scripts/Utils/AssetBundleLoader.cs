@@ -160,6 +160,7 @@ public class AssetBundleLoader : MonoBehaviour
 				}
 				Debug.Log("Loading "+url + (cached ? " [Cached]" : string.Empty));
 				
+				bool switched = false;
 				using (WWW www = WWW.LoadFromCacheOrDownload(url, GlobalSetup.AssetBundleVersion))
 				{
 					while (!www.isDone && www.error == null)
@@ -181,11 +182,17 @@ public class AssetBundleLoader : MonoBehaviour
 							{
 								Debug.Log("Stop download from slow and switch to fast: " + pack.name);
 								url = GetPackUrl(pack);
-								continue;
+								switched = true;
+								break;
 							}
 						}
 					
 						yield return null;
+					}
+					if (switched)
+					{
+						downloadTry--;
+						continue;
 					}
 					if (www.error != null)
 					{
