@@ -12,7 +12,7 @@ public class PlatformFilter : MonoBehaviour
 	private void Awake()
 	{
 		Quality qualityLevel = QualityDetection.GetQualityLevel();
-		if (!FitPlatform(GlobalSetup.Platform) && !FitQuality(qualityLevel))
+		if (!FitPlatform(GlobalSetup.Platform) || !FitQuality(qualityLevel))
 		{
 			GameObject obj = base.gameObject;
 			Object.Destroy(obj);
