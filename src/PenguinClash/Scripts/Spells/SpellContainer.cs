@@ -367,13 +367,14 @@ public class SpellContainer
             spell.CancelRemove();
             this.allSpells.Remove(spell);
             this.spellQueue.Remove(spell);
-            GameObject.Destroy(spell);
+            GameObject.Destroy(spell.gameObject);
         }
         this.monsterSpells.Clear();
     }
 
     public void SetPlayer(PlayerClass player)
     {
+        this.Player = player;
         foreach (Spell spell in allSpells)
         {
             spell.player = player;
