@@ -229,7 +229,7 @@ public class ResourcesListener : IResourcesListener
 				{
 					string newText = "0%";
 
-					if (The.Players.Human.Hero != null)
+					if (The.Players != null && The.Players.Human.Hero != null)
 					{
 						newText = String.Format("{0:0}%",
 							The.Players.Human.Hero.attackable.Energy);
