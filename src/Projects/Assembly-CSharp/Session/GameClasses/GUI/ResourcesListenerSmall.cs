@@ -216,7 +216,7 @@ public class ResourcesListenerSmall : IResourcesListener
                 {
                     string newText = "0%";
 
-                    if (The.Players.Human.Hero != null)
+                    if (The.Players != null && The.Players.Human.Hero != null)
                     {
                         newText = String.Format("{0:0}%",
                             The.Players.Human.Hero.attackable.Energy.GetValue());
@@ -256,6 +256,7 @@ public class ResourcesListenerSmall : IResourcesListener
                                 SetText(lives, instant);
                                 if (labelTimer != null && labelCountdown != null && Session.IntegrationServiceExists())
                                 {
+                                    NGUITools.SetActive(labelTimer.gameObject, true);
                                     labelCountdown.SetTimer(Session.IntegrationService.GetNextWealthUpdateDelay(WealthType.LIVES),
                                         RubySetup.WealthUpdateTimeout);
 
