@@ -149,6 +149,8 @@ internal class WWWRequestEncoder
         var sigSb = new StringBuilder(64);
         foreach (var header in request.additionalHeaders)
         {
+            if (sigSb.Length > 0)
+                urlSb.Append('&');
             urlSb.Append(header.Key).Append('=').Append(header.Value);
             sigSb.Append(header.Key).Append('=').Append(header.Value);
         }
