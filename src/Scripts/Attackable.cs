@@ -326,6 +326,7 @@ public class Attackable : LivingCreature
     private void ApplyHitRaw(float damage, DamageEffect hitEffects)
     {
         lastHitTime = Time.time;
+        float hpBefore = (float)HP;
         HP = Mathf.Clamp(HP - damage, 0, MaxHP);
 
         if (HpPercent < 0.15f && AutoMedPackEnabled)
@@ -344,8 +345,8 @@ public class Attackable : LivingCreature
             prefab.Make(hitTarget.transform, damage);
         }
 
-        if (damage > HP)
-            damage = HP;
+        if (damage > hpBefore)
+            damage = hpBefore;
 
         player.OnHit(damage);
 
