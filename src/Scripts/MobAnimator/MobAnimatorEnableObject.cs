@@ -17,7 +17,7 @@ internal class MobAnimatorEnableObject : MobAnimatorAbstractEffect
 	public override void Play(MobAnimator parent, Attackable target)
 	{
 		if (startDelay > 0.0001f) {
-			StartCoroutine(StartDelayed());
+			parent.StartCoroutine(StartDelayed());
 		} else {
 			PlayNow();
 		}
