@@ -104,6 +104,7 @@ public class Tornado : AttackSpell
             throw new Exception("No target for Tortnado");
         }
         monster.graphTraveler.SetGraphPosition(startPosition.Value);
+        startPosition = null;
         
         if(aimPoint != null)
         {
