@@ -8,7 +8,7 @@ class UltimateShot : NormalAttack
 
     protected override IEnumerator SpellAction(Attackable target)
     {
-        if (spellState != SpellState.Casting && caster != null)
+        if (spellState != SpellState.Casting || caster == null)
         {
             StopShooting();
             yield break;
