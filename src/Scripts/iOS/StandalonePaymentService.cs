@@ -341,7 +341,7 @@ public abstract class StandalonePaymentService : AbstractPaymentService
         }
         else
         {
-            Session.IntegrationService.SetSecondsTilNextIncome(WealthType.LIVES, (long)(elapsed.TotalSeconds % RubySetup.LifeIncomeDelay));
+            Session.IntegrationService.SetSecondsTilNextIncome(WealthType.LIVES, (long)(RubySetup.LifeIncomeDelay - elapsed.TotalSeconds % RubySetup.LifeIncomeDelay));
         }
         BonusSetup.GrantChainedBonusIfAvailable(Session.IntegrationService);
     }
