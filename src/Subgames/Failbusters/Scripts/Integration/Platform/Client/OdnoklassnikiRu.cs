@@ -350,7 +350,7 @@ internal class OdnoklassnikiRu : AbstractWebPlatform
 				UnityEngine.Debug.Log("GetOkUserInfos");
 				UnityEngine.Debug.Log(s);
 			}
-			object obj = new JsonFx.Json.JsonReader(s).DeserializeArray<OkUserInfo>();
+			object obj = new JsonFx.Json.JsonReader(s).Deserialize();
 			System.Collections.Generic.List<OkUserInfo> list = new System.Collections.Generic.List<OkUserInfo>();
 			if (obj.GetType().IsArray)
 			{
