@@ -101,12 +101,16 @@ public class WindowPanelUnlock : MonoBehaviour {
         Dictionary<int, List<MonsterKind>> monsters = null) {
         StatisticCollector.PanelOpened(panelType);
         // ъпдейтиме бутонс
-        heroButtonLabel.color = disabledColor;
+        if (heroButtonLabel != null) {
+            heroButtonLabel.color = disabledColor;
+        }
         buildButtonLabel.color = disabledColor;
         levelsButtonLabel.color = disabledColor;
         unlocksButtonLabel.color = disabledColor;
         equipmentButtonLabel.color = disabledColor;
-        Utils.SetSpriteName(heroButton.transform.FindChild("Background"), "tab1-passive");
+        if (heroButton != null) {
+            Utils.SetSpriteName(heroButton.transform.FindChild("Background"), "tab1-passive");
+        }
         Utils.SetSpriteName(buildButton.transform.FindChild("Background"), "tab1-passive");
         Utils.SetSpriteName(levelsButton.transform.FindChild("Background"), "tab1-passive");
         Utils.SetSpriteName(unlocksButton.transform.FindChild("Background"), "tab1-passive");
@@ -170,8 +174,12 @@ public class WindowPanelUnlock : MonoBehaviour {
                 UIEventListener.Get(prevButton.gameObject).onClick = (a) => { UpdateBuildScreenButtons(); };
 
                 // обновим кнопки
-                heroButtonLabel.color = enabledColor;
-                Utils.SetSpriteName(heroButton.transform.FindChild("Background"), "tab1-active");
+                if (heroButtonLabel != null) {
+                    heroButtonLabel.color = enabledColor;
+                }
+                if (heroButton != null) {
+                    Utils.SetSpriteName(heroButton.transform.FindChild("Background"), "tab1-active");
+                }
 
                 break;
             case PanelType.Build:
