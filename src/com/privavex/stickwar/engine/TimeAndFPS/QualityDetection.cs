@@ -64,6 +64,8 @@ public static class QualityDetection
 
     private static int lastFrameNumber = 0;
 
+    private static int lastHighFrameNumber = 0;
+
     #endregion
 
     #region Static fields
@@ -337,6 +339,7 @@ public static class QualityDetection
     private static void ResetTimer()
     {
         lastFrameNumber = Time.frameCount;
+        lastHighFrameNumber = Time.frameCount;
 
         timerLow = new RealTimer(DecreaseInterval);
         timerHigh = new RealTimer(IncreaseInterval);
@@ -385,7 +388,8 @@ public static class QualityDetection
 
             fpsLow = frameDiff / timerLow.duration;
 
-            ResetTimer();
+            lastFrameNumber = Time.frameCount;
+            timerLow = new RealTimer(DecreaseInterval);
 
             if (fpsLow < LowFpsLimit() && AllowAutotuning)
             {
@@ -410,7 +414,7 @@ public static class QualityDetection
 
         if (timerHigh.IsEnded() && AllowAutotuning)
         {
-            int frameDiff = Time.frameCount - lastFrameNumber;
+            int frameDiff = Time.frameCount - lastHighFrameNumber;
 
             fpsHigh = frameDiff / timerHigh.duration;
 
