@@ -447,10 +447,10 @@ public class Players
                     human.SetSkirmishOrMultiplayerRace(serverRace);
                 }
 
-                human.Name = Session.serverPlayerName + "(You)";
+                human.Name = (Network.isServer ? Session.serverPlayerName : Session.clientPlayerName) + "(You)";
 
                 computer = new InitialProgress().Clone(Campaign.None);
-                computer.Name = Session.clientPlayerName + "(Enemy)";
+                computer.Name = (Network.isServer ? Session.clientPlayerName : Session.serverPlayerName) + "(Enemy)";
                 computer.SetSkirmishOrMultiplayerRace(clientRace);
 
                 var ownPlayer = human;
