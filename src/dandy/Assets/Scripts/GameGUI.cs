@@ -40,7 +40,7 @@ public class GameGUI : Script
 
     internal Dictionary<ResourceType, Vector2> resourcePositions = new Dictionary<ResourceType, Vector2>();
 
-    UIStatus prevStatus = UIStatus.Normal;
+    UIStatus prevStatus = UIStatus.Null;
 
     internal bool inputBlocked;
     
@@ -256,7 +256,7 @@ public class GameGUI : Script
         }
 
         The.ui.MinimapEnabled = true;
-        if (prevStatus != UIStatus.Normal) {
+        if (prevStatus != UIStatus.Null) {
             The.ui.uiStatus = prevStatus;
             prevStatus = UIStatus.Null;
         }
@@ -706,7 +706,7 @@ public class GameGUI : Script
                 inputBlocked = inputBlocked || animatedObj.inputBlocked;
             }
 
-            DestroyAnimatedArrow(animateObject, !inputBlocked);
+            DestroyAnimatedArrow(animateObject, true);
             if (AnimatedObjects.Count > 0) {
                 ShowAnimatedObject(AnimatedObjects[AnimatedObjects.Count - 1].Arrow);
             }

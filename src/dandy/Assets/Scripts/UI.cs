@@ -320,9 +320,6 @@ public class UI : Script
             if (gui != null && gui.bottomPanel != null)
             {
                 gui.bottomPanel.RemoveCinematicLines();
-                // the HUD's own status comes back: ShowGameGUI restores only one that was not Normal
-                if (uiStatus == UIStatus.RemovedGameGui)
-                    uiStatus = UIStatus.Normal;
                 gui.ShowGameGUI();
             }
         }
