@@ -108,7 +108,9 @@ public class UI : Script
 
         if (minimapCamera != null)
         {
-            minimap = minimapCamera.gameObject.GetComponent<Minimap>() ?? minimapCamera.gameObject.AddComponent<Minimap>();
+            minimap = minimapCamera.gameObject.GetComponent<Minimap>();
+            if (minimap == null)
+                minimap = minimapCamera.gameObject.AddComponent<Minimap>();
             minimap.ResizeScreen();
         }
         minimapPanel = new GameObject("MinimapPanel").AddComponent<MinimapPanel>();
