@@ -108,7 +108,9 @@ public class UI : Script
 
         if (minimapCamera != null)
         {
-            minimap = minimapCamera.gameObject.GetComponent<Minimap>() ?? minimapCamera.gameObject.AddComponent<Minimap>();
+            minimap = minimapCamera.gameObject.GetComponent<Minimap>();
+            if (minimap == null)
+                minimap = minimapCamera.gameObject.AddComponent<Minimap>();
             minimap.ResizeScreen();
         }
         minimapPanel = new GameObject("MinimapPanel").AddComponent<MinimapPanel>();
@@ -320,9 +322,6 @@ public class UI : Script
             if (gui != null && gui.bottomPanel != null)
             {
                 gui.bottomPanel.RemoveCinematicLines();
-                // the HUD's own status comes back: ShowGameGUI restores only one that was not Normal
-                if (uiStatus == UIStatus.RemovedGameGui)
-                    uiStatus = UIStatus.Normal;
                 gui.ShowGameGUI();
             }
         }
