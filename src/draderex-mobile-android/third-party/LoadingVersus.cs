@@ -64,10 +64,10 @@ public class LoadingVersus : LoadingCommon {
             NGUITools.SetActive(DownloadingLabel, true);
             NGUITools.SetActive(LoadingLabel, false);
 
-            initialProgress = AssetBundleLoader.GetDownloadedProgressPercent(levelToLoad);
+            initialProgress = AssetBundleLoader.GetDownloadedProgressBytes(levelToLoad);
             long totalSize = AssetBundleLoader.GetTotalProgressBytes(levelToLoad);
             while(!AssetBundleLoader.IsLoaded(levelToLoad)) {
-                long downloadedBytes = AssetBundleLoader.GetDownloadedProgressPercent(levelToLoad);
+                long downloadedBytes = AssetBundleLoader.GetDownloadedProgressBytes(levelToLoad);
                 SetDownloadProgress(downloadedBytes - initialProgress, totalSize - initialProgress);
                 Ping.SetLoadingProgress((float)(downloadedBytes - initialProgress) / (float)(totalSize - initialProgress) * 0.5f * 0.9f);
                 yield return null;

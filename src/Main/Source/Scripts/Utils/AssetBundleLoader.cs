@@ -290,7 +290,7 @@ public class AssetBundleLoader : MonoBehaviour
 		PlayerPrefs.Save();
 	}
 
-	public static long GetDownloadedProgressPercent(string scene)
+	public static long GetDownloadedProgressBytes(string scene)
 	{
 		long needReady = 0L;
 
