@@ -326,7 +326,7 @@ public class Attackable : LivingCreature
     private void ApplyHitRaw(float damage, DamageEffect hitEffects)
     {
         lastHitTime = Time.time;
-        float hpBefore = (float)HP;
+        float hpBefore = HP;
         HP = Mathf.Clamp(HP - damage, 0, MaxHP);
 
         if (HpPercent < 0.15f && AutoMedPackEnabled)
