@@ -14,8 +14,7 @@ public class PlatformFilter : MonoBehaviour
 		Quality qualityLevel = QualityDetection.GetQualityLevel();
 		if (!FitPlatform(GlobalSetup.Platform) || !FitQuality(qualityLevel))
 		{
-			GameObject obj = base.gameObject;
-			Object.Destroy(obj);
+			Destroy(gameObject);
 		}
 	}
 
