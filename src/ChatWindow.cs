@@ -72,7 +72,7 @@ public class ChatWindow : MonoBehaviour
 			return;
 		}
 		int num = (int)(GuiBase.screenWidth / GuiBase.resizeKoef);
-		if (this.friendList != null && this.friendList.worldMap != null)
+		if (this.friendList.worldMap != null)
 		{
 			num = (int)GuiBase.screenWidth;
 		}
