@@ -312,12 +312,8 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
             if (request1.exception != null)
             {
                 Debug.Log("Failed to process request to " + request.url + " error:" + request1.exception);
-                callback(www);
             }
-            else
-            {
-                callback(www);
-            }
+            callback(www);
         });
         yield break;
     }
