@@ -181,7 +181,6 @@ public class AssetBundleLoader : MonoBehaviour
 							if (!cached && !currentFast && pack.useFast && www.progress < 0.2f)
 							{
 								Debug.Log("Stop download from slow and switch to fast: " + pack.name);
-								url = GetPackUrl(pack);
 								switched = true;
 								break;
 							}
