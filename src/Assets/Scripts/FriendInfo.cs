@@ -40,9 +40,9 @@ public class FriendInfo
 
     public void GetAdditionalData(Action<FriendInfoResponse> additionalCallback, bool forced = false)
     {
+        additionalDataCallback = additionalCallback;
         if (uid != String.Empty)
         {
-            additionalDataCallback = additionalCallback;
             if (friendInfoResponse == null || forced)
             {
 				Session.IntegrationService.GetFriendInfo(this, GetFriendInfoCallback);
@@ -52,11 +52,9 @@ public class FriendInfo
                 GetFriendInfoCallback(friendInfoResponse);
             }
         }
-        else
+        else if (additionalDataCallback != null)
         {
-            additionalDataCallback = additionalCallback;
-            if (additionalDataCallback != null)
-                additionalDataCallback(null);
+            additionalDataCallback(null);
         }
     }
 
