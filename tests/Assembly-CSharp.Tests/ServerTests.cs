@@ -79,6 +79,23 @@ public class ServerTests : GameTest, IntegrationCallback
         Assert.Equal(uid, service.GetClientUid());
     }
 
+    // The sign-in's statistics go by UDP to the statistics host, this machine as the page's server= points it (GlobalSetup),
+    // with no login token in them.
+    [Fact]
+    public void TheSignInsStatisticsCarryNoLoginToken()
+    {
+        using (var stats = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8044)))
+        {
+            stats.Client.ReceiveTimeout = 10000;
+            StatisticCollector.Init(); // as MainMenu.Start does
+            IntegrationService service = SignIn("counted-" + Guid.NewGuid().ToString("N"));
+            var from = new IPEndPoint(IPAddress.Any, 0);
+            string packet;
+            do packet = Encoding.UTF8.GetString(stats.Receive(ref from)); while (!packet.Contains("\"game_start\""));
+            Assert.DoesNotContain(service.CurrentAuth.loginToken, packet);
+        }
+    }
+
     [Fact]
     public void ProgressSavedToTheServerIsLoadedOnANewDevice()
     {

@@ -75,6 +75,27 @@ public class SocialTests : GameTest
         }
     }
 
+    // A bonus of lives that the server hands on with the others (the sign-in's or a ping's) is shown once and gives its lives.
+    [Fact]
+    public void ABonusOfLivesIsShownOnceAndGivesItsLives()
+    {
+        try
+        {
+            Start("lives-" + Guid.NewGuid().ToString("N"));
+            Close<DailyBonusPopup>();
+            IntegrationService service = Session.IntegrationService;
+            Assert.True(service.Consume(WealthType.LIVES, 1, TransactionType.SpendLife));
+            int lives = service.Get(WealthType.LIVES);
+            service.LoginData.bonuses.Add(new BonusResponse(new Bonus("lives", BonusType.ONE_TIME), new Reward(RewardType.LIFE, 1)));
+            service.ShowGiftsAndBonusesPopup();
+            Popup<BonusPopupLife>("no bonus of lives shown");
+            Assert.Equal(lives + 1, service.Get(WealthType.LIVES));
+            Close<BonusPopupLife>();
+            Assert.Null(Shown<BonusPopupLife>());
+        }
+        finally { Session.Save = Session.sessionPlayer = null; }
+    }
+
     // The Nature campaign's terms (IsCampaignAvailable: five friends in the game, rubies or VIP): a VK player with a profile
     // who has no friends yet picks Nature on the campaign choice and is shown them (CampaignUnlockPopup); with five friends
     // who have signed in given by the page, the same pick starts Nature's first level.

@@ -2761,6 +2761,9 @@ public class IntegrationService : SingletonScript, PlayerWealth, IntegrationCall
                     return true;
                 }
                 return false;
+            case RewardType.LIFE:
+                Session.IntegrationService.AddLocally(WealthType.LIVES, bonus.amount, TransactionType.ReturnLife);
+                return true;
             case RewardType.ITEM:
                 try
                 {

@@ -73,6 +73,10 @@ public class GuiBasePrefabs : MonoBehaviour
         Camera camera3D;
         uiRoot3D = CreateRoot(uiRoot3D, "UIRoot3D", out camera3D);
         camera3D.orthographic = false;
+        if (camera3D.nearClipPlane <= 0f)
+        {
+            camera3D.nearClipPlane = 0.3f;
+        }
         GuiBase.GuiCamera = camera2D;
         GuiBase.GuiCamera3D = camera3D;
 

@@ -144,7 +144,7 @@ public class SpecialOfferPopup : IngamePopup
 		ArtifactIcon.MakePixelPerfect();
 		lvlLabel.text = goldPack + " [level]";
 		PopupHeader.text = "[star] [FFFFFF]Супер[-] предложение - gold!! [star]";
-		BuyButtonLabel.text = "Купить по цене " + goldPack + " [ruby]";
+		BuyButtonLabel.text = "Купить по цене " + RubySetup.GoldExchangeRatesDict[goldPack].Ruby + " [ruby]";
 
 		Header.text = Localization.Localize(goldPack.ToString());
 		Descr.text = Localization.Localize(goldPack + "DescriptionMedium");

@@ -289,7 +289,7 @@ public class StatisticCollector
         if (client == null)
             return;
 
-        requests.Add(new GameInit(currentAuth != null ? currentAuth.loginToken : "unauthorized",
+        requests.Add(new GameInit(currentAuth != null ? "authorized" : "unauthorized",
             saveState.localSaveHash, saveState.remoteSaveHash, diamonds, Localization.instance.currentLanguage, platform));
 
         Apply();
@@ -308,7 +308,7 @@ public class StatisticCollector
         if (client == null)
             return;
 
-        requests.Add(new GameQuit(currentAuth != null ? currentAuth.loginToken : "unauthorized"));
+        requests.Add(new GameQuit(currentAuth != null ? "authorized" : "unauthorized"));
 
         Apply();
     }
